@@ -1,0 +1,13 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "01_U_Data/01_Asset/uMechHead")]
+[System.Serializable]
+public class U_MechHead_Info : U_MechBase
+{
+    [Space(10)] public GameObject uModel;
+
+    /// <summary>
+    /// The head's single model also serves as its preview.
+    /// </summary>
+    public override GameObject previewModel => uModel;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Component with no members of its own.
+/// </summary>
+public class world_quest_activeCollect : MonoBehaviour {
+}
