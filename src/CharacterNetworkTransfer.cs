@@ -10,7 +10,7 @@ public class CharacterNetworkTransfer : Photon.MonoBehaviour
     public GameObject playerPrefab;
     private float syncShield;
 
-    private PhotonPlayer netPlayer;
+    private Project.Networking.PhotonPlayer netPlayer;
     private character_controller_script _playerController;
     private Animator _animator;
     private Transform _transform;

@@ -103,7 +103,7 @@ public class SkillManager : MonoBehaviour
     void CreateSkill(SpecialActionList skillId, float upRate)
     {
 		// A none slot makes no object and takes no index.
-		if (skillId != SpecialActionList.none) {
+		if (skillId != SpecialActionList.No_Action) {
             GameObject obj = new GameObject(skillId.ToString());
             obj.transform.SetParent(searchSkillNode.transform, false);
 			SkillController skill = obj.AddComponent<SkillController>();

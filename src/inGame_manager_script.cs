@@ -442,7 +442,7 @@ public class inGame_manager_script : MonoBehaviour
 	/// </summary>
 	void SetNetworkReady()
 	{
-		foreach(PhotonPlayer player in netManager.connectedPlayers)
+		foreach(Project.Networking.PhotonPlayer player in netManager.connectedPlayers)
 		{
 			if(player.photonView.isMine)
 			{
@@ -454,7 +454,7 @@ public class inGame_manager_script : MonoBehaviour
 
 	bool IsNetworkWorldLoaded()
 	{
-		foreach(PhotonPlayer player in netManager.connectedPlayers)
+		foreach(Project.Networking.PhotonPlayer player in netManager.connectedPlayers)
 		{
 			if(player.isMapLoaded == false)
 				return false;
@@ -470,7 +470,7 @@ public class inGame_manager_script : MonoBehaviour
 
 	bool IsNetworkAllQuestClear()
 	{
-		foreach(PhotonPlayer player in netManager.connectedPlayers)
+		foreach(Project.Networking.PhotonPlayer player in netManager.connectedPlayers)
 		{
 			if(player.questClear == false)
 				return false;

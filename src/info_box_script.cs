@@ -38,27 +38,27 @@ public class info_box_script : MonoBehaviour {
     void OnEnable() {
         // Icon tint is fixed on enable, so type changes made while the box is visible show on the
         // next open.
-        if (offense1Type != SpecialActionList.None) {
+        if (offense1Type != SpecialActionList.No_Action) {
             offense1Icon.color = activeColor;
-        } else if (offense1Type == SpecialActionList.None) {
+        } else if (offense1Type == SpecialActionList.No_Action) {
             offense1Icon.color = deactiveColor;
         }
 
-        if (offense2Type != SpecialActionList.None) {
+        if (offense2Type != SpecialActionList.No_Action) {
             offense2Icon.color = activeColor;
-        } else if (offense2Type == SpecialActionList.None) {
+        } else if (offense2Type == SpecialActionList.No_Action) {
             offense2Icon.color = deactiveColor;
         }
 
-        if (defense1Type != SpecialActionList.None) {
+        if (defense1Type != SpecialActionList.No_Action) {
             defense1Icon.color = activeColor;
-        } else if (defense1Type == SpecialActionList.None) {
+        } else if (defense1Type == SpecialActionList.No_Action) {
             defense1Icon.color = deactiveColor;
         }
 
-        if (defense2Type != SpecialActionList.None) {
+        if (defense2Type != SpecialActionList.No_Action) {
             defense2Icon.color = activeColor;
-        } else if (defense2Type == SpecialActionList.None) {
+        } else if (defense2Type == SpecialActionList.No_Action) {
             defense2Icon.color = deactiveColor;
         }
     }

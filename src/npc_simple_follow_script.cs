@@ -483,7 +483,7 @@ public class npc_simple_follow_script : MonoBehaviour
 
         // The triggers are set every frame while a weapon type matches, and the matching arm layer
         // weight is held at 1.
-        if (weapR_Type == WeaponType.auto)
+        if (weapR_Type == WeaponType.gun)
         {
             animator.SetTrigger("R_Arm_Gun");
             animator.SetLayerWeight(1, 1f);
@@ -494,7 +494,7 @@ public class npc_simple_follow_script : MonoBehaviour
             animator.SetLayerWeight(1, 1f);
         }
 
-        if (weapL_Type == WeaponType.auto)
+        if (weapL_Type == WeaponType.gun)
         {
             animator.SetTrigger("L_Arm_Gun");
             animator.SetLayerWeight(2, 1f);

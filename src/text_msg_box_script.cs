@@ -10,7 +10,7 @@ public class text_msg_box_script : MonoBehaviour {
     public Text messageInfoBox;
     public SceneList nextScene;
 
-    public void DisplayMessage(string msg, string msgInfo, System.Action<int> callback)
+    public void DisplayMessage(string msg, string msgInfo, System.Action<int> callback = null)
     {
         actionButtonDown = callback;
         messageBox.text = msg;
@@ -25,7 +25,7 @@ public class text_msg_box_script : MonoBehaviour {
         {
             actionButtonDown.Invoke(0);
         }
-        if(nextScene != SceneList.NONE)
+        if(nextScene != SceneList.Null)
         {
             loading_scn_script.instance._Load(nextScene, null);
         }

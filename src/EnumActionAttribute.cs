@@ -1,0 +1,14 @@
+using System;
+using UnityEngine;
+
+// Inspector: lets a UnityEvent pick the int argument of this method as a value of enumType.
+[AttributeUsage(AttributeTargets.Method)]
+public class EnumActionAttribute : PropertyAttribute
+{
+	public Type enumType;
+
+	public EnumActionAttribute(Type enumType)
+	{
+		this.enumType = enumType;
+	}
+}

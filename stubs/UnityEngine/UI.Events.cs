@@ -1,0 +1,78 @@
+// Stand-in for Unity's UnityEngine.Events (UnityEvent, UnityAction) and UnityEngine.EventSystems (EventSystem, pointer events).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+
+	[Serializable]
+	public abstract class UnityEventBase
+	{
+		[NonSerialized] List<Delegate> m_Calls;
+		internal List<Delegate> Calls => m_Calls ??= new List<Delegate>();
+		internal void Remove(Delegate call) => Calls.RemoveAll(d => d.Equals(call));
+		public void RemoveAllListeners() => Calls.Clear();
+	}
+
+	[Serializable]
+	public class UnityEvent : UnityEventBase
+	{
+		public void AddListener(UnityAction call) => Calls.Add(call);
+		public void RemoveListener(UnityAction call) => Remove(call);
+		public void Invoke() { foreach (UnityAction c in Calls.ToArray()) c(); }
+	}
+
+	[Serializable]
+	public abstract class UnityEvent<T0> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0> call) => Calls.Add(call);
+		public void RemoveListener(UnityAction<T0> call) => Remove(call);
+		public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in Calls.ToArray()) c(arg0); }
+	}
+}
+
+namespace UnityEngine.EventSystems
+{
+	public abstract class UIBehaviour : MonoBehaviour { }
+
+	public interface IEventSystemHandler { }
+	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+
+	public class BaseEventData
+	{
+		public BaseEventData(EventSystem eventSystem) { }
+	}
+
+	public class PointerEventData : BaseEventData
+	{
+		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+		public Vector2 position { get; set; }
+		public Vector2 delta { get; set; }
+	}
+
+	public struct RaycastResult
+	{
+		public GameObject gameObject { get; set; }
+	}
+
+	public class EventSystem : UIBehaviour
+	{
+		public bool pointerOverUI;
+		GameObject m_CurrentSelected;
+
+		public static EventSystem current => All<EventSystem>().FirstOrDefault(e => e.isActiveAndEnabled);
+		public GameObject currentSelectedGameObject => m_CurrentSelected;
+		public void SetSelectedGameObject(GameObject selected) => m_CurrentSelected = selected;
+		public bool IsPointerOverGameObject() => pointerOverUI;
+		public bool IsPointerOverGameObject(int pointerId) => pointerOverUI;
+
+		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+		{
+			raycastResults.Clear();
+			if (pointerOverUI) raycastResults.Add(new RaycastResult { gameObject = gameObject });
+		}
+	}
+}
