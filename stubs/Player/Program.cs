@@ -85,7 +85,7 @@ public class Host
 			case "touch": Touch(a); break;
 			case "tilt": Input.acceleration = new Vector3(Single(a[0]), Single(a[1]), a.Count > 2 ? Single(a[2]) : 0f); break;
 			case "echo": output.WriteLine(string.Join(" ", a)); break;
-			case "run": RunFile(a[0]); break;
+			case "run": RunFile(scenesDir != null && !File.Exists(a[0]) ? Path.Combine(scenesDir, a[0]) : a[0]); break;
 			default: throw new Exception("unknown command " + cmd);
 		}
 	}
@@ -141,6 +141,7 @@ public class Host
 		var b = FindComponent<UnityEngine.UI.Button>(path);
 		if (!b.gameObject.activeInHierarchy || !b.interactable) throw new Exception(path + " is not interactable");
 		output.WriteLine("click " + path);
+		UnityEngine.EventSystems.EventSystem.current?.SetSelectedGameObject(b.gameObject);
 		b.onClick.Invoke();
 	}
 

@@ -42,7 +42,7 @@ namespace UnityEngine
 		{
 			if (IsNull(obj)) return;
 			if (obj is Transform) { Debug.LogError("Can't destroy Transform component of '" + obj.name + "'."); return; }
-			PlayerLoop.s_DestroyQueue.Add((obj, Time.time + t));
+			PlayerLoop.s_DestroyQueue.Add((obj, Time.Now + t));
 		}
 
 		public static void DestroyImmediate(Object obj)

@@ -185,9 +185,12 @@ namespace UnityEngine
 			return s_Cache[(type, name)] = found;
 		}
 
+		static readonly Dictionary<(Type, string), MethodInfo> s_NoArgs = new Dictionary<(Type, string), MethodInfo>();
+
 		internal static object Call(object target, string name)
 		{
-			var m = Find(target.GetType(), name).FirstOrDefault(x => x.GetParameters().Length == 0);
+			var key = (target.GetType(), name);
+			if (!s_NoArgs.TryGetValue(key, out var m)) s_NoArgs[key] = m = Find(key.Item1, name).FirstOrDefault(x => x.GetParameters().Length == 0);
 			return m == null ? null : Invoke(m, target, null);
 		}
 

@@ -116,8 +116,8 @@ namespace UnityEngine
 		public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + (message ?? "Null"));
 		public static void LogError(object message) => Console.Out.WriteLine("Error: " + (message ?? "Null"));
 		public static void LogException(Exception exception) => Console.Out.WriteLine("Error: " + exception);
-		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f, bool depthTest = true) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 	}
 
 	// Kept as a JSON object of strings in {persistentDataPath}/PlayerPrefs.json, loaded lazily and written on each change.
