@@ -25,6 +25,6 @@ public class FsmEnemyStateLookAt : FsmEnemyState
 
     public override bool OnUpdate()
     {
-        return !_mover.IsRotation();
+        return !_mover.IsRunning() || _mover.IsRotation();
     }
 }

@@ -33,6 +33,7 @@ public class camera_inGame_script : MonoBehaviour {
 	character_controller_script characterController;
 	public bool isIntro;
 	public bool isHangar;
+	bool introStarted;
 	public float damping = 1;
 	public float side_pos_buffer = - 1;
 	
@@ -64,10 +65,11 @@ public class camera_inGame_script : MonoBehaviour {
 	
 	void Update () 
 	{
-		// These parameters are set on every frame outside the menu, but isIntro is cleared in the
-		// same frame LR_Blend is reached. From then on, normal camera tracking takes over.
-		if(character_controller_script._menuState == false)
+		// The intro starts once outside the menu; isIntro is cleared in the frame LR_Blend is
+		// reached, and from then on normal camera tracking takes over.
+		if(character_controller_script._menuState == false && !introStarted)
 		{
+			introStarted = true;
 			cam_Anim.SetBool("intro_begin", true);
 			isIntro = true;
 			//happenning on intro

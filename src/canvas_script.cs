@@ -436,7 +436,7 @@ public class canvas_script : MonoBehaviour {
                 // on a later report.
                 plyController.recoveryCount = 0;
                 
-                if (world_coord_info.instance.isMultiplay == false) {
+                if (inGame_manager_script.s_Instance.isMultiMode == false) {
                     yield return StartCoroutine(
                         DB_Manager.instance._endQuest(
                             false,
@@ -545,12 +545,12 @@ public class canvas_script : MonoBehaviour {
         // Each button is shown only for a weapon set that exists. Both buttons start hidden from
         // WepBtnInit.
         if (mechHolder.currentWepLSet != null) {
-            wep_L_button.GetComponentInChildren<Text>().text = $"L: {mechHolder.currentWepLSet.uName}";
             wep_L_button.gameObject.SetActive(true);
+            wep_L_button.GetComponentInChildren<Text>().text = $"L: {mechHolder.currentWepLSet.uName}";
         }
         if (mechHolder.currentWepRSet != null) {
-            wep_R_button.GetComponentInChildren<Text>().text = $"R: {mechHolder.currentWepRSet.uName}";
             wep_R_button.gameObject.SetActive(true);
+            wep_R_button.GetComponentInChildren<Text>().text = $"R: {mechHolder.currentWepRSet.uName}";
         }
     }
 

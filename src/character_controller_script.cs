@@ -541,6 +541,7 @@ public class character_controller_script : MonoBehaviour
 
 	private void Update()
 	{
+		weaponFrictionValue = 0f;
 		if (isNetworkRemote)
 		{
 			// Remote characters take their maximum HP and shield from the first positive values

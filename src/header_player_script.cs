@@ -123,7 +123,7 @@ public class header_player_script : MonoBehaviour {
 	}
 
     public void plyStatusReset() {
-        userName.text = uManager_script.instance.userObj.uName;
+        userName.text = uManager_script.instance.playerObj.playerName;
         expLevel.text = uManager_script.instance.playerObj.exp.ToString();
         // If exp and expNext are integers this division truncates, e.g. 40 / 100 gives 0 and the
         // bar stays empty until level up.

@@ -312,8 +312,8 @@ public class input_control_script : MonoBehaviour {
 		}
 		
 		//2015/01/15
-		InputRaw.fowardDPad = Mathf.Lerp (InputRaw.fowardDPad, Input.acceleration.z * accelMultiply.y - accelInnitRot.y, accelFilter * Time.deltaTime * time_manager_script.time_Multiply);
-		InputRaw.turnDPad = Mathf.Lerp (InputRaw.turnDPad, Input.acceleration.x * accelMultiply.x - accelInnitRot.x, accelFilter * Time.deltaTime * time_manager_script.time_Multiply);
+		InputRaw.fowardDPad = Mathf.Lerp (InputRaw.fowardDPad, (Input.acceleration.z - accelInnitRot.y) * accelMultiply.y, accelFilter * Time.deltaTime * time_manager_script.time_Multiply);
+		InputRaw.turnDPad = Mathf.Lerp (InputRaw.turnDPad, (Input.acceleration.x - accelInnitRot.x) * accelMultiply.x, accelFilter * Time.deltaTime * time_manager_script.time_Multiply);
 	}
 	
 	

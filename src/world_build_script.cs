@@ -281,6 +281,8 @@ public class world_build_script : MonoBehaviour {
 		}
 		else {
 			newIndex = initialBlockIndex;
+			// The first block has no opposite one; index 0 would hide block 000 itself.
+			oppositeIndex = -1;
 		}
 
 

@@ -78,8 +78,8 @@ public class Host
 			case "set": Set(a[0], string.Join(" ", a.Skip(1))); break;
 			case "call": { var r = Call(a[0], a.Skip(1).ToList()); if (r != null) output.WriteLine(a[0] + " -> " + Show(r)); break; }
 			case "click": Click(a[0]); break;
-			case "frames": for (int i = 0, n = int.Parse(a[0]); i < n; i++) PlayerLoop.RunFrame(frameTime); break;
-			case "seconds": PlayerLoop.Run(Single(a[0]), frameTime); break;
+			case "frames": Frames(int.Parse(a[0])); break;
+			case "seconds": Frames(Math.Max(1, (int)Math.Ceiling(Single(a[0]) / frameTime - 1e-4))); break;
 			case "print": output.WriteLine(a[0] + " = " + Show(Get(a[0]))); break;
 			case "state": FindComponent<Animator>(a[0]).SetState(a[1]); break;
 			case "touch": Touch(a); break;
@@ -90,10 +90,26 @@ public class Host
 		}
 	}
 
-	// new NAME Type... : a GameObject (a path makes it a child) with components, set going as a scene would.
+	// Frames run with a short pause each, so answers from the server and files arrive as they would in play.
+	void Frames(int n)
+	{
+		for (int i = 0; i < n; i++) { PlayerLoop.RunFrame(frameTime); System.Threading.Thread.Sleep(1); }
+	}
+
+	// new NAME Type... : a GameObject (a path makes it a child) with components, set going as a scene would;
+	// new NAME @prefab : an instance of that Resources prefab, named NAME.
 	public GameObject New(string path, IEnumerable<string> types)
 	{
 		int slash = path.LastIndexOf('/');
+		var prefab = types.Count() == 1 && types.First().StartsWith("@") ? types.First().Substring(1) : null;
+		if (prefab != null)
+		{
+			var original = Resources.Load<GameObject>(prefab) ?? throw new Exception("no prefab " + prefab);
+			var parent = slash < 0 ? null : FindObject(path.Substring(0, slash)).transform;
+			var copy = parent == null ? Object.Instantiate(original) : Object.Instantiate(original, parent, false);
+			copy.name = slash < 0 ? path : path.Substring(slash + 1);
+			return copy;
+		}
 		var go = new GameObject(slash < 0 ? path : path.Substring(slash + 1));
 		go.SetActive(false);
 		if (slash >= 0) go.transform.SetParent(FindObject(path.Substring(0, slash)).transform, false);

@@ -42,6 +42,7 @@ namespace UnityEngine
 			}
 			RunStarts();
 			Dispatch("Update");
+			ParticleCollision.Step(Time.deltaTime);
 			RunInvokes();
 			Resume(Ready);
 			Dispatch("LateUpdate");

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.Json;
 
@@ -76,11 +77,11 @@ namespace UnityEngine
 
 	public class TextAsset : Object
 	{
-		readonly byte[] m_Bytes;
+		byte[] m_Bytes;
 		public TextAsset() : this("") { }
 		public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? ""); }
 		internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
-		public string text => new UTF8Encoding(false).GetString(m_Bytes).TrimStart('\uFEFF');
+		public string text { get => new UTF8Encoding(false).GetString(m_Bytes).TrimStart('\uFEFF'); private set => m_Bytes = Encoding.UTF8.GetBytes(value ?? ""); }
 		public byte[] bytes => m_Bytes;
 		public override string ToString() => text;
 	}
@@ -115,7 +116,8 @@ namespace UnityEngine
 		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 		public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + (message ?? "Null"));
 		public static void LogError(object message) => Console.Out.WriteLine("Error: " + (message ?? "Null"));
-		public static void LogException(Exception exception) => Console.Out.WriteLine("Error: " + exception);
+		public static void LogException(Exception exception) =>
+			Console.Out.WriteLine("Error: " + string.Join("\n", exception.ToString().Split('\n').Where(l => !l.Contains("System.Reflection.") && !l.Contains("InvokeStub_"))));
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 	}

@@ -114,7 +114,7 @@ namespace UnityEngine.SceneManagement
 
 		internal static void Reset()
 		{
-			s_Loaded.Clear(); s_Ops.Clear();
+			s_Loaded.Clear(); s_Ops.Clear(); sceneLoaded = null;
 			s_Active = s_Loading = s_NextHandle = 0;
 		}
 	}
