@@ -63,8 +63,10 @@ public class PauseController : MonoBehaviour
 				activeBodys.Add(data);
 			});
 
-			activeParticles.AddRange(GetComponentsInChildren<ParticleSystem>());
-			activeAnimators.AddRange(GetComponentsInChildren<Animator>());
+			// Only playing particles and enabled animators are recorded, so resuming does not start
+			// what was stopped.
+			activeParticles.AddRange(System.Array.FindAll(GetComponentsInChildren<ParticleSystem>(), p => p.isPlaying));
+			activeAnimators.AddRange(System.Array.FindAll(GetComponentsInChildren<Animator>(), a => a.enabled));
 		}
 
 		if (activeMonos != null)

@@ -75,16 +75,15 @@ public class map_generator_script : MonoBehaviour {
     }
 
     /// <summary>
-    /// Loads one block bundle and adds its markers. Several of these run at once, so each keeps its
-    /// block in a local; an index off the grid has no block and adds nothing.
+    /// Loads one block bundle and adds its markers. Several of these run at once, so blockGO and
+    /// blockInfo are shared fields and a later load can overwrite them between the yield and their
+    /// use.
     /// </summary>
     IEnumerator LoadLocBlock(int newIndex){
-        Block_SO blockGO = null;
         yield return StartCoroutine(SingletonBehaviour<WorldBundle_Collector>.instance.LoadBlockBundle(newIndex.ToString("000"), (Block_SO Block_SO) =>
         {
             blockGO = Block_SO;
         }));
-        if(blockGO == null) yield break;
 
         if(blockGO.blockObj.GetComponent<world_block_script>().block_Collect){
             blockInfo = blockGO.blockObj.GetComponent<world_block_script>().block_Collect;

@@ -301,7 +301,7 @@ public class quest_mission_base : quest_mission_class {
 	}
 
 	/// <summary>
-	/// Deaths are removed only from enemies and ranker; midBosses and bosses never shrink here.
+	/// A dead placer leaves whichever list holds it.
 	/// </summary>
 	void OnPlacerDeath(enemy_placer_script placer) {
 		if (enemies.Contains(placer)) {
@@ -310,6 +310,8 @@ public class quest_mission_base : quest_mission_class {
 		if (ranker.Contains(placer)) {
 			ranker.Remove(placer);
 		}
+		midBosses.Remove(placer);
+		bosses.Remove(placer);
 	}
 
 	public enemy_placer_script FindPlacer(int placerId) {

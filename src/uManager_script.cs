@@ -107,6 +107,9 @@ public class uManager_script : SingletonBehaviour<uManager_script>
 			DataFormat.Save();
 		}
 
+		// The read notices of the user data are marked on the news.
+		yield return StartCoroutine(WorldBundle_Collector.instance.LoadNoticeBundle(newsName, a => myNewsInfo = a));
+
 		SetProgress("login", 0.4f);
 		yield return StartCoroutine(db._userData(r => res = r));
 		if (res != DBServerResponse.Success) yield break;
@@ -115,7 +118,6 @@ public class uManager_script : SingletonBehaviour<uManager_script>
 
 		SetProgress("quest", 0.5f);
 		yield return StartCoroutine(WorldBundle_Collector.instance.LoadQuestBundle(questListName, a => questCollectionInfo = a));
-		yield return StartCoroutine(WorldBundle_Collector.instance.LoadNoticeBundle(newsName, a => myNewsInfo = a));
 		yield return StartCoroutine(uBundle.LoadBundle(Collection_Reference.BundleType.skill, skillCollectName, a => skillCollection = a as SkillCollection));
 
 		SetProgress("mech", 0.7f);

@@ -9,7 +9,7 @@ using UnityEngine;
 // stand-in on a free local port; the host runs commands as the README's start command does.
 public static class GameWorld
 {
-	static GameServerHost server;
+	public static GameServerHost server;
 	public static string ServerUrl;
 
 	public static Host New(string scenesDir = null)

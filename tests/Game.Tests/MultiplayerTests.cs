@@ -17,7 +17,14 @@ public class MultiplayerTests
 	static string Active => SceneManager.GetActiveScene().name;
 
 	static GameServerHost.User ServerUser() =>
-		((GameServerHost)typeof(GameWorld).GetField("server", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).State.Users.Single();
+		GameWorld.server.State.Users.Single();
+
+	// The Photon stand-in's statics outlive the engine world: each test starts disconnected.
+	static void Offline()
+	{
+		PhotonNetwork.Disconnect();
+		PhotonNetwork.isMessageQueueRunning = true;
+	}
 
 	static void ResetLoader()
 	{
@@ -29,10 +36,10 @@ public class MultiplayerTests
 	// InGame_000's world, where the block's multi spot is.
 	static Host InGame()
 	{
-		GameWorld.New();
+		var host = GameWorld.New(Example);
 		GameWorld.StartServer();
 		ResetLoader();
-		var host = new Host(Example) { output = TextWriter.Null };
+		Offline();
 		SceneManager.LoadScene("IntroLogo_000");
 		PlayerLoop.RunFrame(1f / 30f);
 		host.Set("SystemManagers:DB_Manager.URL_Header", GameWorld.ServerUrl);
@@ -44,6 +51,8 @@ public class MultiplayerTests
 		PlayerLoop.RunFrame(1f / 30f);
 		host.Call("StartScreen:start_topScreen_menu.OnLogin", None);
 		Assert.True(GameWorld.RunUntil(() => Active == "Hangar_000" && host.TryFindObject("HangarCanvas/Menu") != null, 6000));
+		host.Call("TitleCanvas/Title:titleMenu_script.OnPlay", None);
+		PlayerLoop.Run(1f);
 		host.Set("uManager_script.instance.playerObj.questInfo.questIndex", "0");
 		host.Call("HangarCanvas/Menu:header_menu_script.InGame_OnLoad", None);
 		Assert.True(GameWorld.RunUntil(() => Active == "InGame_000" && world_build_script.instance && world_build_script.instance.currentBlock));
@@ -73,8 +82,11 @@ public class MultiplayerTests
 			Assert.NotEqual("", host.FindComponent<UnityEngine.UI.Text>("lobby_ui(Clone)/main_panel/quest_title").text);
 			Assert.Equal("2", host.FindComponent<UnityEngine.UI.Text>("lobby_ui(Clone)/main_panel/count_down").text);
 
-			// The countdown ends, the multi quest begins on the server and the game scene is loaded.
-			Assert.True(GameWorld.RunUntil(() => Active == "MultiGame_000" && host.TryFindObject("game_player(Clone)/Player") != null));
+			// The countdown ends, the multi quest begins on the server and the game scene is loaded; the map is
+			// reported loaded once the master's block and its multi quest are there.
+			Assert.True(GameWorld.RunUntil(() => Active == "MultiGame_000" && self.isMapLoaded));
+			Assert.True(world_build_script.instance.currentBlock && world_event_script.instance.currentQuest.questID == 1001);
+			Assert.True(GameWorld.RunUntil(() => host.TryFindObject("game_player(Clone)/Player") != null));
 			Assert.Equal(1001, ServerUser().MultiQuestId);
 			Assert.Equal(ServerUser().MultiTrans.ToString(), uManager_script.instance.playerObj.questInfo.multiTransactionId);
 			Assert.True(PhotonNetwork.isMessageQueueRunning);
@@ -85,13 +97,15 @@ public class MultiplayerTests
 			Assert.Same(character_controller_script.instance, host.FindComponent<character_controller_script>("game_player(Clone)/Player"));
 			Assert.True(character_controller_script.instance.isNetworkLocal);
 			var inGame = inGame_manager_script.s_Instance;
-			Assert.True(GameWorld.RunUntil(() => inGame.state == inGame_manager_script.GameState.Playing && Object.FindObjectsOfType<EnemyNetworkTransfer>().Length == 2));
+			List<damage_system_script> enemies = null;
+			Assert.True(GameWorld.RunUntil(() => inGame.state == inGame_manager_script.GameState.Playing
+				&& (enemies = Object.FindObjectsOfType<EnemyNetworkTransfer>().Select(e => e.GetComponentInChildren<damage_system_script>()).ToList()).Count == 2
+				&& enemies.All(d => d && d.hp > 0)));
 			Assert.True(inGame.isMultiMode && self.isMapLoaded);
 
 			// Killing the enemies goes through the death RPC, which removes their network objects; in the
 			// mission's area the quest clears and ends on the server as a multi quest.
-			foreach (var enemy in Object.FindObjectsOfType<EnemyNetworkTransfer>())
-				enemy.GetComponentInChildren<damage_system_script>().AddDamage(100000, character_controller_script.instance.gameObject);
+			foreach (var enemy in enemies) enemy.AddDamage(100000, character_controller_script.instance.gameObject);
 			Assert.True(GameWorld.RunUntil(() => Object.FindObjectsOfType<EnemyNetworkTransfer>().Length == 0));
 			character_controller_script.instance.transform.position = world_event_script.instance.currentQuest.missions[0].missionPrefab.transform.position + Vector3.up;
 			Assert.True(GameWorld.RunUntil(() => host.FindObject("InGameCanvas/resultMenu").activeSelf));
@@ -107,5 +121,121 @@ public class MultiplayerTests
 			Assert.False(inGame_manager_script.s_Instance.isMultiMode);
 		}
 		finally { ResetLoader(); }
+	}
+
+	// A manager in an offline room, as the lobby leaves it: this client's player made and registered.
+	static PhotonManager Room()
+	{
+		GameWorld.New();
+		Offline();
+		var manager = new GameObject("PhotonManager").AddComponent<PhotonManager>();
+		manager.actionJoinResponse += status => { if (status == PhotonManager.JoinStatus.joinedLobby) manager.JoinRandomRoom(); };
+		manager.JoinLobby();
+		PlayerLoop.RunFrame(1f / 30f);
+		Assert.Single(manager.connectedPlayers);
+		return manager;
+	}
+
+	// Another player's object in the room (in the offline room every player object is this client's).
+	static NetPlayer Join()
+	{
+		var player = PhotonNetwork.Instantiate("Multiplayer/photon_player", Vector3.zero, Quaternion.identity, 0).GetComponent<NetPlayer>();
+		PlayerLoop.RunFrame(1f / 30f);
+		return player;
+	}
+
+	static void AssertIds(PhotonManager manager)
+	{
+		var ids = manager.connectedPlayers.Select(p => p.playerId).OrderBy(i => i).ToArray();
+		Assert.Equal(Enumerable.Range(0, manager.playerCount), ids);
+		foreach (var player in manager.connectedPlayers) Assert.Same(player, manager.GetPlayerByPlayerId(player.playerId));
+	}
+
+	[Fact]
+	public void TheMasterHandsOutDistinctPlayerIdsInJoinOrder_AgainWhenAPlayerLeavesAndAnotherJoins()
+	{
+		var manager = Room();
+		try
+		{
+			var first = manager.connectedPlayers[0];
+			var second = Join();
+			var third = Join();
+			Assert.Equal(new[] { 0, 1, 2 }, new[] { first.playerId, second.playerId, third.playerId });
+			AssertIds(manager);
+
+			var left = new List<NetPlayer>();
+			manager.actionDisconnectPlayer += left.Add;
+			PhotonNetwork.Destroy(second.gameObject);
+			PlayerLoop.RunFrame(1f / 30f);
+			Assert.Equal(new[] { second }, left);
+			Assert.Equal(2, manager.playerCount);
+
+			var fourth = Join();
+			Assert.Equal(3, manager.playerCount);
+			AssertIds(manager);
+			Assert.Equal(2, fourth.playerId);
+		}
+		finally { Offline(); }
+	}
+
+	[Fact]
+	public void AllPlayersAreReadyOnlyWhenEveryRegisteredPlayerIs_TheGameSceneAsksAgain()
+	{
+		var manager = new GameObject("PhotonManager").AddComponent<PhotonManager>();
+		Assert.False(manager.IsAllPlayersReady());
+		Object.DestroyImmediate(manager.gameObject);
+
+		manager = Room();
+		try
+		{
+			var other = Join();
+			Assert.True(manager.IsAllPlayersReady());
+			other.ResetReady();
+			Assert.False(manager.IsAllPlayersReady());
+			other.RpcSetReady(true);
+			Assert.True(manager.IsAllPlayersReady());
+
+			// Entering the game scene clears every ready, which inGame_manager_script sends again there.
+			new GameObject("Managers").AddComponent<loading_scn_script>();
+			manager.OnChangeGameScene();
+			Assert.False(manager.IsAllPlayersReady());
+			Assert.True(PhotonNetwork.isMessageQueueRunning);
+		}
+		finally { Offline(); ResetLoader(); }
+	}
+
+	[Fact]
+	public void DisconnectCallsBackOnceAndRemovesThePlayers_ADropWithoutShutdownReportsTheOwnPlayer()
+	{
+		var manager = Room();
+		var self = manager.connectedPlayers[0];
+		var calls = 0;
+		var reported = new List<NetPlayer>();
+		manager.actionDisconnectPlayer += reported.Add;
+		manager.Disconnect(true, () => calls++);
+		Assert.Equal(1, calls);
+		Assert.False(PhotonNetwork.connected);
+		Assert.True(manager.isShutdown);
+		PlayerLoop.RunFrame(1f / 30f);
+		Assert.True(self == null && manager == null && PhotonManager.instance == null);
+		Assert.Equal(new[] { self }, reported);
+
+		// A second caller after the disconnect (e.g. the in-game manager after the canvas) is still called back.
+		manager = Room();
+		manager.Disconnect(true, () => calls++);
+		manager.Disconnect(true, () => calls++);
+		Assert.Equal(3, calls);
+
+		// The connection lost without a shutdown: the manager stays and reports its own player, as MultiUI expects.
+		manager = Room();
+		self = manager.connectedPlayers[0];
+		reported.Clear();
+		manager.actionDisconnectPlayer += reported.Add;
+		PhotonNetwork.Disconnect();
+		PlayerLoop.RunFrame(1f / 30f);
+		Assert.True(PhotonManager.instance == manager && !manager.isShutdown);
+		Assert.Equal(new[] { self }, reported);
+		Assert.True(reported[0].isSelf);
+		Object.DestroyImmediate(manager.gameObject);
 	}
 }

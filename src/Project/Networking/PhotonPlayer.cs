@@ -234,9 +234,8 @@ namespace Project.Networking
         IEnumerator OnBlockLoading()
         {
             // 読み込み完了まで待つ
-            if (world_build_script.instance.currentBlock == null || world_event_script.instance.currentQuest == null)
+            while (world_build_script.instance.currentBlock == null || world_event_script.instance.currentQuest == null)
             {
-                // This waits a single frame, once, and does not loop until loading is done.
                 yield return null;
             }
 

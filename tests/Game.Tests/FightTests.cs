@@ -1,0 +1,342 @@
+using System.Collections.Generic;
+using System.Linq;
+using AssetBundles;
+using UnityEngine;
+
+// Jobs 17-21: the player mech, its control, weapons and skills, and the enemies, run through the game's classes
+// on flat ground with the managers a quest runs with.
+public class FightTests
+{
+	static Host host;
+	static U_MechCollection_Holder holder;
+
+	static T Part<T>(float core, float shield, float armor, float weapon, float truster) where T : U_MechBase
+	{
+		var p = ScriptableObject.CreateInstance<T>();
+		p.uCore = core; p.uShield = shield; p.uArmor = armor; p.uWeapon = weapon; p.uTruster = truster;
+		return p;
+	}
+
+	// The user's equipped parts, as the account load leaves them in the holder before a quest.
+	static void Equip(string wepL, string wepR)
+	{
+		var head = Part<U_MechHead_Info>(100, 100, 100, 0, 200);
+		var body = Part<U_MechBody_Info>(0, 100, 200, 0, 200);
+		var arm = Part<U_MechArm_Info>(0, 100, 100, 100, 200);
+		var leg = Part<U_MechLeg_Info>(0, 100, 100, 0, 200);
+		var drive = Part<U_MechDrive_Info>(0, 0, 0, 0, 200);
+		var left = Part<U_MechWeapon_Info>(0, 0, 0, 100, 0); left.uModel_L = Resources.Load<GameObject>(wepL);
+		var right = Part<U_MechWeapon_Info>(0, 0, 0, 200, 0); right.uModel_R = Resources.Load<GameObject>(wepR);
+		holder.currentHeadSet = head; holder.currentBodySet = body; holder.currentArmSet = arm; holder.currentLegSet = leg;
+		holder.currentDriveSet = drive; holder.currentWepLSet = left; holder.currentWepRSet = right;
+	}
+
+	// Managers, ground, the in-game manager, the input and the player mech; the player is awake and in play.
+	static character_controller_script Fight(string wepL = "Weapons/wep_gun", string wepR = "Weapons/wep_gun", bool canvas = false, Vector3 tilt = default)
+	{
+		host = GameWorld.New();
+		Input.acceleration = tilt;
+		var managers = new GameObject("Managers");
+		managers.AddComponent<Collection_Reference>().bundleUrlDebug = Application.dataPath + "/AssetBundles/";
+		managers.AddComponent<loading_scn_script>();
+		managers.AddComponent<mixer_manager_script>().masterMixer = Resources.Load<UnityEngine.Audio.AudioMixer>("Audio/MainMixer");
+		managers.AddComponent<ModuleBundler_Collector>();
+		var user = managers.AddComponent<uManager_script>();
+		holder = user.mechColectHolder;
+		GameWorld.RunUntil(() => AssetBundleManager.IsInitialized());
+		var skills = AssetBundleManager.LoadAssetAsync("preset/skill", "skill", typeof(SkillCollection));
+		GameWorld.RunUntil(() => skills.IsDone());
+		user.skillCollection = skills.GetAsset<SkillCollection>();
+
+		host.Run("new Ground BoxCollider");
+		host.Run("set Ground.layer 10");
+		host.Run("set Ground:BoxCollider.size 400,1,400");
+		host.Run("set Ground:Transform.position 0,-2,0");
+		host.Run("new EventSystem @InGame/event_system");
+		host.Run("new MainLight @InGame/main_light");
+		host.Run("new InGameManager @InGame/ingame_manager");
+		host.Run("new InputControl input_control_script");
+		host.Run("set InputControl:input_control_script.touchYMultiply 1");
+		host.Run("set InputControl:input_control_script.accelMultiply 2,2");
+		host.Run("set InputControl:input_control_script.accelFilter 5");
+		holder.offense1Type = SpecialActionList.shieldBreaker_lv1;
+		holder.defense1Type = SpecialActionList.armor_lv1;
+		Equip(wepL, wepR);
+		host.Run("new Player @Player/player_mech");
+		if (canvas)
+		{
+			host.Run("new Canvas @InGame/ingame_canvas");
+			host.Run("set Canvas:canvas_script.intro_Anim false");
+		}
+		character_controller_script.EnableControl();
+		var player = host.FindObject("Player").GetComponent<character_controller_script>();
+		Assert.True(GameWorld.RunUntil(() => player.isReady && player.isPlay));
+		player.OnWakeup();
+		return player;
+	}
+
+	static EnemyBaseController Place(string enemy, Vector3 position, float hp = 0)
+	{
+		string name = "Placer_" + enemy;
+		host.Run("new " + name + " enemy_placer_script");
+		host.Run("set " + name + ":Transform.position " + position.x + "," + position.y + "," + position.z);
+		host.Run("set " + name + ":Transform.localEulerAngles 0,180,0");
+		host.Run("set " + name + ":enemy_placer_script.path " + enemy);
+		var placer = host.FindObject(name).GetComponent<enemy_placer_script>();
+		Assert.True(GameWorld.RunUntil(() => placer._enemyObject != null));
+		if (hp > 0) placer._enemyObject.paramSetting.hp = hp;
+		return placer._enemyObject;
+	}
+
+	static void Touch(TouchPhase phase, float x, float y)
+	{
+		Input.SetTouches(new Touch { fingerId = 0, phase = phase, position = new Vector2(x, y) });
+		PlayerLoop.RunFrame(1f / 30f);
+	}
+
+	[Fact]
+	public void Job17_MechAssembly_PartTotalsGiveHpShieldSpeedAndWeaponDamage()
+	{
+		var player = Fight("Weapons/wep_launcher", "Weapons/wep_gun");
+		var damage = player.damageSystem;
+
+		// Totals: core 100, shield 400, armour 500, weapon 400, thruster 1000, with the holder's default rates.
+		Assert.Equal(1500f, damage.maxHp);
+		Assert.Equal(1500f, damage.hp);
+		Assert.Equal(300f, damage.maxShield);
+		Assert.Equal(300f, damage.shield);
+		Assert.Equal(1f, damage.shieldRecovery);
+		Assert.Equal(18f, player.moveSetting.forwardVel, 3);
+		Assert.Equal(76f, player.moveSetting.rotateVel, 3);
+		Assert.Equal(520f, player.moveSetting.sideBooster, 3);
+		Assert.IsType<WeaponLauncher>(player.GetWeapon(WeaponEquipPoint.leftArm).GetComponent<WeaponBase>());
+		// Each arm counts the other parts' weapon values and its own: left 200, right 300.
+		Assert.Equal(20f, player.GetWeapon(WeaponEquipPoint.leftArm).GetComponent<WeaponBase>().damageRate, 3);
+		Assert.Equal(30f, player.GetWeapon(WeaponEquipPoint.rightArm).GetComponent<WeaponBase>().damageRate, 3);
+	}
+
+	[Fact]
+	public void Job18_PlayerControl_DragMovesTiltTurnsSwipeBoostsForShield()
+	{
+		var player = Fight();
+		var body = player.transform;
+
+		Touch(TouchPhase.Began, 600, 200);
+		Touch(TouchPhase.Moved, 600, 500);
+		PlayerLoop.Run(1f);
+		Assert.True(body.position.z > 5f, "drag forward moves " + body.position);
+		Touch(TouchPhase.Ended, 600, 500);
+		Input.SetTouches();
+		PlayerLoop.Run(1f);
+
+		float yaw = body.localEulerAngles.y;
+		Input.acceleration = new Vector3(0.5f, 0f, 0f);
+		PlayerLoop.Run(1f);
+		Assert.True(Mathf.DeltaAngle(yaw, body.localEulerAngles.y) > 10f, "tilt right turns right");
+		Input.acceleration = Vector3.zero;
+		PlayerLoop.Run(1f);
+
+		float shield = player.damageSystem.shield;
+		var rigidbody = player.GetComponent<Rigidbody>();
+		float sideSpeed = Vector3.Dot(rigidbody.velocity, body.right);
+		Touch(TouchPhase.Began, 300, 300);
+		Touch(TouchPhase.Moved, 340, 300);
+		Touch(TouchPhase.Moved, 400, 300);
+		Touch(TouchPhase.Ended, 400, 300);
+		Input.SetTouches();
+		PlayerLoop.Run(0.2f);
+		Assert.Equal(shield - player.moveSetting.boostCost, player.damageSystem.shield, 0);
+		Assert.True(Vector3.Dot(rigidbody.velocity, body.right) > sideSpeed + 1f, "swipe right boosts right");
+	}
+
+	[Fact]
+	public void Job19_Targeting_NearestEnemyIsShotAndItsKillScores()
+	{
+		var player = Fight();
+		var far = Place("enm_002", new Vector3(0, 0, 70));
+		var near = Place("enm_000", new Vector3(5, 0, 40), 300);
+		var placer = near.GetComponentInParent<enemy_placer_script>();
+		PlayerLoop.Run(0.2f);
+		Assert.Same(near.damageSystem, player.currentTarget);
+
+		Assert.True(GameWorld.RunUntil(() => placer._death, 600));
+		Assert.Equal(100, player.score);
+		Assert.Equal(new[] { "enm_000(Clone)" }, player.enmIds);
+		PlayerLoop.Run(0.5f);
+		Assert.Same(far.damageSystem, player.currentTarget);
+	}
+
+	[Fact]
+	public void Job20_Skills_DamageDealtFillsTheAttackGaugeAndTheButtonStartsIt()
+	{
+		var player = Fight(canvas: true);
+		var skills = player.GetComponent<SkillManager>();
+		Assert.Equal(2, skills.skillList.Count);
+		var attack = skills.FindSkillController(SkillUpType.attack, 0);
+		var defence = skills.FindSkillController(SkillUpType.defence, 0);
+
+		Place("enm_000", new Vector3(0, 0, 40), 5000);
+		Assert.True(GameWorld.RunUntil(() => attack.IsSkillAvailable(), 900));
+		Assert.True(defence.rate < 1f);
+		var button = canvas_script.instance.spActionBtns[0].button;
+		Assert.True(button.interactable);
+
+		canvas_script.instance.OnSkillAtkButtonDown(0);
+		Assert.True(attack.skillPlaying);
+		PlayerLoop.Run(attack.holder.time + 0.5f);
+		Assert.False(attack.skillPlaying);
+		Assert.Equal(0f, attack.rate);
+	}
+
+	[Fact]
+	public void Job21_Enemies_SpawnedEnemyChasesAndShootsThePlayer_DeathReachesPlacerAndSpawner()
+	{
+		var player = Fight();
+		player.ignoreWepL = player.ignoreWepR = true;
+		var spawner = new GameObject("Spawner").AddComponent<EnemySpawner>();
+		spawner.transform.position = new Vector3(0, 0, 45);
+		spawner.transform.localEulerAngles = new Vector3(0, 180, 0);
+		spawner.spawnList.Add(new EnemySpawner.SpawnInfo { spawnPrefab = Resources.Load<GameObject>("Enemies/wave_enm_000"), count = 1, interval = 0.01f });
+		bool finished = false;
+		spawner.actionOnDestroy += s => finished = true;
+		var states = new List<string>();
+		FsmEnemyManager fsm = null;
+		bool Watch()
+		{
+			if (!fsm && (fsm = spawner.GetComponentInChildren<FsmEnemyManager>()))
+				fsm.actionStateChanged = hash => states.Add(fsm.stateNameHashToStateName(hash));
+			return finished;
+		}
+
+		float shield = player.damageSystem.shield;
+		Assert.True(GameWorld.RunUntil(() => Watch() || player.damageSystem.shield < shield - 10f, 900));
+		Assert.Equal(new[] { "wander", "chase" }, states.Take(2));
+		var placer = spawner.GetComponentInChildren<enemy_placer_script>();
+		Assert.False(placer._death);
+
+		player.ignoreWepL = player.ignoreWepR = false;
+		Assert.True(GameWorld.RunUntil(Watch, 900));
+		Assert.True(placer._death);
+		Assert.Equal("death", states[states.Count - 1]);
+		Assert.False(spawner.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void Damage_ShieldTakesTheHitFirst_HullStopsAtZero_ListenersHearTheNewHpFirst()
+	{
+		GameWorld.New();
+		var target = new GameObject("Target").AddComponent<damage_system_script>();
+		var attacker = new GameObject("Attacker").AddComponent<damage_system_script>();
+		target.maxHp = 100; target.maxShield = 50;
+		target.Init();
+		var heard = new List<string>();
+		float dealt = 0;
+		target.actionChangeHp += (d, hp) => heard.Add(d.hp + ">" + hp);
+		target.actionDamage += (amount, type, from) => heard.Add(type + " " + amount);
+		attacker.actionDamageTarget += amount => dealt += amount;
+
+		target.AddDamage(30, attacker.gameObject);
+		Assert.Equal((100f, 20f), (target.hp, target.shield));
+		target.AddDamage(50, attacker.gameObject);
+		Assert.Equal((70f, 0f), (target.hp, target.shield));
+		target.AddDamage(500, attacker.gameObject);
+		Assert.Equal(0f, target.hp);
+		Assert.False(target.IsLive());
+		target.AddDamage(10, attacker.gameObject);
+		Assert.Equal(new[] { "shield 30", "100>70", "hull 50", "70>0", "hull 500" }, heard);
+		Assert.Equal(580f, dealt);
+	}
+
+	[Fact]
+	public void Damage_SafeModeAndRemoteCopyTakeNoHits_SurviveModeKeepsTheHull_CostsAreStillPaid()
+	{
+		GameWorld.New();
+		var target = new GameObject("Target").AddComponent<damage_system_script>();
+		var attacker = new GameObject("Attacker");
+		target.maxHp = 100; target.maxShield = 50;
+		target.Init();
+
+		target.isSafeMode = true;
+		target.AddDamage(40, attacker);
+		target.AddShieldDamage(40, attacker);
+		Assert.Equal((100f, 50f), (target.hp, target.shield));
+		target.AddShieldDamage(10);
+		Assert.Equal(40f, target.shield);
+		Assert.False(target.IsShieldAvailable(41));
+
+		target.isSafeMode = false;
+		target.isRemote = true;
+		target.AddDamage(40, attacker);
+		Assert.Equal((100f, 40f), (target.hp, target.shield));
+
+		target.isRemote = false;
+		target.isSurviveMode = true;
+		target.AddDamage(1000, attacker);
+		Assert.Equal((1f, 0f), (target.hp, target.shield));
+	}
+
+	[Fact]
+	public void Fsm_LookAtEndsOnceFacingTheTarget_LosingTheTargetReturnsToWander()
+	{
+		var player = Fight();
+		player.ignoreWepL = player.ignoreWepR = true;
+		var enemy = (FsmEnemyController)Place("enm_000", new Vector3(0, 0, 40));
+		var fsm = enemy.GetComponent<FsmEnemyManager>();
+		Assert.True(GameWorld.RunUntil(() => fsm.currentState && fsm.currentState.name == "chase"));
+
+		// Already facing the player: the turn is done at once, not when the mover's walk time runs out.
+		fsm.ChangeState("look");
+		PlayerLoop.Run(0.3f);
+		Assert.Equal("cooldown", fsm.currentState.name);
+
+		player.transform.position = new Vector3(0, 0, -200);
+		Assert.True(GameWorld.RunUntil(() => fsm.currentState.name == "wander", 300));
+		Assert.Null(enemy.currentTarget);
+	}
+
+	[Fact]
+	public void Firing_SlowsTheMechOnlyWhileItFires()
+	{
+		var player = Fight();
+		Place("enm_002", new Vector3(10, 0, 50), 100000);
+		PlayerLoop.Run(3f);
+		Assert.True(player.GetWeapon(WeaponEquipPoint.rightArm).trigger);
+
+		Touch(TouchPhase.Began, 600, 200);
+		Touch(TouchPhase.Moved, 600, 500);
+		PlayerLoop.Run(1f);
+		Assert.True(player.GetComponent<Rigidbody>().drag < 3f);
+		Assert.True(player.transform.position.z > 5f, "the mech still walks while firing");
+	}
+
+	[Fact]
+	public void Tilt_TheStartPoseReadsAsNoSteering()
+	{
+		var player = Fight(tilt: new Vector3(0.3f, 0f, -0.6f));
+		PlayerLoop.Run(1f);
+		Assert.Equal(0f, input_control_script.InputRaw.turnDPad, 2);
+		Input.acceleration = new Vector3(0.5f, 0f, -0.6f);
+		PlayerLoop.Run(1f);
+		Assert.Equal(0.4f, input_control_script.InputRaw.turnDPad, 2);
+	}
+
+	[Fact]
+	public void Touch_OverTheUiOrWithControlDisabled_LeavesTheMechStill()
+	{
+		var player = Fight();
+		UnityEngine.EventSystems.EventSystem.current.pointerOverUI = true;
+		Touch(TouchPhase.Began, 600, 200);
+		Touch(TouchPhase.Moved, 600, 500);
+		PlayerLoop.Run(1f);
+		Assert.Equal(0f, player.transform.position.z, 1);
+		Touch(TouchPhase.Ended, 600, 500);
+
+		UnityEngine.EventSystems.EventSystem.current.pointerOverUI = false;
+		character_controller_script.DisableControl();
+		Touch(TouchPhase.Began, 600, 200);
+		Touch(TouchPhase.Moved, 600, 500);
+		PlayerLoop.Run(1f);
+		Assert.Equal(0f, player.transform.position.z, 1);
+		character_controller_script.EnableControl();
+	}
+}

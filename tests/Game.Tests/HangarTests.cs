@@ -1,0 +1,410 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using AssetBundles;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+// Jobs 8-11 and 14: a player logged in against the server stand-in, in the hangar made by the example scene files
+// (Hangar_000.txt and Hangar_000_console.txt): the console's quest list, the parts shop, customising, the tutorial
+// and the minimap; then the rules they rest on (mech stat totals, part assembly, quest order).
+public class HangarTests
+{
+	static readonly string Example = Path.Combine(Path.GetDirectoryName(Application.dataPath), "example");
+
+	static Host host;
+	static uManager_script user;
+
+	static console_menu_script Console => host.FindComponent<console_menu_script>("HangarCanvas/Console");
+	static custom_menu_script Custom => host.FindComponent<custom_menu_script>("HangarCanvas/Custom");
+	static header_menu_script Menu => host.FindComponent<header_menu_script>("HangarCanvas/Menu");
+
+	static void Run(IEnumerator routine)
+	{
+		bool done = false;
+		user.StartCoroutine(Wrap(routine, () => done = true));
+		Assert.True(GameWorld.RunUntil(() => done));
+	}
+
+	static IEnumerator Wrap(IEnumerator routine, Action done)
+	{
+		yield return user.StartCoroutine(routine);
+		done();
+	}
+
+	// The managers of the first scene pointed at a new server, a new player logged in (the start screen's log-in),
+	// then the hangar scene, opened from its title menu.
+	static void Hangar(bool tutorial = false, Action beforeHangar = null)
+	{
+		host = GameWorld.New(Example);
+		loading_scn_script._loadScene = SceneList.Null;
+		typeof(loading_scn_script).GetField("levelToLoad", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, SceneList.Null);
+		string url = GameWorld.StartServer();
+		host.Run("new SystemManagers @SystemManagers");
+		host.Set("SystemManagers:DB_Manager.URL_Header", url);
+		host.Set("SystemManagers:Collection_Reference.bundleUrlDebug", Application.dataPath + "/AssetBundles/");
+		host.Run("new UserManager @UserManager");
+		user = uManager_script.instance;
+		PlayerLoop.RunFrame(1f / 30f);
+		Run(user.CheckAccountVariant());
+		Assert.True(user.mechCollectionLoaded);
+		beforeHangar?.Invoke();
+
+		user.playerObj.isTutorial = tutorial;
+		SceneManager.LoadScene("Hangar_000");
+		Assert.True(GameWorld.RunUntil(() => host.TryFindObject("TitleCanvas/Title") != null));
+		PlayerLoop.RunFrame(1f / 30f);
+		host.FindComponent<titleMenu_script>("TitleCanvas/Title").OnPlay();
+		Assert.True(GameWorld.RunUntil(() => host.FindObject("HangarCanvas").activeInHierarchy));
+		PlayerLoop.Run(0.5f);
+	}
+
+	static T Find<T>(string path) where T : Component => host.FindComponent<T>(path);
+
+	// The server stand-in's record of the logged-in player.
+	static GameServerHost.User ServerUser() =>
+		GameWorld.server.State.Users.Find(u => u.Id == user.deviceObj.userID);
+
+	[Fact]
+	public void Job08_ConsoleQuestList_RowsOfThePlayersQuestsAndSelectingOneSetsTheDestination()
+	{
+		Hangar();
+		Menu._OnOpenConsole();
+		PlayerLoop.Run(0.2f);
+
+		var row = Assert.Single(Console._quests);
+		Assert.Equal(1, row.questID);
+		Assert.Equal("300 C", row.rewardUI.text);
+		Assert.Equal(row.questTitle, row.nameUI.text);
+		Assert.Equal(Hangar_State.Quest, hangar_manager_script.instance.currentState);
+
+		user.playerObj.questInfo.questIndex = -1;
+		row.UpdateQuestInfo();
+		Assert.Equal(0, user.playerObj.questInfo.questIndex);
+		Assert.Equal(1, user.playerObj.area);
+		Assert.Equal(0, user.playerObj.section);
+		Assert.Equal(row.questTitle, Console.questTopic.text);
+		Assert.Equal(row.questDescription, Console.questDescription.text);
+		Assert.NotEqual("", row.questDescription);
+
+		PlayerLoop.Run(0.1f);
+		row.infoButton.onClick.Invoke();
+		Assert.True(Console.infoQuestBox.activeSelf);
+		Assert.Equal("300C", Find<Text>("HangarCanvas/Console/QuestInfoBox/Reward").text);
+	}
+
+	[Fact]
+	public void Job09_PartsShop_RowsWithCostRankAndSkills_BuyingThroughTheServerMarksSold_TooLittleCreditRefused()
+	{
+		Hangar();
+		Menu._OnOpenConsole();
+		Console._OpenShop();
+		Assert.True(GameWorld.RunUntil(() => Console._shopItems.Count == 3));
+		PlayerLoop.RunFrame(1f / 30f);
+
+		var rows = Console._shopItems;
+		Assert.Equal(new[] { "drive_000", "drive_001", "drive_002" }, rows.Select(r => r.iBundlerName));
+		Assert.Equal("SOLD", rows[0].costUI.text);
+		Assert.Equal("1000 C", rows[1].costUI.text);
+		Assert.Equal(90, rows[1]._thParam);
+		Assert.Equal(SpecialActionList.armor_lv1, rows[1].defense1Type);
+		Assert.Equal(SpecialActionList.No_Action, rows[1].offense1Type);
+		Assert.True(rows[2].lockMask.activeSelf, "rank 2 part is locked for a rank 1 player");
+
+		rows[1].selectButton.onClick.Invoke();
+		PlayerLoop.RunFrame(1f / 30f);
+		Assert.True(rows[1]._isSelected);
+		Assert.True(Console.shopBuyButton.interactable);
+
+		// A player with less credit than the part costs is refused before any request.
+		user.playerObj.credit = 500;
+		Console._OnConfirmPurchise();
+		Assert.True(Console._purchiseNotEnough.activeSelf);
+		Assert.False(Console._purchiseConfirm.activeSelf);
+		Console._OnCancelNotEnough();
+
+		user.playerObj.credit = 3000;
+		Console._OnConfirmPurchise();
+		Assert.True(Console._purchiseConfirm.activeSelf);
+		Console._OnBuyPurchise();
+		Assert.True(GameWorld.RunUntil(() => Console._purchiseResult.activeSelf));
+		Assert.Equal("SOLD", rows[1].costUI.text);
+		Assert.False(Console.shopBuyButton.interactable);
+		Assert.Equal(2000, user.playerObj.credit);
+		Assert.Contains("drive_001", user.plyCollection.mechDriveList);
+
+		Assert.Contains(61001, ServerUser().Parts);
+		Assert.Equal(2000, ServerUser().Credit);
+	}
+
+	[Fact]
+	public void Job10_Customise_PreviewOnTheHolder_CheckSetsThePartOnTheServer_CancelRestores()
+	{
+		Hangar(beforeHangar: () =>
+		{
+			Run(DB_Manager.instance._buyPart(61001, r => Assert.Equal(DBServerResponse.Success, r)));
+			Run(DB_Manager.instance._userData(r => { }));
+		});
+		Assert.True(GameWorld.RunUntil(() => user.plyCollectionHolder.mechDriveList.Count == 2));
+		var mech = user.mechColectHolder;
+		var owned = user.plyCollectionHolder.mechDriveList;
+		Assert.Equal("drive_000", mech.currentDriveSet.name);
+		Assert.Equal(120, mech.totalParameters.uTruster);
+
+		Menu.Custom_OnOpen();
+		PlayerLoop.Run(0.1f);
+		Custom.List_OnDrive();
+		PlayerLoop.Run(0.1f);
+		Assert.Equal(2, Custom.newList.Count);
+		var tab = Custom.newList[1].GetComponent<item_list_info_script>();
+		Assert.EndsWith(" : 90", tab.paramCollection[4].text);
+
+		tab.selectButton.onClick.Invoke();
+		Assert.Same(owned[1], mech.currentDriveSet);
+		Assert.Equal(150, mech.totalParameters.uTruster);
+		Assert.True(Custom.itemApply.interactable);
+		Custom.List_OnCheck();
+		Assert.True(GameWorld.RunUntil(() => ServerUser().Equip["drivePartsId"] == 61001));
+
+		Custom.List_OnDrive();
+		PlayerLoop.Run(0.1f);
+		Custom.newList[0].GetComponent<item_list_info_script>().selectButton.onClick.Invoke();
+		Assert.Same(owned[0], mech.currentDriveSet);
+		Assert.Equal(120, mech.totalParameters.uTruster);
+		Custom.List_OnCancel();
+		Assert.Same(owned[1], mech.currentDriveSet);
+		Assert.Equal(150, mech.totalParameters.uTruster);
+		PlayerLoop.Run(0.5f);
+		Assert.Equal(61001, ServerUser().Equip["drivePartsId"]);
+	}
+
+	[Fact]
+	public void Job11_Tutorial_StepsItsDialogs_WaitsForNameAndEmblem_ThenStartsTheTutorialQuest()
+	{
+		Hangar(tutorial: true);
+		var tutorial = Find<begin_Tutorial_script>("HangarCanvas/Tutorial");
+		var header = Find<header_player_script>("HangarCanvas/Header");
+		Func<string> subtitle = () => host.FindComponent<com_collector_script>("HangarCanvas/Interact/interactCanvas/interact_com_canvas(Clone)").text.text;
+		Assert.Equal(Hangar_State.Interact, hangar_manager_script.instance.currentState);
+		Assert.True(tutorial.gameObject.activeSelf);
+		Assert.True(GameWorld.RunUntil(() => host.TryFindObject("HangarCanvas/Interact/interactCanvas/interact_com_canvas(Clone)") != null));
+		Assert.Equal(LocalizationHelper.GetTextByKey(LocCSV.Interact, "tut_hangar_00_0"), subtitle());
+
+		Assert.True(GameWorld.RunUntil(() => tutorial.playerStatusMask.activeSelf, 1500));
+		tutorial._OnPlayerStatusOpen();
+		Assert.True(GameWorld.RunUntil(() => tutorial.playerNameMask.activeSelf, 300));
+		Assert.Equal(LocalizationHelper.GetTextByKey(LocCSV.Interact, "tut_hangar_01_1"), subtitle());
+
+		header.plyStats_OnNameInput();
+		header.plyNameField.text = "Pilot";
+		header.plyStats_OnNameInputSave();
+		Assert.True(GameWorld.RunUntil(() => tutorial.playerIconMask.activeSelf, 600));
+		Assert.False(tutorial.playerNameMask.activeSelf);
+		Assert.Equal("Pilot", user.playerObj.playerName);
+
+		header.plyStats_OnIconInput();
+		PlayerLoop.RunFrame(1f / 30f);
+		var emblem = host.FindObject("HangarCanvas/Header/emblemListContent/EmblemTab(Clone)/Button");
+		EventSystem.current.SetSelectedGameObject(emblem);
+		emblem.GetComponent<Button>().onClick.Invoke();
+		header.plyStats_OnIconInputSave();
+		Assert.True(GameWorld.RunUntil(() => tutorial.playerStartMask.activeSelf, 600));
+		Assert.Equal(LocalizationHelper.GetTextByKey(LocCSV.Interact, "tut_hangar_09_1"), subtitle());
+
+		Menu.InTutGame_OnLoad();
+		Assert.True(GameWorld.RunUntil(() => SceneManager.GetActiveScene().name == "LoadScreen"));
+		Assert.False(user.playerObj.isTutorial);
+		Assert.NotEqual("", user.playerObj.questInfo.singleTransactionId);
+	}
+
+	[Fact]
+	public void Job14_Minimap_LoadsTheAreaAndTheBlocksAroundTheSectionWithMarkers_DragPans()
+	{
+		Hangar();
+		Menu._OnOpenConsole();
+		PlayerLoop.RunFrame(1f / 30f);
+		var map = Find<map_generator_script>("HangarCanvas/Console/MapGen");
+		var scroll = Find<map_scroll_script>("HangarCanvas/Console/MapMenu");
+		scroll.gameObject.SetActive(true);
+		map.gameObject.SetActive(true);
+		Assert.True(GameWorld.RunUntil(() => map.mapCam.activeSelf && map.collections.Count == 3));
+		PlayerLoop.Run(0.5f);
+
+		// Section 0 is a corner: of its nine blocks 000, 001, 020 and 021 exist; 000 has the spawn point and the
+		// multiplayer spot, 001 a spawn point of its own that the map does not place twice.
+		Assert.Equal(new[] { "area_000(Clone)", "spawn_point(Clone)", "New Game Object" }, map.collections.Select(c => c.name));
+		Assert.Equal(new[] { "land_low", "sea" }, map.childName);
+		var spot = map.collections[2].transform.GetChild(0);
+		Assert.Equal("multiSpot_prefab(Clone)", spot.name);
+		Assert.Equal(25, spot.GetChild(0).gameObject.layer);
+		Assert.True(host.TryFindObject("HangarCanvas/Console/MapGen/spawn_point(Clone)/home_interact_prefab(Clone)") != null);
+
+		Vector3 cam = map.mapCam.transform.position;
+		scroll.OnDrag(new PointerEventData(EventSystem.current) { delta = new Vector2(100, 40) });
+		Assert.True(Vector3.Distance(cam + new Vector3(0.5f, 0, 0.2f), map.mapCam.transform.position) < 1e-4f, "drag pans the map camera");
+
+		map._DestroyAll();
+		PlayerLoop.RunFrame(1f / 30f);
+		Assert.Empty(map.collections);
+		Assert.False(map.gameObject.activeSelf);
+	}
+
+	// ---- Rules the jobs rest on
+
+	static T Part<T>(float core, float shield, float armor, float weapon, float truster) where T : U_MechBase
+	{
+		var p = ScriptableObject.CreateInstance<T>();
+		p.uCore = core; p.uShield = shield; p.uArmor = armor; p.uWeapon = weapon; p.uTruster = truster;
+		return p;
+	}
+
+	[Fact]
+	public void MechHolder_FinalStatsFollowThePartTotals_EachArmCountsItsOwnWeaponOnly()
+	{
+		GameWorld.New();
+		var mech = ScriptableObject.CreateInstance<U_MechCollection_Holder>();
+		int updates = 0;
+		mech.actionUpdateParameter += () => updates++;
+		mech.currentHeadSet = Part<U_MechHead_Info>(200, 400, 300, 0, 500);
+		mech.currentArmSet = Part<U_MechArm_Info>(800, 0, 200, 100, 500);
+		mech.currentWepLSet = Part<U_MechWeapon_Info>(0, 0, 0, 200, 0);
+		mech.currentWepRSet = Part<U_MechWeapon_Info>(0, 0, 0, 300, 0);
+
+		Assert.Equal(1500f, mech.finalHp());               // armor 500 + 1000
+		Assert.Equal(300f, mech.finalShield());            // shield 400 x 0.25 + 200
+		Assert.Equal(10f, mech.finalShieldRecovery());     // core 1000 x 0.01
+		Assert.Equal(0.2f, mech.finalSkillUpRate(), 4);    // core 1000 x 0.0002
+		Assert.Equal(18f, mech.finalSpeed(), 4);           // thruster 1000 x 0.008 + 10
+		Assert.Equal(76f, mech.finalRotateSpeed(), 4);     // thruster 1000 x 0.024 + 52
+		Assert.Equal(520f, mech.finalBooster(), 4);        // thruster 1000 x 0.12 + 400
+		Assert.Equal(300f, mech.weaponParameter(WeaponEquipPoint.leftArm));   // arm 100 + left 200
+		Assert.Equal(400f, mech.weaponParameter(WeaponEquipPoint.rightArm));  // arm 100 + right 300
+		Assert.Equal(30f, mech.finalDamage(WeaponEquipPoint.leftArm), 4);
+		Assert.Equal(40f, mech.finalDamage(WeaponEquipPoint.rightArm), 4);
+		Assert.Equal(1, updates);
+
+		mech.currentWepRSet = null;
+		Assert.Equal(300f, mech.weaponParameter(WeaponEquipPoint.leftArm));
+		Assert.Equal(100f, mech.weaponParameter(WeaponEquipPoint.rightArm));
+		mech.currentHeadSet = Part<U_MechHead_Info>(0, 0, 100, 0, 0);
+		Assert.Equal(1300f, mech.finalHp());
+		Assert.Equal(3, updates);
+		Assert.Equal(1300f, mech.finalHp());
+		Assert.Equal(3, updates);
+	}
+
+	// The managers the assembler loads parts through, and a mech skin.
+	static chr_assembler_script Skin()
+	{
+		host = GameWorld.New();
+		var managers = new GameObject("Managers");
+		managers.AddComponent<Collection_Reference>().bundleUrlDebug = Application.dataPath + "/AssetBundles/";
+		user = managers.AddComponent<uManager_script>();
+		Assert.True(GameWorld.RunUntil(() => AssetBundleManager.IsInitialized()));
+		host.Run("new Skin @Player/mech_skin");
+		return host.FindComponent<chr_assembler_script>("Skin");
+	}
+
+	[Fact]
+	public void Assembler_LoadsTheNamedPartsAndArmWeapons_CompleteOnlyWhenEveryFlaggedPartIsBuilt()
+	{
+		var skin = Skin();
+		var loaded = new List<Transform>();
+		skin.actionLWeaponLoaded = t => loaded.Add(t);
+		skin.actionRWeaponLoaded = t => loaded.Add(t);
+		var info = ScriptableObject.CreateInstance<U_MechCollection_Info>();
+		info.currentHeadSet = "head_001"; info.currentBodySet = "body_000"; info.currentArmSet = "arm_000"; info.currentLegSet = "leg_000";
+		info.currentWepLSet = "wep_000"; info.currentWepRSet = "wep_001"; info.currentDriveSet = "";
+
+		skin.LoadNewMechs(info);
+		Assert.False(skin.IsComplated());
+		Assert.True(GameWorld.RunUntil(() => loaded.Count == 2));
+		PlayerLoop.Run(0.5f);
+		Assert.False(skin.IsComplated(), "no drive part: not complete");
+		Assert.NotSame(user.mechColectHolder, skin.mechHolder);
+		Assert.Equal("head_001", skin.mechHolder.currentHeadSet.name);
+		Assert.Equal(11001, skin.mechHolder.currentHeadSet.shopID);
+
+		Assert.Equal(2, loaded.Count);
+		Assert.NotNull(loaded[0].GetComponent<weapon_controller_script>());
+		Assert.Equal("L_chest_joint", loaded[0].parent.name);
+		Assert.Equal("R_chest_joint", loaded[1].parent.name);
+		Assert.Equal("wep_launcher(Clone)", loaded[1].name);
+
+		info.currentDriveSet = "drive_000";
+		skin.LoadNewMechs(info);
+		Assert.True(GameWorld.RunUntil(() => skin.IsComplated()));
+		Assert.Equal("drive_000", skin.mechHolder.currentDriveSet.name);
+	}
+
+	[Fact]
+	public void Assembler_FollowingAHolder_RebuildsOnlyTheChangedPart_AndPaintsTheEmblem()
+	{
+		var skin = Skin();
+		var model = new GameObject("part_model");
+		new GameObject("mesh").AddComponent<SkinnedMeshRenderer>().transform.SetParent(model.transform);
+		var mech = user.mechColectHolder;
+		mech.currentHeadSet = Part<U_MechHead_Info>(0, 0, 0, 0, 0); mech.currentHeadSet.uModel = model;
+		mech.currentBodySet = Part<U_MechBody_Info>(0, 0, 0, 0, 0); mech.currentBodySet.uModel = model;
+		mech.currentArmSet = Part<U_MechArm_Info>(0, 0, 0, 0, 0); mech.currentArmSet.uModel = model;
+		mech.currentLegSet = Part<U_MechLeg_Info>(0, 0, 0, 0, 0); mech.currentLegSet.uModel = model;
+		var drive = Part<U_MechDrive_Info>(0, 0, 0, 0, 0);
+		skin.SetMechHolder(mech);
+		skin.isAutoUpdate = true;
+		PlayerLoop.Run(0.2f);
+		Assert.False(skin.IsComplated());
+		Assert.Equal(4, skin.setGroup.transform.childCount);
+
+		mech.currentDriveSet = drive;
+		PlayerLoop.Run(0.1f);
+		Assert.True(skin.IsComplated(), "a part without a model counts as built");
+		var body = skin.setGroup.transform.GetChild(1).gameObject;
+
+		var head = Part<U_MechHead_Info>(0, 0, 0, 0, 0); head.uModel = model;
+		mech.currentHeadSet = head;
+		PlayerLoop.Run(0.1f);
+		Assert.Equal(4, skin.setGroup.transform.childCount);
+		Assert.Same(body, skin.setGroup.transform.GetChild(0).gameObject);
+
+		var sigma = ScriptableObject.CreateInstance<C_Sigma_Info>();
+		sigma.color01 = new Color(0.2f, 0.4f, 1f, 1f);
+		mech.currentSigma = sigma;
+		PlayerLoop.Run(0.1f);
+		foreach (var r in skin.setGroup.GetComponentsInChildren<Renderer>())
+			Assert.Equal(sigma.color01, r.material.colors[Shader.PropertyToID("_Color01")]);
+	}
+
+	[Fact]
+	public void QuestList_NewQuestsFirst_ThenHigherIdsFirst_TheCurrentQuestHighlighted()
+	{
+		Hangar();
+		var quests = new List<GameObject>();
+		foreach (int id in new[] { 1, 2, 3, 5 })
+		{
+			var q = new GameObject("quest_" + id);
+			q.SetActive(false);
+			q.AddComponent<quest_manager_script>().questID = id;
+			quests.Add(q);
+		}
+		user.questCollectionInfo = ScriptableObject.CreateInstance<U_QuestList_Info>();
+		user.questCollectionInfo.questSequences = quests;
+		user.plyCollection.questIDList = new List<QuestParamInfo> {
+			new QuestParamInfo { questID = 1 }, new QuestParamInfo { questID = 2, _isNew = true },
+			new QuestParamInfo { questID = 3 }, new QuestParamInfo { questID = 5, _isNew = true } };
+		user.playerObj.questInfo.questIndex = 2;
+
+		Menu._OnOpenConsole();
+		PlayerLoop.Run(0.2f);
+		var list = host.FindObject("HangarCanvas/Console/QuestMenu/Scroll/List").transform;
+		var order = Enumerable.Range(0, list.childCount).Select(i => list.GetChild(i).GetComponent<quest_list_info_script>()).ToList();
+		Assert.Equal(new[] { 5, 2, 3, 1 }, order.Select(q => q.questID));
+		Assert.Equal(new[] { 3 }, order.Where(q => q.active).Select(q => q.questID));
+		Assert.True(order[0].isNewLabel.activeSelf);
+		Assert.False(order[2].isNewLabel.activeSelf);
+	}
+}
