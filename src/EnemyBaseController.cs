@@ -23,14 +23,13 @@ public class EnemyBaseController : MonoBehaviour
 	public EnemyMissileSensor missileSensor;
 	[NonSerialized]
 	public CapsuleCollider _capsuleCollider;
-	[NonSerialized]
-	public EnemyTargetDetector targetDetector;
 
 	public bool isNetworkClient { get; set; }
 	public bool isReady { get; private set; }
 	public bool isDead { get; private set; }
 
 	private damage_system_script _currentTarget;
+	private EnemyTargetDetector targetDetector;
 	private List<object> loadingObjects = new List<object>();
 	private bool isStarted;
 	private bool isDeath;

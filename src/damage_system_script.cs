@@ -132,7 +132,7 @@ public class damage_system_script : MonoBehaviour
 
 		DamageType type = DamageType.shield;
 		float rest = amount - _shield;
-		if (rest < 0f)
+		if (rest <= 0f)
 		{
 			shield = -rest;
 		}

@@ -146,7 +146,8 @@ public class quest_mission_base : quest_mission_class {
 	}
 
 	public void LoadInteractBundler(string path) {
-		StartCoroutine(SingletonBehaviour<InteractBundler_Collector>.instance.LoadInteractBundle(path,true,Vector3.zero));
+		// Run by the collector, so a mission switched off right after (Deactivate) still plays it.
+		SingletonBehaviour<InteractBundler_Collector>.instance.StartCoroutine(SingletonBehaviour<InteractBundler_Collector>.instance.LoadInteractBundle(path,true,Vector3.zero));
 	}
 
 	void Start () {

@@ -153,6 +153,29 @@ public class uManager_script : SingletonBehaviour<uManager_script>
 		yield return StartCoroutine(uBundle.LoadBundle(Collection_Reference.BundleType.wep, mechCollection.currentWepRSet, a => mechColectHolder.currentWepRSet = a as U_MechWeapon_Info));
 		yield return StartCoroutine(uBundle.LoadBundle(Collection_Reference.BundleType.drive, mechCollection.currentDriveSet, a => mechColectHolder.currentDriveSet = a as U_MechDrive_Info));
 		currentSigma = mechCollection.currentSigma;
+		UpdateSkillSlots();
+	}
+
+	/// <summary>
+	/// The mech's skill slots: each takes the skill of that slot from the first equipped part that has one.
+	/// </summary>
+	void UpdateSkillSlots()
+	{
+		var h = mechColectHolder;
+		var parts = new U_MechBase[] { h.currentHeadSet, h.currentBodySet, h.currentArmSet, h.currentLegSet, h.currentWepLSet, h.currentWepRSet, h.currentDriveSet };
+		h.offense1Type = FirstSkill(parts, p => p.offense1Type);
+		h.offense2Type = FirstSkill(parts, p => p.offense2Type);
+		h.defense1Type = FirstSkill(parts, p => p.defense1Type);
+		h.defense2Type = FirstSkill(parts, p => p.defense2Type);
+	}
+
+	static SpecialActionList FirstSkill(U_MechBase[] parts, System.Func<U_MechBase, SpecialActionList> slot)
+	{
+		foreach (var part in parts)
+		{
+			if (part != null && slot(part) != SpecialActionList.No_Action) return slot(part);
+		}
+		return SpecialActionList.No_Action;
 	}
 
 	IEnumerator LoadList<T>(Collection_Reference.BundleType type, List<string> names, List<T> assets) where T : Object

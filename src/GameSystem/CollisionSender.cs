@@ -10,7 +10,7 @@ namespace GameSystem
 		[System.NonSerialized]
 		public CollisionMaker maker;
 
-		public new Collider collider
+		public Collider collider
 		{
 			get { return GetComponent<Collider>(); }
 		}

@@ -1,5 +1,6 @@
 // Stand-in for Unity's Rect, Bounds, Ray, Matrix4x4 and LayerMask (UnityEngine).
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -154,7 +155,13 @@ namespace UnityEngine
 	[Serializable]
 	public struct LayerMask
 	{
-		public static string[] layerNames = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
+		// The project's layers (ProjectSettings/TagManager.json beside Assets), else Unity's built-in ones.
+		public static string[] layerNames = LoadLayerNames() ?? new[] { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
+		static string[] LoadLayerNames()
+		{
+			string file = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Application.dataPath), "ProjectSettings", "TagManager.json");
+			return System.IO.File.Exists(file) ? System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(file)).RootElement.GetProperty("layers").EnumerateArray().Select(e => e.GetString()).ToArray() : null;
+		}
 		int m_Mask;
 		public int value { get => m_Mask; set => m_Mask = value; }
 		public static implicit operator int(LayerMask mask) => mask.m_Mask;
