@@ -283,13 +283,13 @@ public class npc_simple_follow_script : MonoBehaviour
         {
             weaponR = Instantiate(weaponSetting.rightWep, transform.Find(weaponRPath).transform.position + Vector3.up * -0.07f,
                 transform.Find(weaponRPath).rotation * Quaternion.Euler(new Vector3(0, 90, 90)),transform.Find(weaponRPath).transform);
-            weapR_Type = weaponSetting.rightWep.GetComponent<weapon_controller_script>().weaponType;
+            weapR_Type = weaponR.GetComponent<weapon_controller_script>().weaponType;
         }
         if (weaponSetting.leftWep)
         {
             weaponL = Instantiate(weaponSetting.leftWep, transform.Find(weaponLPath).transform.position + Vector3.up * -0.07f,
                 transform.Find(weaponLPath).rotation * Quaternion.Euler(new Vector3(0, -90, -90)), transform.Find(weaponLPath).transform);
-            weapL_Type = weaponSetting.leftWep.GetComponent<weapon_controller_script>().weaponType;
+            weapL_Type = weaponL.GetComponent<weapon_controller_script>().weaponType;
         }
     }
 

@@ -283,6 +283,7 @@ public class Host
 		if (t == typeof(int)) return int.Parse(s, CultureInfo.InvariantCulture);
 		if (t == typeof(float)) return Single(s);
 		if (t.IsEnum) return Enum.Parse(t, s, true);
+		if (t == typeof(LayerMask)) return (LayerMask)int.Parse(s, CultureInfo.InvariantCulture);
 		if (t == typeof(Vector3)) { var v = s.Split(','); return new Vector3(Single(v[0]), Single(v[1]), Single(v[2])); }
 		if (t == typeof(Vector2)) { var v = s.Split(','); return new Vector2(Single(v[0]), Single(v[1])); }
 		if (t == typeof(Color)) { var v = s.Split(','); return new Color(Single(v[0]), Single(v[1]), Single(v[2]), v.Length > 3 ? Single(v[3]) : 1f); }

@@ -339,4 +339,54 @@ public class FightTests
 		Assert.Equal(0f, player.transform.position.z, 1);
 		character_controller_script.EnableControl();
 	}
+
+	[Fact]
+	public void Job21_EscortNpc_FollowsItsLeaderIntoTheArea_ShootsTheEnemyItReveals()
+	{
+		var player = Fight();
+		player.ignoreWepL = player.ignoreWepR = true;
+		var enemy = Place("enm_002", new Vector3(100, 0, 60));
+		var placer = enemy.GetComponentInParent<enemy_placer_script>();
+		var area = new GameObject("Area");
+		area.transform.position = new Vector3(100, 0, 0);
+		var trigger = area.AddComponent<SphereCollider>();
+		trigger.isTrigger = true;
+		trigger.radius = 30;
+		area.AddComponent<npc_target_collector_script>().detectLayer = 1;
+		placer.transform.SetParent(area.transform);
+		var leader = new GameObject("Leader").transform;
+		leader.position = new Vector3(100, 0, -80);
+		host.Run("new Npc @InGame/npc_escort");
+		host.Run("set Npc:Transform.position 100,0,-80");
+		var npc = host.FindObject("Npc").GetComponent<npc_simple_follow_script>();
+		npc.targetFollow = leader.gameObject;
+
+		// Outside the area the enemy stays hidden and nothing is aimed at.
+		PlayerLoop.Run(1f);
+		Assert.False(enemy.gameObject.activeInHierarchy);
+		Assert.Empty(npc.aimedTarget);
+
+		leader.position = new Vector3(100, 0, 0);
+		Assert.True(GameWorld.RunUntil(() => Vector3.Distance(npc.transform.position, leader.position) < 1f, 300), "follows to " + npc.transform.position);
+		Assert.Equal(new[] { placer.gameObject }, npc.aimedTarget);
+		Assert.True(enemy.gameObject.activeInHierarchy);
+		Assert.True(GameWorld.RunUntil(() => enemy.damageSystem.hp < 100f, 300));
+		Assert.True(Vector3.Angle(npc.transform.forward, Vector3.forward) < 5f, "turned to the enemy");
+	}
+
+	[Fact]
+	public void Job21_Turret_TurnsToThePlayerAndItsMissilesHitIt()
+	{
+		var player = Fight();
+		player.ignoreWepL = player.ignoreWepR = true;
+		var turret = (TurretController)Place("enm_002", new Vector3(30, 0, 30));
+		var head = turret.transform.Find("base/head");
+		float shield = player.damageSystem.shield;
+
+		Assert.True(GameWorld.RunUntil(() => player.damageSystem.shield < shield, 600));
+		Vector3 toPlayer = player.transform.position - head.position;
+		toPlayer.y = 0;
+		Assert.True(Vector3.Angle(head.forward, toPlayer) < 10f, "turned to the player: " + head.forward);
+		Assert.True(turret.GetWeapon(WeaponEquipPoint.rightArm).trigger);
+	}
 }
