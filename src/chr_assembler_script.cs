@@ -127,40 +127,36 @@ public class chr_assembler_script : MonoBehaviour
 
 	void BuildPart(int slot, UnityEngine.Object info, GameObject model)
 	{
-		if (builtInfo[slot] == info)
-			return;
-		RemovePart(slot);
-		builtInfo[slot] = info;
-		if (info == null)
-			return;
-
 		// A part without a model (blank art) counts as built, with nothing to show.
-		if (model != null)
+		if (Build(slot, info, model, setGroup.transform))
 		{
-			builtModel[slot] = Instantiate(model, setGroup.transform);
 			builtModel[slot].layer = gameObject.layer;
 			// A new part needs the current emblem colours.
 			builtInfo[7] = null;
 		}
-		builtFlags |= (MechLoadingFlags)(1 << slot);
 	}
 
 	void BuildWeapon(int slot, UnityEngine.Object info, GameObject model, Transform joint, Action<Transform> loaded)
 	{
+		if (Build(slot, info, model, joint) && loaded != null)
+			loaded(builtModel[slot].transform);
+	}
+
+	// Replaces the slot's model when its info changed; true when a new model was made.
+	bool Build(int slot, UnityEngine.Object info, GameObject model, Transform parent)
+	{
 		if (builtInfo[slot] == info)
-			return;
+			return false;
 		RemovePart(slot);
 		builtInfo[slot] = info;
 		if (info == null)
-			return;
+			return false;
 
-		if (model != null)
-		{
-			builtModel[slot] = Instantiate(model, joint);
-			if (loaded != null)
-				loaded(builtModel[slot].transform);
-		}
 		builtFlags |= (MechLoadingFlags)(1 << slot);
+		if (model == null)
+			return false;
+		builtModel[slot] = Instantiate(model, parent);
+		return true;
 	}
 
 	void RemovePart(int slot)
