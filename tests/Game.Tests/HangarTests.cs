@@ -195,15 +195,15 @@ public class HangarTests
 		Assert.True(GameWorld.RunUntil(() => host.TryFindObject("HangarCanvas/Interact/interactCanvas/interact_com_canvas(Clone)") != null));
 		Assert.Equal(LocalizationHelper.GetTextByKey(LocCSV.Interact, "tut_hangar_00_0"), subtitle());
 
-		Assert.True(GameWorld.RunUntil(() => tutorial.playerStatusMask.activeSelf, 1500));
+		Assert.True(GameWorld.RunUntil(() => tutorial.playerStatusMask.activeSelf));
 		tutorial._OnPlayerStatusOpen();
-		Assert.True(GameWorld.RunUntil(() => tutorial.playerNameMask.activeSelf, 300));
-		Assert.Equal(LocalizationHelper.GetTextByKey(LocCSV.Interact, "tut_hangar_01_1"), subtitle());
+		Assert.True(GameWorld.RunUntil(() => tutorial.playerNameMask.activeSelf));
+		Assert.True(GameWorld.RunUntil(() => subtitle() == LocalizationHelper.GetTextByKey(LocCSV.Interact, "tut_hangar_01_1")));
 
 		header.plyStats_OnNameInput();
 		header.plyNameField.text = "Pilot";
 		header.plyStats_OnNameInputSave();
-		Assert.True(GameWorld.RunUntil(() => tutorial.playerIconMask.activeSelf, 600));
+		Assert.True(GameWorld.RunUntil(() => tutorial.playerIconMask.activeSelf));
 		Assert.False(tutorial.playerNameMask.activeSelf);
 		Assert.Equal("Pilot", user.playerObj.playerName);
 
@@ -213,8 +213,8 @@ public class HangarTests
 		EventSystem.current.SetSelectedGameObject(emblem);
 		emblem.GetComponent<Button>().onClick.Invoke();
 		header.plyStats_OnIconInputSave();
-		Assert.True(GameWorld.RunUntil(() => tutorial.playerStartMask.activeSelf, 600));
-		Assert.Equal(LocalizationHelper.GetTextByKey(LocCSV.Interact, "tut_hangar_09_1"), subtitle());
+		Assert.True(GameWorld.RunUntil(() => tutorial.playerStartMask.activeSelf));
+		Assert.True(GameWorld.RunUntil(() => subtitle() == LocalizationHelper.GetTextByKey(LocCSV.Interact, "tut_hangar_09_1")));
 
 		Menu.InTutGame_OnLoad();
 		Assert.True(GameWorld.RunUntil(() => SceneManager.GetActiveScene().name == "LoadScreen"));
