@@ -153,11 +153,13 @@ public class FightTests
 	public void Job19_Targeting_NearestEnemyIsShotAndItsKillScores()
 	{
 		var player = Fight();
+		host.Run("new CenterHud @InGame/center_hud");
 		var far = Place("enm_002", new Vector3(0, 0, 70));
 		var near = Place("enm_000", new Vector3(5, 0, 40), 300);
 		var placer = near.GetComponentInParent<enemy_placer_script>();
 		PlayerLoop.Run(0.2f);
 		Assert.Same(near.damageSystem, player.currentTarget);
+		Assert.Contains(host.FindComponent<center_hud_script>("CenterHud").marcTargets, m => m.target == near.damageSystem);
 
 		Assert.True(GameWorld.RunUntil(() => placer._death, 600));
 		Assert.Equal(100, player.score);
