@@ -237,9 +237,10 @@ public class HangarTests
 
 		// Section 0 is a corner: of its nine blocks 000, 001, 020 and 021 exist; 000 has the spawn point and the
 		// multiplayer spot, 001 a spawn point of its own that the map does not place twice.
-		Assert.Equal(new[] { "area_000(Clone)", "spawn_point(Clone)", "New Game Object" }, map.collections.Select(c => c.name));
+		// The loads finish in any order.
+		Assert.Equal(new[] { "New Game Object", "area_000(Clone)", "spawn_point(Clone)" }, map.collections.Select(c => c.name).OrderBy(n => n, StringComparer.Ordinal));
 		Assert.Equal(new[] { "land_low", "sea" }, map.childName);
-		var spot = map.collections[2].transform.GetChild(0);
+		var spot = map.collections.Find(c => c.name == "New Game Object").transform.GetChild(0);
 		Assert.Equal("multiSpot_prefab(Clone)", spot.name);
 		Assert.Equal(25, spot.GetChild(0).gameObject.layer);
 		Assert.True(host.TryFindObject("HangarCanvas/Console/MapGen/spawn_point(Clone)/home_interact_prefab(Clone)") != null);
