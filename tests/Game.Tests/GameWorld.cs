@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
@@ -18,7 +19,15 @@ public static class GameWorld
 		Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", prefs);
 		if (Directory.Exists(prefs)) Directory.Delete(prefs, true);
 		PlayerLoop.Reset();
+		ResetLoader();
 		return new Host(scenesDir) { output = TextWriter.Null };
+	}
+
+	// The loader's statics outlive the world: no load is left pending for the next start or test.
+	public static void ResetLoader()
+	{
+		loading_scn_script._loadScene = SceneList.Null;
+		typeof(loading_scn_script).GetField("levelToLoad", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, SceneList.Null);
 	}
 
 	// A fresh server (empty state) for this test; its API URL is what DB_Manager.URL_Header takes.

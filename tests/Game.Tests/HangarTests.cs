@@ -42,8 +42,6 @@ public class HangarTests
 	static void Hangar(bool tutorial = false, Action beforeHangar = null)
 	{
 		host = GameWorld.New(Example);
-		loading_scn_script._loadScene = SceneList.Null;
-		typeof(loading_scn_script).GetField("levelToLoad", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, SceneList.Null);
 		string url = GameWorld.StartServer();
 		host.Run("new SystemManagers @SystemManagers");
 		host.Set("SystemManagers:DB_Manager.URL_Header", url);

@@ -26,19 +26,12 @@ public class MultiplayerTests
 		PhotonNetwork.isMessageQueueRunning = true;
 	}
 
-	static void ResetLoader()
-	{
-		loading_scn_script._loadScene = SceneList.Null;
-		typeof(loading_scn_script).GetField("levelToLoad", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, SceneList.Null);
-	}
-
 	// Boots from IntroLogo_000 as a new player, logs in and starts the hangar's first quest: the player is in
 	// InGame_000's world, where the block's multi spot is.
 	static Host InGame()
 	{
 		var host = GameWorld.New(Example);
 		GameWorld.StartServer();
-		ResetLoader();
 		Offline();
 		SceneManager.LoadScene("IntroLogo_000");
 		PlayerLoop.RunFrame(1f / 30f);
@@ -120,7 +113,7 @@ public class MultiplayerTests
 			Assert.True(GameWorld.RunUntil(() => Active == "InGame_000" && inGame_manager_script.s_Instance && inGame_manager_script.s_Instance.state == inGame_manager_script.GameState.Playing));
 			Assert.False(inGame_manager_script.s_Instance.isMultiMode);
 		}
-		finally { ResetLoader(); }
+		finally { Offline(); }
 	}
 
 	// A manager in an offline room, as the lobby leaves it: this client's player made and registered.
@@ -201,7 +194,7 @@ public class MultiplayerTests
 			Assert.False(manager.IsAllPlayersReady());
 			Assert.True(PhotonNetwork.isMessageQueueRunning);
 		}
-		finally { Offline(); ResetLoader(); }
+		finally { Offline(); }
 	}
 
 	[Fact]

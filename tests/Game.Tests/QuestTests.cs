@@ -19,7 +19,6 @@ public class QuestTests
 	// Logs a new player in, then runs header_menu_script.InGame_OnLoad and the frames until the quest is Playing.
 	static Host BeginQuest()
 	{
-		loading_scn_script._loadScene = SceneList.Null;
 		host = GameWorld.New(Path.Combine(Application.dataPath, "..", "example"));
 		string url = GameWorld.StartServer();
 		host.Run("call SceneManager.LoadScene Scene_Manager");

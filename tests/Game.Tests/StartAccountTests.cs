@@ -28,14 +28,7 @@ public class StartAccountTests
 		GameWorld.New();
 		GameWorld.StartServer();
 		try { test(); }
-		finally { StandardPurchasingModule.payForTests = false; ResetLoader(); }
-	}
-
-	// The loader's statics outlive the world: no load is left pending for the next start or test.
-	static void ResetLoader()
-	{
-		loading_scn_script._loadScene = SceneList.Null;
-		typeof(loading_scn_script).GetField("levelToLoad", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, SceneList.Null);
+		finally { StandardPurchasingModule.payForTests = false; }
 	}
 
 	// One start of the app: the world is emptied (saved data kept), a host runs each loaded scene's example
@@ -43,7 +36,7 @@ public class StartAccountTests
 	static Host Intro()
 	{
 		PlayerLoop.Reset();
-		ResetLoader();
+		GameWorld.ResetLoader();
 		AssetBundleManager.UnloadAssetBundle("notice/mynews");
 		var host = new Host(Example) { output = TextWriter.Null };
 		SceneManager.LoadScene("IntroLogo_000");
