@@ -15,10 +15,9 @@ namespace UnityEngine.Purchasing.Extension
 	public class ProductDescription
 	{
 		public string storeSpecificId { get; private set; }
-		public ProductMetadata metadata { get; private set; }
 		public string receipt { get; private set; }
 		public string transactionId { get; set; }
-		public ProductDescription(string id, ProductMetadata metadata, string receipt, string transactionId) { storeSpecificId = id; this.metadata = metadata; this.receipt = receipt; this.transactionId = transactionId; }
+		public ProductDescription(string id, string receipt, string transactionId) { storeSpecificId = id; this.receipt = receipt; this.transactionId = transactionId; }
 	}
 }
 
@@ -44,15 +43,8 @@ namespace UnityEngine.Purchasing
 
 	public class ProductMetadata
 	{
-		public string localizedPriceString { get; internal set; }
-		public string localizedTitle { get; internal set; }
-		public string localizedDescription { get; internal set; }
 		public string isoCurrencyCode { get; internal set; }
-		public decimal localizedPrice { get; internal set; }
-		public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
-		{
-			localizedPriceString = priceString; localizedTitle = title; localizedDescription = description; isoCurrencyCode = currencyCode; this.localizedPrice = localizedPrice;
-		}
+		public ProductMetadata(string currencyCode) { isoCurrencyCode = currencyCode; }
 	}
 
 	public class Product
@@ -141,7 +133,7 @@ namespace UnityEngine.Purchasing
 	{
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
-			var products = builder.products.Select(d => new Product(d, new ProductMetadata("$0.01", "Fake title for " + d.id, "Fake description", "USD", 0.01m))).ToArray();
+			var products = builder.products.Select(d => new Product(d, new ProductMetadata("USD"))).ToArray();
 			if (products.Length == 0) { listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable); return; }
 			var store = new StandInStore(listener, new ProductCollection(products));
 			listener.OnInitialized(store, store);
