@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -361,11 +362,9 @@ public class GameServerHost
 			}
 			case GameServerRoutes.PurchaseValidate:
 			{
-				bool ios = L(q, "osType", 2) == 1;
-				string field = ios ? "iosPurchase" : "androidPurchase", answer = ios ? "distIosPurchaseResult" : "distAndroidPurchaseResult";
-				if (q[field + "List"] is JsonArray list)
-					return new JsonObject { [answer + "List"] = Arr(list.Select(p => (JsonNode)new JsonObject { ["status"] = Validate(u, p, ios) })) };
-				return new JsonObject { [answer] = new JsonObject { ["status"] = Validate(u, q[field], ios) } };
+				if (q["androidPurchaseList"] is JsonArray list)
+					return new JsonObject { ["distAndroidPurchaseResultList"] = Arr(list.Select(p => (JsonNode)new JsonObject { ["status"] = Validate(u, p) })) };
+				return new JsonObject { ["distAndroidPurchaseResult"] = new JsonObject { ["status"] = Validate(u, q["androidPurchase"]) } };
 			}
 		}
 		throw new Fail(200);
@@ -550,16 +549,17 @@ public class GameServerHost
 
 	// ---- purchases: status 1 granted, 2 already granted, 3 invalid receipt
 
-	int Validate(User u, JsonNode p, bool ios)
+	// The billing stand-in signs the purchase data: the signature is Base64 of its SHA-256.
+	int Validate(User u, JsonNode p)
 	{
 		JsonNode data = null;
+		string json = S(p, "purchaseResultJson") ?? "";
 		try
 		{
-			if (ios) data = JsonNode.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(S(p, "receipt") ?? "")));
-			else if (!string.IsNullOrEmpty(S(p, "signature"))) data = JsonNode.Parse(S(p, "purchaseResultJson") ?? "");
+			if (S(p, "signature") == Convert.ToBase64String(SHA256.HashData(Encoding.UTF8.GetBytes(json)))) data = JsonNode.Parse(json);
 		}
-		catch (Exception e) when (e is FormatException || e is JsonException) { }
-		string sku = S(data, "productId"), order = S(data, "orderId") ?? S(data, "transactionId") ?? S(data, "purchaseToken");
+		catch (JsonException) { }
+		string sku = S(data, "productId"), order = S(data, "orderId") ?? S(data, "purchaseToken");
 		var goods = Table("mst_shop_diamond").FirstOrDefault(g => sku != null && S(g, "productId") == sku);
 		if (goods == null || string.IsNullOrEmpty(order)) return 3;
 		if (u.Orders.Contains(order)) return 2;

@@ -8,12 +8,14 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
 public class Host
 {
-	const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.FlattenHierarchy;
+	// An object's members, its private serialized fields included; a static path ("Type.member") reaches public members only.
+	static BindingFlags Flags(object target) => target is Type ? BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy : BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 	public string scenesDir;
 	public TextWriter output = Console.Out;
 	public float frameTime = 1f / 30f;
@@ -78,6 +80,7 @@ public class Host
 			case "set": Set(a[0], string.Join(" ", a.Skip(1))); break;
 			case "call": { var r = Call(a[0], a.Skip(1).ToList()); if (r != null) output.WriteLine(a[0] + " -> " + Show(r)); break; }
 			case "click": Click(a[0]); break;
+			case "drag": Drag(a[0], new Vector2(Single(a[1]), Single(a[2]))); break;
 			case "frames": Frames(int.Parse(a[0])); break;
 			case "seconds": Frames(Math.Max(1, (int)Math.Ceiling(Single(a[0]) / frameTime - 1e-4))); break;
 			case "print": output.WriteLine(a[0] + " = " + Show(Get(a[0]))); break;
@@ -157,9 +160,23 @@ public class Host
 		var b = FindComponent<UnityEngine.UI.Button>(path);
 		if (!b.gameObject.activeInHierarchy || !b.interactable) throw new Exception(path + " is not interactable");
 		output.WriteLine("click " + path);
-		UnityEngine.EventSystems.EventSystem.current?.SetSelectedGameObject(b.gameObject);
+		EventSystem.current?.SetSelectedGameObject(b.gameObject);
 		b.onClick.Invoke();
 	}
+
+	// A finger dragged over the object by DELTA, as Unity's event system sends it: begin-drag, drag, end-drag, one event.
+	void Drag(string path, Vector2 delta)
+	{
+		var go = FindObject(path);
+		if (!go.activeInHierarchy || !go.GetComponents<IDragHandler>().Any(Enabled)) throw new Exception(path + " takes no drag");
+		output.WriteLine("drag " + path + " " + Show(delta.x) + " " + Show(delta.y));
+		var e = new PointerEventData(EventSystem.current) { position = (Vector2)go.transform.position + delta, delta = delta };
+		foreach (var h in go.GetComponents<IBeginDragHandler>().Where(Enabled)) h.OnBeginDrag(e);
+		foreach (var h in go.GetComponents<IDragHandler>().Where(Enabled)) h.OnDrag(e);
+		foreach (var h in go.GetComponents<IEndDragHandler>().Where(Enabled)) h.OnEndDrag(e);
+	}
+
+	static bool Enabled(object handler) => handler is not Behaviour b || b.isActiveAndEnabled;
 
 	void Touch(List<string> a)
 	{
@@ -203,8 +220,8 @@ public class Host
 		var name = members[members.Count - 1];
 		var type = target as Type ?? target.GetType();
 		var inst = target is Type ? null : target;
-		var m = type.GetMethods(All).FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args.Count && x.GetParameters().All(p => CanParse(p.ParameterType)))
-			?? type.GetMethods(All).FirstOrDefault(x => x.Name == name && x.GetParameters().Count(p => !p.IsOptional) <= args.Count && x.GetParameters().Length >= args.Count)
+		var m = type.GetMethods(Flags(target)).FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args.Count && x.GetParameters().All(p => CanParse(p.ParameterType)))
+			?? type.GetMethods(Flags(target)).FirstOrDefault(x => x.Name == name && x.GetParameters().Count(p => !p.IsOptional) <= args.Count && x.GetParameters().Length >= args.Count)
 			?? throw new Exception("no method " + name + " with " + args.Count + " arguments on " + type.Name);
 		var ps = m.GetParameters();
 		var values = ps.Select((p, i) => i < args.Count ? Parse(p.ParameterType, args[i]) : p.DefaultValue).ToArray();
@@ -248,9 +265,9 @@ public class Host
 		var type = target as Type ?? target.GetType();
 		var inst = target is Type ? null : target;
 		if (int.TryParse(name, out int index) && target is IList list) return list[index];
-		var f = type.GetField(name, All);
+		var f = type.GetField(name, Flags(target));
 		if (f != null) return f.GetValue(inst);
-		var p = type.GetProperty(name, All);
+		var p = type.GetProperty(name, Flags(target));
 		if (p != null) return p.GetValue(inst);
 		if (inst is GameObject go) { var t = TryResolveType(name); if (t != null) return go.GetComponent(t); }
 		throw new Exception(type.Name + " has no member " + name);
@@ -259,8 +276,8 @@ public class Host
 	void SetMember(object target, string name, string text)
 	{
 		var type = target as Type ?? target.GetType();
-		var f = type.GetField(name, All);
-		var p = f == null ? type.GetProperty(name, All) : null;
+		var f = type.GetField(name, Flags(target));
+		var p = f == null ? type.GetProperty(name, Flags(target)) : null;
 		var mt = f?.FieldType ?? p?.PropertyType ?? throw new Exception(type.Name + " has no member " + name);
 		WriteMember(target, name, Parse(mt, text));
 	}
@@ -269,8 +286,8 @@ public class Host
 	{
 		var type = target as Type ?? target.GetType();
 		var inst = target is Type ? null : target;
-		var f = type.GetField(name, All);
-		if (f != null) f.SetValue(inst, value); else type.GetProperty(name, All).SetValue(inst, value);
+		var f = type.GetField(name, Flags(target));
+		if (f != null) f.SetValue(inst, value); else (type.GetProperty(name, Flags(target)).GetSetMethod(inst != null) ?? throw new Exception(name + " can't be set")).Invoke(inst, new[] { value });
 	}
 
 	static bool CanParse(Type t) => t.IsPrimitive || t == typeof(string) || t.IsEnum || t == typeof(Vector3) || t == typeof(Vector2) || typeof(Object).IsAssignableFrom(t);

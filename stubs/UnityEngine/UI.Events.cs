@@ -39,7 +39,9 @@ namespace UnityEngine.EventSystems
 	public abstract class UIBehaviour : MonoBehaviour { }
 
 	public interface IEventSystemHandler { }
+	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
 	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
 	public class BaseEventData
 	{

@@ -2,7 +2,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 
 // The rules the start and account jobs rest on: DB_Base reading the server's answers (good and bad) and
@@ -110,6 +113,23 @@ public class AccountRulesTests
 		Assert.Equal(DBServerResponse.ValidationError, Status("{'distAndroidPurchaseResult':{'status':3}}"));
 		Assert.Equal(DBServerResponse.ValidationNonCompletion, Status("{'distAndroidPurchaseResult':{'status':0}}"));
 		Assert.False((bool)method.Invoke(DB_Manager.instance, new object[] { Json("{}"), null, null }));
+
+		// The server answers 3 to a receipt whose signature is not over its purchase data (a new order for 550
+		// diamonds signed as one for 100) and grants nothing.
+		GameWorld.StartServer();
+		DB_Manager.instance.URL_Header = GameWorld.ServerUrl;
+		var player = new GameServerHost.User { Id = 1, Token = "t", Diamond = 100 };
+		GameWorld.server.State.Users.Add(player);
+		GameWorld.server.State.Devices["k"] = 1;
+		(u.deviceObj.userID, u.deviceObj.token, u.deviceKey.key) = (1, "t", "k");
+		string Order(string sku) => "{'orderId':'GPA.9','productId':'" + sku + "'}";
+		string signature = System.Convert.ToBase64String(SHA256.HashData(Encoding.UTF8.GetBytes(Order("diamond_100").Replace('\'', '"'))));
+		var product = new Product(new ProductDefinition("6", "diamond_550", ProductType.Consumable), new ProductMetadata("USD"))
+			{ receipt = ("{'Store':'GooglePlay','Payload':'{\\'json\\':\\'" + Order("diamond_550").Replace("'", "\\\\u0022") + "\\',\\'signature\\':\\'" + signature + "\\'}'}").Replace('\'', '"') };
+		var response = DBServerResponse.None;
+		DB_Manager.instance.StartCoroutine(DB_Manager.instance._purchiseValidate(product, r => response = r));
+		Assert.True(GameWorld.RunUntil(() => response != DBServerResponse.None));
+		Assert.Equal((DBServerResponse.ValidationError, 100), (response, player.Diamond));
 	}
 
 	[Fact]

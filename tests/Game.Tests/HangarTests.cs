@@ -244,7 +244,7 @@ public class HangarTests
 		Assert.True(host.TryFindObject("HangarCanvas/Console/MapGen/spawn_point(Clone)/home_interact_prefab(Clone)") != null);
 
 		Vector3 cam = map.mapCam.transform.position;
-		scroll.OnDrag(new PointerEventData(EventSystem.current) { delta = new Vector2(100, 40) });
+		host.Run("drag HangarCanvas/Console/MapMenu 100 40");
 		Assert.True(Vector3.Distance(cam + new Vector3(0.5f, 0, 0.2f), map.mapCam.transform.position) < 1e-4f, "drag pans the map camera");
 
 		map._DestroyAll();
