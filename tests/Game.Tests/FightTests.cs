@@ -1,52 +1,22 @@
 using System.Collections.Generic;
 using System.Linq;
-using AssetBundles;
 using UnityEngine;
 
 // Jobs 17-21: the player mech, its control, weapons and skills, and the enemies, run through the game's classes
-// on flat ground with the managers a quest runs with.
+// on flat ground, for a player logged in with the managers a quest runs with.
 public class FightTests
 {
 	static Host host;
-	static U_MechCollection_Holder holder;
 
-	static T Part<T>(float core, float shield, float armor, float weapon, float truster) where T : U_MechBase
-	{
-		var p = ScriptableObject.CreateInstance<T>();
-		p.uCore = core; p.uShield = shield; p.uArmor = armor; p.uWeapon = weapon; p.uTruster = truster;
-		return p;
-	}
-
-	// The user's equipped parts, as the account load leaves them in the holder before a quest.
-	static void Equip(string wepL, string wepR)
-	{
-		var head = Part<U_MechHead_Info>(100, 100, 100, 0, 200);
-		var body = Part<U_MechBody_Info>(0, 100, 200, 0, 200);
-		var arm = Part<U_MechArm_Info>(0, 100, 100, 100, 200);
-		var leg = Part<U_MechLeg_Info>(0, 100, 100, 0, 200);
-		var drive = Part<U_MechDrive_Info>(0, 0, 0, 0, 200);
-		var left = Part<U_MechWeapon_Info>(0, 0, 0, 100, 0); left.uModel_L = Resources.Load<GameObject>(wepL);
-		var right = Part<U_MechWeapon_Info>(0, 0, 0, 200, 0); right.uModel_R = Resources.Load<GameObject>(wepR);
-		holder.currentHeadSet = head; holder.currentBodySet = body; holder.currentArmSet = arm; holder.currentLegSet = leg;
-		holder.currentDriveSet = drive; holder.currentWepLSet = left; holder.currentWepRSet = right;
-	}
-
-	// Managers, ground, the in-game manager, the input and the player mech; the player is awake and in play.
-	static character_controller_script Fight(string wepL = "Weapons/wep_gun", string wepR = "Weapons/wep_gun", bool canvas = false, Vector3 tilt = default)
+	// A new player logged in against the server stand-in: its equipped parts and skill slots come from the log-in
+	// (beforeFight may change them through the server first); then ground, the in-game manager, the input and the
+	// player mech; the player is awake and in play.
+	static character_controller_script Fight(bool canvas = false, Vector3 tilt = default, System.Action beforeFight = null)
 	{
 		host = GameWorld.New();
 		Input.acceleration = tilt;
-		var managers = new GameObject("Managers");
-		managers.AddComponent<Collection_Reference>().bundleUrlDebug = Application.dataPath + "/AssetBundles/";
-		managers.AddComponent<loading_scn_script>();
-		managers.AddComponent<mixer_manager_script>().masterMixer = Resources.Load<UnityEngine.Audio.AudioMixer>("Audio/MainMixer");
-		managers.AddComponent<ModuleBundler_Collector>();
-		var user = managers.AddComponent<uManager_script>();
-		holder = user.mechColectHolder;
-		GameWorld.RunUntil(() => AssetBundleManager.IsInitialized());
-		var skills = AssetBundleManager.LoadAssetAsync("preset/skill", "skill", typeof(SkillCollection));
-		GameWorld.RunUntil(() => skills.IsDone());
-		user.skillCollection = skills.GetAsset<SkillCollection>();
+		GameWorld.LogIn(host);
+		beforeFight?.Invoke();
 
 		host.Run("new Ground BoxCollider");
 		host.Run("set Ground.layer 10");
@@ -59,9 +29,6 @@ public class FightTests
 		host.Run("set InputControl:input_control_script.touchYMultiply 1");
 		host.Run("set InputControl:input_control_script.accelMultiply 2,2");
 		host.Run("set InputControl:input_control_script.accelFilter 5");
-		holder.offense1Type = SpecialActionList.shieldBreaker_lv1;
-		holder.defense1Type = SpecialActionList.armor_lv1;
-		Equip(wepL, wepR);
 		host.Run("new Player @Player/player_mech");
 		if (canvas)
 		{
@@ -97,22 +64,32 @@ public class FightTests
 	[Fact]
 	public void Job17_MechAssembly_PartTotalsGiveHpShieldSpeedAndWeaponDamage()
 	{
-		var player = Fight("Weapons/wep_launcher", "Weapons/wep_gun");
+		// The new player's parts, with the launcher bought and set on the left arm, then logged in again.
+		var answers = new List<DBServerResponse>();
+		var player = Fight(beforeFight: () =>
+		{
+			GameWorld.Run(DB_Manager.instance._buyPart(51001, answers.Add));
+			GameWorld.Run(DB_Manager.instance._setPart(51001, 2, answers.Add));
+			GameWorld.Run(uManager_script.instance.CheckAccountVariant());
+		});
+		Assert.Equal(new[] { DBServerResponse.Success, DBServerResponse.Success }, answers);
 		var damage = player.damageSystem;
 
-		// Totals: core 100, shield 400, armour 500, weapon 400, thruster 1000, with the holder's default rates.
-		Assert.Equal(1500f, damage.maxHp);
-		Assert.Equal(1500f, damage.hp);
-		Assert.Equal(300f, damage.maxShield);
-		Assert.Equal(300f, damage.shield);
-		Assert.Equal(1f, damage.shieldRecovery);
-		Assert.Equal(18f, player.moveSetting.forwardVel, 3);
-		Assert.Equal(76f, player.moveSetting.rotateVel, 3);
-		Assert.Equal(520f, player.moveSetting.sideBooster, 3);
+		// head_000, body_000, arm_000, leg_000, drive_000, wep_001 left and wep_000 right total core 140, shield 110,
+		// armour 170, weapon 180 and thruster 120; with the holder's default rates:
+		Assert.Equal(1170f, damage.maxHp);
+		Assert.Equal(1170f, damage.hp);
+		Assert.Equal(227.5f, damage.maxShield);
+		Assert.Equal(227.5f, damage.shield);
+		Assert.Equal(1.4f, damage.shieldRecovery, 3);
+		Assert.Equal(10.96f, player.moveSetting.forwardVel, 3);
+		Assert.Equal(54.88f, player.moveSetting.rotateVel, 3);
+		Assert.Equal(414.4f, player.moveSetting.sideBooster, 3);
 		Assert.IsType<WeaponLauncher>(player.GetWeapon(WeaponEquipPoint.leftArm).GetComponent<WeaponBase>());
-		// Each arm counts the other parts' weapon values and its own: left 200, right 300.
-		Assert.Equal(20f, player.GetWeapon(WeaponEquipPoint.leftArm).GetComponent<WeaponBase>().damageRate, 3);
-		Assert.Equal(30f, player.GetWeapon(WeaponEquipPoint.rightArm).GetComponent<WeaponBase>().damageRate, 3);
+		Assert.IsNotType<WeaponLauncher>(player.GetWeapon(WeaponEquipPoint.rightArm).GetComponent<WeaponBase>());
+		// Each arm counts the other parts' weapon values and its own: left 30 + 90, right 30 + 60.
+		Assert.Equal(12f, player.GetWeapon(WeaponEquipPoint.leftArm).GetComponent<WeaponBase>().damageRate, 3);
+		Assert.Equal(9f, player.GetWeapon(WeaponEquipPoint.rightArm).GetComponent<WeaponBase>().damageRate, 3);
 	}
 
 	[Fact]
@@ -124,7 +101,8 @@ public class FightTests
 		Touch(TouchPhase.Began, 600, 200);
 		Touch(TouchPhase.Moved, 600, 500);
 		PlayerLoop.Run(1f);
-		Assert.True(body.position.z > 5f, "drag forward moves " + body.position);
+		// At the log-in parts' speed of 10.96 a second's drag from standing covers over 3.
+		Assert.True(body.position.z > 3f, "drag forward moves " + body.position);
 		Touch(TouchPhase.Ended, 600, 500);
 		Input.SetTouches();
 		PlayerLoop.Run(1f);
@@ -185,8 +163,10 @@ public class FightTests
 
 		canvas_script.instance.OnSkillAtkButtonDown(0);
 		Assert.True(attack.skillPlaying);
-		PlayerLoop.Run(attack.holder.time + 0.5f);
-		Assert.False(attack.skillPlaying);
+		PlayerLoop.Run(attack.holder.time - 0.5f);
+		Assert.True(attack.skillPlaying);
+		// It ends at its time with the gauge spent (the fight goes on, so hits fill it again from the next frame).
+		Assert.True(GameWorld.RunUntil(() => !attack.skillPlaying, 30));
 		Assert.Equal(0f, attack.rate);
 	}
 
@@ -308,7 +288,7 @@ public class FightTests
 		Touch(TouchPhase.Moved, 600, 500);
 		PlayerLoop.Run(1f);
 		Assert.True(player.GetComponent<Rigidbody>().drag < 3f);
-		Assert.True(player.transform.position.z > 5f, "the mech still walks while firing");
+		Assert.True(player.transform.position.z > 3f, "the mech still walks while firing");
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -20,6 +21,8 @@ public static class GameWorld
 		if (Directory.Exists(prefs)) Directory.Delete(prefs, true);
 		PlayerLoop.Reset();
 		ResetLoader();
+		// The input's statics outlive the world too: a drag one test leaves held moves no later player.
+		foreach (var f in typeof(input_control_script.InputRaw).GetFields()) f.SetValue(null, Activator.CreateInstance(f.FieldType));
 		return new Host(scenesDir) { output = TextWriter.Null };
 	}
 
@@ -41,6 +44,33 @@ public static class GameWorld
 		server = new GameServerHost(port) { Log = null };
 		server.Start();
 		return ServerUrl = "http://127.0.0.1:" + port + "/api/";
+	}
+
+	// The managers of the first scene pointed at this test's server, and a new player logged in as the start
+	// screen's log-in does: its owned and equipped parts, skill slots and collections come from the server and bundles.
+	public static uManager_script LogIn(Host host)
+	{
+		string url = StartServer();
+		host.Run("new SystemManagers @SystemManagers");
+		host.Run("set SystemManagers:DB_Manager.URL_Header " + url);
+		host.Run("set SystemManagers:Collection_Reference.bundleUrlDebug " + Application.dataPath + "/AssetBundles/");
+		host.Run("new UserManager @UserManager");
+		Run(uManager_script.instance.CheckAccountVariant());
+		Assert.True(uManager_script.instance.mechCollectionLoaded);
+		return uManager_script.instance;
+	}
+
+	// Runs a coroutine on the user manager, as the game runs its requests, and the frames until it has ended.
+	public static void Run(IEnumerator routine)
+	{
+		bool done = false;
+		IEnumerator Wrap()
+		{
+			yield return uManager_script.instance.StartCoroutine(routine);
+			done = true;
+		}
+		uManager_script.instance.StartCoroutine(Wrap());
+		Assert.True(RunUntil(() => done));
 	}
 
 	// Runs frames until the condition holds (HTTP answers come in real time, so frames wait a little).
