@@ -1,11 +1,13 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 // Starts each test from an empty engine world, with its own PlayerPrefs folder and the game server
 // stand-in on a free local port; the host runs commands as the README's start command does.
@@ -13,6 +15,23 @@ public static class GameWorld
 {
 	public static GameServerHost server;
 	public static string ServerUrl;
+
+	// The example scene files the host runs as each scene loads; no arguments for the host's Call; the active scene.
+	public static readonly string Example = Path.Combine(Path.GetDirectoryName(Application.dataPath), "example");
+	public static readonly List<string> None = new List<string>();
+	public static string Active => SceneManager.GetActiveScene().name;
+
+	// The server stand-in's record of a user, by default of the logged-in player.
+	public static GameServerHost.User ServerUser(int id) => server.State.Users.Find(u => u.Id == id);
+	public static GameServerHost.User ServerUser() => ServerUser(uManager_script.instance.deviceObj.userID);
+
+	// A part asset with these values.
+	public static T Part<T>(float core, float shield, float armor, float weapon, float truster) where T : U_MechBase
+	{
+		var p = ScriptableObject.CreateInstance<T>();
+		p.uCore = core; p.uShield = shield; p.uArmor = armor; p.uWeapon = weapon; p.uTruster = truster;
+		return p;
+	}
 
 	public static Host New(string scenesDir = null)
 	{

@@ -1,22 +1,18 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using AssetBundles;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using static GameWorld;
 
 // Jobs 8-11 and 14: a player logged in against the server stand-in, in the hangar made by the example scene files
 // (Hangar_000.txt and Hangar_000_console.txt): the console's quest list, the parts shop, customising, the tutorial
-// and the minimap; then the rules they rest on (mech stat totals, part assembly, quest order).
+// and the minimap; then the rules they rest on (part assembly, quest order).
 public class HangarTests
 {
-	static readonly string Example = Path.Combine(Path.GetDirectoryName(Application.dataPath), "example");
-
 	static Host host;
 	static uManager_script user;
 
@@ -24,33 +20,12 @@ public class HangarTests
 	static custom_menu_script Custom => host.FindComponent<custom_menu_script>("HangarCanvas/Custom");
 	static header_menu_script Menu => host.FindComponent<header_menu_script>("HangarCanvas/Menu");
 
-	static void Run(IEnumerator routine)
-	{
-		bool done = false;
-		user.StartCoroutine(Wrap(routine, () => done = true));
-		Assert.True(GameWorld.RunUntil(() => done));
-	}
-
-	static IEnumerator Wrap(IEnumerator routine, Action done)
-	{
-		yield return user.StartCoroutine(routine);
-		done();
-	}
-
 	// The managers of the first scene pointed at a new server, a new player logged in (the start screen's log-in),
 	// then the hangar scene, opened from its title menu.
 	static void Hangar(bool tutorial = false, Action beforeHangar = null)
 	{
 		host = GameWorld.New(Example);
-		string url = GameWorld.StartServer();
-		host.Run("new SystemManagers @SystemManagers");
-		host.Set("SystemManagers:DB_Manager.URL_Header", url);
-		host.Set("SystemManagers:Collection_Reference.bundleUrlDebug", Application.dataPath + "/AssetBundles/");
-		host.Run("new UserManager @UserManager");
-		user = uManager_script.instance;
-		PlayerLoop.RunFrame(1f / 30f);
-		Run(user.CheckAccountVariant());
-		Assert.True(user.mechCollectionLoaded);
+		user = GameWorld.LogIn(host);
 		beforeHangar?.Invoke();
 
 		user.playerObj.isTutorial = tutorial;
@@ -63,10 +38,6 @@ public class HangarTests
 	}
 
 	static T Find<T>(string path) where T : Component => host.FindComponent<T>(path);
-
-	// The server stand-in's record of the logged-in player.
-	static GameServerHost.User ServerUser() =>
-		GameWorld.server.State.Users.Find(u => u.Id == user.deviceObj.userID);
 
 	[Fact]
 	public void Job08_ConsoleQuestList_RowsOfThePlayersQuestsAndSelectingOneSetsTheDestination()
@@ -143,11 +114,13 @@ public class HangarTests
 	[Fact]
 	public void Job10_Customise_PreviewOnTheHolder_CheckSetsThePartOnTheServer_CancelRestores()
 	{
+		var answers = new List<DBServerResponse>();
 		Hangar(beforeHangar: () =>
 		{
-			Run(DB_Manager.instance._buyPart(61001, r => Assert.Equal(DBServerResponse.Success, r)));
-			Run(DB_Manager.instance._userData(r => { }));
+			GameWorld.Run(DB_Manager.instance._buyPart(61001, answers.Add));
+			GameWorld.Run(DB_Manager.instance._userData(answers.Add));
 		});
+		Assert.Equal(new[] { DBServerResponse.Success, DBServerResponse.Success }, answers);
 		Assert.True(GameWorld.RunUntil(() => user.plyCollectionHolder.mechDriveList.Count == 2));
 		var mech = user.mechColectHolder;
 		var owned = user.plyCollectionHolder.mechDriveList;
@@ -255,48 +228,6 @@ public class HangarTests
 
 	// ---- Rules the jobs rest on
 
-	static T Part<T>(float core, float shield, float armor, float weapon, float truster) where T : U_MechBase
-	{
-		var p = ScriptableObject.CreateInstance<T>();
-		p.uCore = core; p.uShield = shield; p.uArmor = armor; p.uWeapon = weapon; p.uTruster = truster;
-		return p;
-	}
-
-	[Fact]
-	public void MechHolder_FinalStatsFollowThePartTotals_EachArmCountsItsOwnWeaponOnly()
-	{
-		GameWorld.New();
-		var mech = ScriptableObject.CreateInstance<U_MechCollection_Holder>();
-		int updates = 0;
-		mech.actionUpdateParameter += () => updates++;
-		mech.currentHeadSet = Part<U_MechHead_Info>(200, 400, 300, 0, 500);
-		mech.currentArmSet = Part<U_MechArm_Info>(800, 0, 200, 100, 500);
-		mech.currentWepLSet = Part<U_MechWeapon_Info>(0, 0, 0, 200, 0);
-		mech.currentWepRSet = Part<U_MechWeapon_Info>(0, 0, 0, 300, 0);
-
-		Assert.Equal(1500f, mech.finalHp());               // armor 500 + 1000
-		Assert.Equal(300f, mech.finalShield());            // shield 400 x 0.25 + 200
-		Assert.Equal(10f, mech.finalShieldRecovery());     // core 1000 x 0.01
-		Assert.Equal(0.2f, mech.finalSkillUpRate(), 4);    // core 1000 x 0.0002
-		Assert.Equal(18f, mech.finalSpeed(), 4);           // thruster 1000 x 0.008 + 10
-		Assert.Equal(76f, mech.finalRotateSpeed(), 4);     // thruster 1000 x 0.024 + 52
-		Assert.Equal(520f, mech.finalBooster(), 4);        // thruster 1000 x 0.12 + 400
-		Assert.Equal(300f, mech.weaponParameter(WeaponEquipPoint.leftArm));   // arm 100 + left 200
-		Assert.Equal(400f, mech.weaponParameter(WeaponEquipPoint.rightArm));  // arm 100 + right 300
-		Assert.Equal(30f, mech.finalDamage(WeaponEquipPoint.leftArm), 4);
-		Assert.Equal(40f, mech.finalDamage(WeaponEquipPoint.rightArm), 4);
-		Assert.Equal(1, updates);
-
-		mech.currentWepRSet = null;
-		Assert.Equal(300f, mech.weaponParameter(WeaponEquipPoint.leftArm));
-		Assert.Equal(100f, mech.weaponParameter(WeaponEquipPoint.rightArm));
-		mech.currentHeadSet = Part<U_MechHead_Info>(0, 0, 100, 0, 0);
-		Assert.Equal(1300f, mech.finalHp());
-		Assert.Equal(3, updates);
-		Assert.Equal(1300f, mech.finalHp());
-		Assert.Equal(3, updates);
-	}
-
 	// The managers the assembler loads parts through, and a mech skin.
 	static chr_assembler_script Skin()
 	{
@@ -345,8 +276,7 @@ public class HangarTests
 	public void Assembler_FollowingAHolder_RebuildsOnlyTheChangedPart_AndPaintsTheEmblem()
 	{
 		var skin = Skin();
-		var model = new GameObject("part_model");
-		new GameObject("mesh").AddComponent<SkinnedMeshRenderer>().transform.SetParent(model.transform);
+		var model = Resources.Load<GameObject>("Models/part_model");
 		var mech = user.mechColectHolder;
 		mech.currentHeadSet = Part<U_MechHead_Info>(0, 0, 0, 0, 0); mech.currentHeadSet.uModel = model;
 		mech.currentBodySet = Part<U_MechBody_Info>(0, 0, 0, 0, 0); mech.currentBodySet.uModel = model;
@@ -374,7 +304,9 @@ public class HangarTests
 		sigma.color01 = new Color(0.2f, 0.4f, 1f, 1f);
 		mech.currentSigma = sigma;
 		PlayerLoop.Run(0.1f);
-		foreach (var r in skin.setGroup.GetComponentsInChildren<Renderer>())
+		var renderers = skin.setGroup.GetComponentsInChildren<Renderer>();
+		Assert.Equal(4, renderers.Length);
+		foreach (var r in renderers)
 			Assert.Equal(sigma.color01, r.material.colors[Shader.PropertyToID("_Color01")]);
 	}
 

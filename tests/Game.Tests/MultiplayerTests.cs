@@ -1,24 +1,16 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Project.Networking;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using NetPlayer = Project.Networking.PhotonPlayer;
+using static GameWorld;
 
 // Job 25: the lobby, the room and the network game through PhotonManager and the Photon stand-in (offline mode,
 // one local player), started from the example scene files against the server stand-in.
 public class MultiplayerTests
 {
-	static readonly string Example = Path.Combine(Path.GetDirectoryName(Application.dataPath), "example");
-	static readonly List<string> None = new List<string>();
-
-	static string Active => SceneManager.GetActiveScene().name;
-
-	static GameServerHost.User ServerUser() =>
-		GameWorld.server.State.Users.Single();
-
 	// The Photon stand-in's statics outlive the engine world: each test starts disconnected.
 	static void Offline()
 	{

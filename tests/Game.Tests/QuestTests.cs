@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using GameState = inGame_manager_script.GameState;
+using static GameWorld;
 
 // The single-player quest (jobs 15, 16, 22, 23, 24): a new player logs in on the server stand-in, the hangar
 // header starts the selected quest, and InGame_000 is made from example/InGame_000.txt.
@@ -13,23 +13,13 @@ public class QuestTests
 	static readonly List<GameState> states = new List<GameState>();
 	static Host host;
 
-	// The one player on the server stand-in.
-	static GameServerHost.User ServerUser => GameWorld.server.State.Users[0];
-
 	// Logs a new player in, then runs header_menu_script.InGame_OnLoad and the frames until the quest is Playing.
 	static Host BeginQuest()
 	{
-		host = GameWorld.New(Path.Combine(Application.dataPath, "..", "example"));
-		string url = GameWorld.StartServer();
+		host = GameWorld.New(Example);
 		host.Run("call SceneManager.LoadScene Scene_Manager");
 		host.Run("frames 1");
-		host.Run("new SystemManagers @SystemManagers");
-		host.Run("set SystemManagers:DB_Manager.URL_Header " + url);
-		host.Run("set SystemManagers:Collection_Reference.bundleUrlDebug " + Application.dataPath + "/AssetBundles/");
-		host.Run("new UserManager @UserManager");
-		host.Run("call UserManager:uManager_script.CheckAccountVariant");
-		Assert.True(GameWorld.RunUntil(() => uManager_script.instance.mechCollectionLoaded));
-		uManager_script.instance.playerObj.isTutorial = false;
+		GameWorld.LogIn(host).playerObj.isTutorial = false;
 		host.Run("new Header header_player_script");
 		host.Run("new HeaderMenu header_menu_script");
 		host.Run("new HeaderMenu/StartOn");
@@ -116,7 +106,7 @@ public class QuestTests
 		Assert.True(GameWorld.RunUntil(() => host.TryFindObject("InGameCanvas/com_Canvas/interact_com_canvas(Clone)") != null));
 		Assert.Equal(line, Get<string>("InGameCanvas/com_Canvas/interact_com_canvas(Clone)/subtitle:Text.text"));
 		Teleport(Find(Quest + "/mission_0").transform.position + Vector3.up * 2);
-		Assert.True(GameWorld.RunUntil(() => quest.missionCount == 1 && ServerUser.Quests[0].missionProgressCnt == 1));
+		Assert.True(GameWorld.RunUntil(() => quest.missionCount == 1 && ServerUser().Quests[0].missionProgressCnt == 1));
 		Assert.False(Find(Quest + "/mission_0").activeSelf);
 		Assert.True(Find(Quest + "/mission_1").activeSelf);
 
@@ -131,7 +121,7 @@ public class QuestTests
 		Assert.True(GameWorld.RunUntil(() => Find("InGameCanvas/resultMenu").activeSelf));
 		Assert.True(quest.questClear);
 		Assert.Contains("enm_000(Clone)", Player.enmIds);
-		Assert.Equal(1, ServerUser.Quests[0].clearCnt);
+		Assert.Equal(1, ServerUser().Quests[0].clearCnt);
 		Assert.Equal("280 C", Get<string>("InGameCanvas/resultMenu/total:Text.text"));
 		Assert.Equal(credit + 280, uManager_script.instance.playerObj.credit);
 
@@ -153,8 +143,8 @@ public class QuestTests
 		Assert.True(Find("InGameCanvas/return_Garage_Menu").activeSelf);
 		host.Run("call InGameCanvas/return_Garage_Menu:returnGarage_menu_script._On_Return2Garage");
 		Assert.True(GameWorld.RunUntil(() => SceneManager.GetActiveScene().name == "Hangar_000"));
-		Assert.Equal(0, ServerUser.SingleTrans);
-		Assert.Equal(0, ServerUser.Quests[0].clearCnt);
+		Assert.Equal(0, ServerUser().SingleTrans);
+		Assert.Equal(0, ServerUser().Quests[0].clearCnt);
 	}
 
 	[Fact]
@@ -197,14 +187,10 @@ public class QuestTests
 		stopped.transform.SetParent(Player.transform);
 		stopped.Stop();
 
-		var intro = new GameObject("ranker_intro");
-		intro.SetActive(false);
-		var collect = intro.AddComponent<Ranker_Intro_Collect>();
-		collect.rankerName = "Ranker";
-		collect.introCanvas = Resources.Load<GameObject>("Enemies/ranker_intro_canvas");
-		collect.introCam = Resources.Load<GameObject>("Enemies/ranker_intro_cam");
-		collect.ownerPrefab = intro;
-		intro.SetActive(true);
+		// The ranker comes as a mission spawns it: the ranker table's placer, which loads ranker_000 and its intro.
+		var placer = Object.Instantiate(enemiesId_table_list.instance.rankerTable.rankers[0], Player.transform.position + Vector3.forward * 40, Quaternion.identity).GetComponent<enemy_placer_script>();
+		Assert.True(GameWorld.RunUntil(() => placer._enemyObject != null));
+		var collect = placer._enemyObject.GetComponent<Ranker_Intro_Collect>();
 		Seconds(1);
 		Assert.True(Player.pauseController.isPause);
 		Assert.False(Player.enabled);

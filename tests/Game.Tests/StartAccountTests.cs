@@ -9,19 +9,12 @@ using UnityEngine.EventSystems;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using static GameWorld;
 
 // Jobs 1-7, 12 and 13: the game started from the example scene files (example/) against the server stand-in,
 // as a player goes from the intro to the start screen, the terms, the log-in and the hangar's title menu.
 public class StartAccountTests
 {
-	static readonly string Example = Path.Combine(Path.GetDirectoryName(Application.dataPath), "example");
-	static readonly List<string> None = new List<string>();
-
-	static string Active => SceneManager.GetActiveScene().name;
-
-	static GameServerHost.User ServerUser(int id) =>
-		GameWorld.server.State.Users.Find(u => u.Id == id);
-
 	// A new world (no saved data) and a new server for the test.
 	static void Play(Action test)
 	{
