@@ -1407,7 +1407,7 @@ public class DB_Base : MonoBehaviour
 		jSon.AddField("questId", questID);
 
 		//----- シングル通信ID
-		jSon.AddField("singleTransactionId", long.Parse(singleTrans));
+		jSon.AddField("singleTransactionId", string.IsNullOrEmpty(singleTrans) ? 0 : long.Parse(singleTrans));
 
 		//----- シーズンID
 		jSon.AddField("eventId", eventId);
@@ -1497,7 +1497,7 @@ public class DB_Base : MonoBehaviour
 		jSon.AddField("isRetry", isRetry);
 
 		//----- シングル通信ID
-		jSon.AddField("singleTransactionId", long.Parse(singleTrans));
+		jSon.AddField("singleTransactionId", string.IsNullOrEmpty(singleTrans) ? 0 : long.Parse(singleTrans));
 
 		//----- マルチ通信ID
 		jSon.AddField("multiTransactionId", long.Parse(multiTrans));

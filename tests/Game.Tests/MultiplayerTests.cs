@@ -26,9 +26,8 @@ public class MultiplayerTests
 		PhotonNetwork.isMessageQueueRunning = true;
 	}
 
-	// Boots from IntroLogo_000 as a new player, logs in and starts the hangar's first quest: the player is in
-	// InGame_000's world, where the block's multi spot is.
-	static Host InGame()
+	// Boots from IntroLogo_000 as a new player and logs in: the hangar scene's title menu, no quest begun.
+	static Host NewPlayer()
 	{
 		var host = GameWorld.New(Example);
 		GameWorld.StartServer();
@@ -44,21 +43,56 @@ public class MultiplayerTests
 		PlayerLoop.RunFrame(1f / 30f);
 		host.Call("StartScreen:start_topScreen_menu.OnLogin", None);
 		Assert.True(GameWorld.RunUntil(() => Active == "Hangar_000" && host.TryFindObject("HangarCanvas/Menu") != null, 6000));
+		return host;
+	}
+
+	// From the title menu, opens the hangar and starts its first quest: the player is in InGame_000's world, where
+	// the block's multi spot is.
+	static void InGame(Host host)
+	{
 		host.Call("TitleCanvas/Title:titleMenu_script.OnPlay", None);
 		PlayerLoop.Run(1f);
 		host.Set("uManager_script.instance.playerObj.questInfo.questIndex", "0");
 		host.Call("HangarCanvas/Menu:header_menu_script.InGame_OnLoad", None);
 		Assert.True(GameWorld.RunUntil(() => Active == "InGame_000" && world_build_script.instance && world_build_script.instance.currentBlock));
-		return host;
 	}
 
 	[Fact]
 	public void Job25_TheLobbyJoinsARoomCountsDownAndTheMultiQuestIsPlayedThroughTheNetworkObjectsAndEnded()
 	{
-		var host = InGame();
+		var host = NewPlayer();
 		try
 		{
+			// From the title menu of a fresh start, with no single quest begun: back to the title from the hangar,
+			// Multi Play loads the lobby's scene, which opens the lobby once its world is there; the multi quest is
+			// begun and ended with 0 as the single transaction (the requests as the game logs them).
+			host.Call("TitleCanvas/Title:titleMenu_script.OnPlay", None);
+			PlayerLoop.Run(1f);
+			host.Call("HangarCanvas/Header:header_player_script.reloadTitleScreen", None);
+			Assert.True(GameWorld.RunUntil(() => Active == "Hangar_000" && host.TryFindObject("TitleCanvas")?.activeSelf == true));
+			host.Call("TitleCanvas/Title:titleMenu_script.OnMultiPlay", None);
+			Assert.True(GameWorld.RunUntil(() => Active == "NetworkLobby" && LobbyUI.instance));
+			Assert.Equal("", uManager_script.instance.playerObj.questInfo.singleTransactionId);
+			var console = System.Console.Out;
+			var log = new StringWriter();
+			System.Console.SetOut(log);
+			try { PlayMultiQuest(1); }
+			finally { System.Console.SetOut(console); }
+			var requests = log.ToString().Split('\n').Where(l => l.StartsWith("Multi Quest Innit Request") || l.StartsWith("Multi Quest End Innit Request"));
+			Assert.Equal(2, requests.Count(r => r.Contains("\"singleTransactionId\":0,")));
+
+			// From the in-game menu once the hangar's quest has begun.
+			host.Call("InGameCanvas:canvas_script.On_MenuOpen", None);
+			Assert.True(GameWorld.RunUntil(() => Active == "Hangar_000" && host.TryFindObject("HangarCanvas/Menu") != null));
+			InGame(host);
+			Assert.NotEqual("", uManager_script.instance.playerObj.questInfo.singleTransactionId);
 			host.Call("InGameCanvas:canvas_script.OnLobbyMenuOpen", None);
+			PlayMultiQuest(2);
+		}
+		finally { Offline(); }
+
+		void PlayMultiQuest(int clears)
+		{
 			var lobby = LobbyUI.instance;
 			lobby.countDownTimer = 2;
 			PlayerLoop.RunFrame(1f / 30f);
@@ -103,7 +137,7 @@ public class MultiplayerTests
 			character_controller_script.instance.transform.position = world_event_script.instance.currentQuest.missions[0].missionPrefab.transform.position + Vector3.up;
 			Assert.True(GameWorld.RunUntil(() => host.FindObject("InGameCanvas/resultMenu").activeSelf));
 			Assert.Equal(0, ServerUser().MultiTrans);
-			Assert.Equal(1, ServerUser().Quests.Find(q => q.questId == 1001).clearCnt);
+			Assert.Equal(clears, ServerUser().Quests.Find(q => q.questId == 1001).clearCnt);
 
 			// Disconnected: the mech is unlinked and kept, the network objects are gone; back to InGame_000.
 			Assert.False(PhotonNetwork.connected);
@@ -113,7 +147,6 @@ public class MultiplayerTests
 			Assert.True(GameWorld.RunUntil(() => Active == "InGame_000" && inGame_manager_script.s_Instance && inGame_manager_script.s_Instance.state == inGame_manager_script.GameState.Playing));
 			Assert.False(inGame_manager_script.s_Instance.isMultiMode);
 		}
-		finally { Offline(); }
 	}
 
 	// A manager in an offline room, as the lobby leaves it: this client's player made and registered.
