@@ -177,6 +177,7 @@ public class begin_Tutorial_script : MonoBehaviour
     public void _OnStart()
     {
         uManager_script.instance.playerObj.isTutorial = false;
+        DataFormat.Save();
         loading_scn_script.instance._Load(SceneList.InGame_000);
     }
 }

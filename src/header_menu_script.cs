@@ -93,6 +93,7 @@ public class header_menu_script : MonoBehaviour {
 
     IEnumerator loadTutInGame() {
         uManager_script.instance.playerObj.isTutorial = false;
+        DataFormat.Save();
 		// The quest is cleared as new before the call, so _beginQuest always receives false here.
 		uManager_script.instance.plyCollection.questIDList[uManager_script.instance.playerObj.questInfo.questIndex]._isNew = false;
 		

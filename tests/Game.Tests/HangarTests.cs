@@ -37,23 +37,34 @@ public class HangarTests
 		done();
 	}
 
-	// The managers of the first scene pointed at a new server, a new player logged in (the start screen's log-in),
-	// then the hangar scene, opened from its title menu.
-	static void Hangar(bool tutorial = false, Action beforeHangar = null)
+	// The managers of the first scene pointed at a new server, a new player logged in (the start screen's load and
+	// log-in), then the hangar scene, opened from its title menu. The next start keeps the saved data, the server
+	// and the tutorial flag as loaded.
+	static void Hangar(bool tutorial = false, Action beforeHangar = null, bool nextStart = false)
 	{
-		host = GameWorld.New(Example);
-		string url = GameWorld.StartServer();
+		if (nextStart)
+		{
+			PlayerLoop.Reset();
+			GameWorld.ResetLoader();
+			host = new Host(Example) { output = TextWriter.Null };
+		}
+		else
+		{
+			host = GameWorld.New(Example);
+			GameWorld.StartServer();
+		}
 		host.Run("new SystemManagers @SystemManagers");
-		host.Set("SystemManagers:DB_Manager.URL_Header", url);
+		host.Set("SystemManagers:DB_Manager.URL_Header", GameWorld.ServerUrl);
 		host.Set("SystemManagers:Collection_Reference.bundleUrlDebug", Application.dataPath + "/AssetBundles/");
 		host.Run("new UserManager @UserManager");
 		user = uManager_script.instance;
+		DataFormat.Load();
 		PlayerLoop.RunFrame(1f / 30f);
 		Run(user.CheckAccountVariant());
 		Assert.True(user.mechCollectionLoaded);
 		beforeHangar?.Invoke();
 
-		user.playerObj.isTutorial = tutorial;
+		if (!nextStart) user.playerObj.isTutorial = tutorial;
 		SceneManager.LoadScene("Hangar_000");
 		Assert.True(GameWorld.RunUntil(() => host.TryFindObject("TitleCanvas/Title") != null));
 		PlayerLoop.RunFrame(1f / 30f);
@@ -218,6 +229,12 @@ public class HangarTests
 		Assert.True(GameWorld.RunUntil(() => SceneManager.GetActiveScene().name == "LoadScreen"));
 		Assert.False(user.playerObj.isTutorial);
 		Assert.NotEqual("", user.playerObj.questInfo.singleTransactionId);
+
+		// The finished tutorial is kept: the next start lands in the hangar without it.
+		Hangar(nextStart: true);
+		Assert.False(user.playerObj.isTutorial);
+		Assert.False(Find<begin_Tutorial_script>("HangarCanvas/Tutorial").gameObject.activeSelf);
+		Assert.Equal(Hangar_State.Default, hangar_manager_script.instance.currentState);
 	}
 
 	[Fact]
