@@ -33,11 +33,11 @@ public static class GameWorld
 		return p;
 	}
 
-	public static Host New(string scenesDir = null)
+	public static Host New(string scenesDir = null, bool keepSaved = false)
 	{
 		var prefs = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
 		Environment.SetEnvironmentVariable("GAME_PERSISTENT_PATH", prefs);
-		if (Directory.Exists(prefs)) Directory.Delete(prefs, true);
+		if (Directory.Exists(prefs) && !keepSaved) Directory.Delete(prefs, true);
 		PlayerLoop.Reset();
 		ResetLoader();
 		// The input's statics outlive the world too: a drag one test leaves held moves no later player.
@@ -67,13 +67,14 @@ public static class GameWorld
 
 	// The managers of the first scene pointed at this test's server, and a new player logged in as the start
 	// screen's log-in does: its owned and equipped parts, skill slots and collections come from the server and bundles.
-	public static uManager_script LogIn(Host host)
+	public static uManager_script LogIn(Host host, bool newServer = true)
 	{
-		string url = StartServer();
+		string url = newServer ? StartServer() : ServerUrl;
 		host.Run("new SystemManagers @SystemManagers");
 		host.Run("set SystemManagers:DB_Manager.URL_Header " + url);
 		host.Run("set SystemManagers:Collection_Reference.bundleUrlDebug " + Application.dataPath + "/AssetBundles/");
 		host.Run("new UserManager @UserManager");
+		DataFormat.Load();
 		Run(uManager_script.instance.CheckAccountVariant());
 		Assert.True(uManager_script.instance.mechCollectionLoaded);
 		return uManager_script.instance;

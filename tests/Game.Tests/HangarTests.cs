@@ -20,15 +20,16 @@ public class HangarTests
 	static custom_menu_script Custom => host.FindComponent<custom_menu_script>("HangarCanvas/Custom");
 	static header_menu_script Menu => host.FindComponent<header_menu_script>("HangarCanvas/Menu");
 
-	// The managers of the first scene pointed at a new server, a new player logged in (the start screen's log-in),
-	// then the hangar scene, opened from its title menu.
-	static void Hangar(bool tutorial = false, Action beforeHangar = null)
+	// The managers of the first scene pointed at a new server, a new player logged in (the start screen's load and
+	// log-in), then the hangar scene, opened from its title menu. The next start keeps the saved data, the server
+	// and the tutorial flag as loaded.
+	static void Hangar(bool tutorial = false, Action beforeHangar = null, bool nextStart = false)
 	{
-		host = GameWorld.New(Example);
-		user = GameWorld.LogIn(host);
+		host = GameWorld.New(Example, keepSaved: nextStart);
+		user = GameWorld.LogIn(host, newServer: !nextStart);
 		beforeHangar?.Invoke();
 
-		user.playerObj.isTutorial = tutorial;
+		if (!nextStart) user.playerObj.isTutorial = tutorial;
 		SceneManager.LoadScene("Hangar_000");
 		Assert.True(GameWorld.RunUntil(() => host.TryFindObject("TitleCanvas/Title") != null));
 		PlayerLoop.RunFrame(1f / 30f);
@@ -191,6 +192,12 @@ public class HangarTests
 		Assert.True(GameWorld.RunUntil(() => SceneManager.GetActiveScene().name == "LoadScreen"));
 		Assert.False(user.playerObj.isTutorial);
 		Assert.NotEqual("", user.playerObj.questInfo.singleTransactionId);
+
+		// The finished tutorial is kept: the next start lands in the hangar without it.
+		Hangar(nextStart: true);
+		Assert.False(user.playerObj.isTutorial);
+		Assert.False(Find<begin_Tutorial_script>("HangarCanvas/Tutorial").gameObject.activeSelf);
+		Assert.Equal(Hangar_State.Default, hangar_manager_script.instance.currentState);
 	}
 
 	[Fact]
