@@ -17,6 +17,8 @@ public class damage_system_script : MonoBehaviour
 	public event Action<damage_system_script, float> actionChangeShield;
 	public event Action<float, DamageType, GameObject> actionDamage;
 	public event Action<float> actionDamageTarget;
+	// Raised on the attacker with the target it hit (toxic skill).
+	public event Action<damage_system_script> actionHitTarget;
 
 	public float maxHp = 100f;
 	public float maxShield = 100f;
@@ -34,6 +36,12 @@ public class damage_system_script : MonoBehaviour
 	public bool isSurviveMode;
 	// A network mirror: its values come from the owner, local hits are ignored.
 	public bool isRemote;
+
+	// Set by running skills: hull damage this one takes (armor), shield damage its hits deal (shield breaker).
+	[NonSerialized]
+	public float hullDamageRate = 1f;
+	[NonSerialized]
+	public float shieldDamageRate = 1f;
 
 	[SerializeField]
 	private float _hp;
@@ -130,11 +138,14 @@ public class damage_system_script : MonoBehaviour
 			return;
 		}
 
+		damage_system_script attackerDamage = attacker ? attacker.GetComponent<damage_system_script>() : null;
+		float shieldRate = attackerDamage ? attackerDamage.shieldDamageRate : 1f;
 		DamageType type = DamageType.shield;
-		float rest = amount - _shield;
+		// The part of the hit left once the shield is gone; the shield takes shieldRate per point.
+		float rest = amount - _shield / shieldRate;
 		if (rest <= 0f)
 		{
-			shield = -rest;
+			shield = -rest * shieldRate;
 		}
 		else
 		{
@@ -143,7 +154,7 @@ public class damage_system_script : MonoBehaviour
 				shield = 0f;
 			}
 			type = DamageType.hull;
-			float newHp = _hp - rest;
+			float newHp = _hp - rest * hullDamageRate;
 			if (isSurviveMode && newHp < 1f)
 			{
 				newHp = Mathf.Min(_hp, 1f);
@@ -174,6 +185,10 @@ public class damage_system_script : MonoBehaviour
 			if (attackerDamage && attackerDamage.actionDamageTarget != null)
 			{
 				attackerDamage.actionDamageTarget(amount);
+			}
+			if (attackerDamage && attackerDamage.actionHitTarget != null)
+			{
+				attackerDamage.actionHitTarget(this);
 			}
 		}
 	}
