@@ -147,27 +147,55 @@ public class FightTests
 	}
 
 	[Fact]
-	public void Job20_Skills_DamageDealtFillsTheAttackGaugeAndTheButtonStartsIt()
+	public void Job20_Skills_DamageFillsTheGaugesTheButtonsStartThem_ShieldBreakerAndArmorWorkUntilTheirTimeIsUp()
 	{
 		var player = Fight(canvas: true);
 		var skills = player.GetComponent<SkillManager>();
 		Assert.Equal(2, skills.skillList.Count);
 		var attack = skills.FindSkillController(SkillUpType.attack, 0);
 		var defence = skills.FindSkillController(SkillUpType.defence, 0);
+		Assert.Equal((SpecialActionList.shieldBreaker_lv1, SpecialActionList.armor_lv1), (attack.skillId, defence.skillId));
 
-		Place("enm_000", new Vector3(0, 0, 40), 5000);
+		var enemy = Place("enm_000", new Vector3(0, 0, 40), 5000).damageSystem;
 		Assert.True(GameWorld.RunUntil(() => attack.IsSkillAvailable(), 900));
 		Assert.True(defence.rate < 1f);
 		var button = canvas_script.instance.spActionBtns[0].button;
 		Assert.True(button.interactable);
 
+		// Shield breaker lv1 (x2): while it plays a hit of the player's gun takes twice its damage from a shield.
+		float gun = player.GetWeapon(WeaponEquipPoint.rightArm).GetComponent<WeaponBase>().damageRate;
 		canvas_script.instance.OnSkillAtkButtonDown(0);
 		Assert.True(attack.skillPlaying);
+		enemy.shield = 50;
+		enemy.AddDamage(gun, player.gameObject);
+		Assert.Equal(50 - 2 * gun, enemy.shield, 3);
 		PlayerLoop.Run(attack.holder.time - 0.5f);
 		Assert.True(attack.skillPlaying);
 		// It ends at its time with the gauge spent (the fight goes on, so hits fill it again from the next frame).
 		Assert.True(GameWorld.RunUntil(() => !attack.skillPlaying, 30));
 		Assert.Equal(0f, attack.rate);
+		enemy.shield = 50;
+		enemy.AddDamage(gun, player.gameObject);
+		Assert.Equal(50 - gun, enemy.shield, 3);
+
+		// With the enemy gone, damage taken fills the defence gauge; armor lv1 (x0.5) halves the hull damage taken
+		// while it plays.
+		Object.Destroy(enemy.gameObject);
+		var attacker = new GameObject("Attacker");
+		var hull = player.damageSystem;
+		hull.AddDamage(1000, attacker);
+		Assert.True(canvas_script.instance.spActionBtns[2].button.interactable);
+		canvas_script.instance.OnSkillDefButtonDown(0);
+		Assert.True(defence.skillPlaying);
+		float hp = hull.hp;
+		hull.AddDamage(100, attacker);
+		Assert.Equal(hp - 50, hull.hp, 3);
+		PlayerLoop.Run(defence.holder.time + 0.5f);
+		Assert.False(defence.skillPlaying);
+		hull.shield = 0;
+		hp = hull.hp;
+		hull.AddDamage(100, attacker);
+		Assert.Equal(hp - 100, hull.hp, 3);
 	}
 
 	[Fact]
@@ -255,6 +283,87 @@ public class FightTests
 		target.isSurviveMode = true;
 		target.AddDamage(1000, attacker);
 		Assert.Equal((1f, 0f), (target.hp, target.shield));
+	}
+
+	// The five skill actions as SkillController runs them from the skill bundle's prefabs: each changes its
+	// owner's damage system, or what the owner's hits do, only while its skill plays.
+	[Fact]
+	public void Skills_ArmorAndBreakerScaleTheirShareOfAHit_BioAndShieldRefillUpToTheMax_ToxicWearsDownWhatWasHit_AllEndWithTheirTime()
+	{
+		GameWorld.New();
+		var collection = AssetBundles.AssetBundleManager.LoadAssetAsync("preset/skill", "skill", typeof(SkillCollection));
+		GameWorld.RunUntil(() => collection.IsDone());
+		new GameObject("Managers").AddComponent<uManager_script>().skillCollection = collection.GetAsset<SkillCollection>();
+		damage_system_script Mech(string name, float hp, float shield)
+		{
+			var mech = new GameObject(name).AddComponent<damage_system_script>();
+			mech.maxHp = hp; mech.maxShield = shield;
+			mech.Init();
+			return mech;
+		}
+		var player = Mech("Player", 1000, 100);
+		var manager = player.gameObject.AddComponent<SkillManager>();
+		var enemy = Mech("Enemy", 100, 50);
+		var bystander = Mech("Bystander", 100, 0);
+		PlayerLoop.RunFrame(1f / 30f);
+		SkillController Start(SpecialActionList id)
+		{
+			var skill = new GameObject(id.ToString()).AddComponent<SkillController>();
+			skill.manager = manager;
+			skill.skillId = id;
+			skill.StartSkill();
+			return skill;
+		}
+		void RunOut(SkillController skill)
+		{
+			PlayerLoop.Run(skill.timeLeft + 0.1f);
+			Assert.False(skill.skillPlaying);
+		}
+
+		// Armor lv2 (x0.3): the shield takes its part in full, the hull 30% of the rest.
+		var armor = Start(SpecialActionList.armor_lv2);
+		player.AddDamage(160, enemy.gameObject);
+		Assert.Equal((982f, 0f), (player.hp, player.shield));
+		RunOut(armor);
+		player.AddDamage(100, enemy.gameObject);
+		Assert.Equal(882f, player.hp);
+
+		// Bio lv1 (20/s) and Shield lv1 (15/s) for 10 s: both stop at the max, and refill nothing once their time is up.
+		var bio = Start(SpecialActionList.bio_lv1);
+		var recharge = Start(SpecialActionList.shield_lv1);
+		PlayerLoop.Run(2);
+		Assert.InRange(player.hp, 921f, 923f);
+		Assert.InRange(player.shield, 29f, 31f);
+		RunOut(bio);
+		RunOut(recharge);
+		Assert.Equal((1000f, 100f), (player.hp, player.shield));
+		player.hp = 500; player.shield = 0;
+		PlayerLoop.Run(1);
+		Assert.Equal((500f, 0f), (player.hp, player.shield));
+
+		// Shield breaker lv1 (x2): the player's hits take twice from a shield; what the shield could not
+		// hold goes to the hull at its own size.
+		var breaker = Start(SpecialActionList.shieldBreaker_lv1);
+		enemy.AddDamage(10, player.gameObject);
+		Assert.Equal(30f, enemy.shield);
+		enemy.AddDamage(40, player.gameObject);
+		Assert.Equal((75f, 0f), (enemy.hp, enemy.shield));
+		RunOut(breaker);
+		enemy.Recovery();
+		enemy.AddDamage(10, player.gameObject);
+		Assert.Equal(40f, enemy.shield);
+
+		// Toxic lv1 (4/s): a target the player hit keeps losing hull, one it did not hit does not.
+		var toxic = Start(SpecialActionList.toxic_lv1);
+		enemy.AddDamage(40, player.gameObject);
+		bystander.AddDamage(10, enemy.gameObject);
+		PlayerLoop.Run(2);
+		Assert.InRange(enemy.hp, 91f, 93f);
+		Assert.Equal(90f, bystander.hp);
+		RunOut(toxic);
+		float left = enemy.hp;
+		PlayerLoop.Run(1);
+		Assert.Equal(left, enemy.hp);
 	}
 
 	[Fact]
