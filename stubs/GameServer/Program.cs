@@ -15,10 +15,8 @@ public static class GameServerRoutes
 	public const string RegisterDevice = "/api/registerdevice";       // – → _FilterRegDeviceKey
 	public const string CreateUser = "/api/createuser";               // RequestCreateUserFrom → _FilterRegCreateUser
 	public const string UserData = "/api/userdata";                   // – → _FilterUserData (+ _FilterMasterData)
-	public const string MasterData = "/api/masterdata";               // RequestMasterDataForm → _FilterMasterData
 	public const string BuyPart = "/api/buypart";                     // buyPartFrom → _buyPartResponse
 	public const string SetPart = "/api/setpart";                     // setPartFrom → _setPartResponse
-	public const string BuyCredit = "/api/buycredit";                 // buyCreditFrom → _buyCreditResponse
 	public const string ChangeName = "/api/changename";               // changeNameFrom → _changeNameResponse
 	public const string ChangeIcon = "/api/changeicon";               // changeIconFrom → _changeIconResponse
 	public const string NoticeIdList = "/api/noticeidlist";           // noticeIdFrom → _noticeIdResponse
@@ -33,7 +31,7 @@ public static class GameServerRoutes
 	public const string EndMultiQuest = "/api/endmultiquest";         // MultiQuestEndFrom → _EndMultiQuestResponse
 	public const string PurchaseValidate = "/api/purchasevalidate";   // PurchaseValidateFrom → PendingValidationResult
 
-	public static readonly string[] All = { RegisterDevice, CreateUser, UserData, MasterData, BuyPart, SetPart, BuyCredit,
+	public static readonly string[] All = { RegisterDevice, CreateUser, UserData, BuyPart, SetPart,
 		ChangeName, ChangeIcon, NoticeIdList, RegisterAccount, TransferGameData, ChangePass, BeginQuest, MissionUpdateQuest,
 		EndQuest, ReturnGarageQuest, MultiQuest, EndMultiQuest, PurchaseValidate };
 }
@@ -240,8 +238,6 @@ public class GameServerHost
 				State.Devices[key] = 0;
 				return new JsonObject { ["deviceKey"] = key };
 			}
-			case GameServerRoutes.MasterData:
-				return MasterAnswer(q, new JsonObject());
 			case GameServerRoutes.CreateUser:
 				return CreateUserAnswer(q);
 		}
@@ -260,14 +256,6 @@ public class GameServerHost
 		{
 			case GameServerRoutes.BuyPart: return BuyPartAnswer(u, I(q, "goodsId"));
 			case GameServerRoutes.SetPart: return SetPartAnswer(u, I(q, "partsId"), I(q, "weaponType"));
-			case GameServerRoutes.BuyCredit:
-			{
-				var goods = Table("mst_shop_credit").FirstOrDefault(g => L(g, "goodsId") == L(q, "goodsId")) ?? throw new Fail(202);
-				if (u.Diamond < I(goods, "price")) throw new Fail(206);
-				u.Diamond -= I(goods, "price");
-				u.Credit += I(goods, "distCnt");
-				return new JsonObject { ["afterCredit"] = u.Credit, ["afterDiamond"] = u.Diamond };
-			}
 			case GameServerRoutes.ChangeName:
 			{
 				string name = S(q, "playerName")?.Trim();

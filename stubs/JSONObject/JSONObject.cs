@@ -6,7 +6,7 @@ using System.Text;
 
 public class JSONObject
 {
-	public enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL, BAKED }
+	public enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL }
 
 	public Type type = Type.NULL;
 	public List<JSONObject> list;
@@ -19,12 +19,6 @@ public class JSONObject
 
 	public float f { get { return (float)n; } }
 	public int Count { get { return list == null ? -1 : list.Count; } }
-	public bool IsNumber { get { return type == Type.NUMBER; } }
-	public bool IsNull { get { return type == Type.NULL; } }
-	public bool IsString { get { return type == Type.STRING; } }
-	public bool IsBool { get { return type == Type.BOOL; } }
-	public bool IsArray { get { return type == Type.ARRAY; } }
-	public bool IsObject { get { return type == Type.OBJECT || type == Type.BAKED; } }
 
 	public static JSONObject nullJO { get { return Create(Type.NULL); } }
 	public static JSONObject obj { get { return Create(Type.OBJECT); } }
@@ -34,10 +28,8 @@ public class JSONObject
 	public JSONObject(Type t) { SetType(t); }
 	public JSONObject(string str, int maxDepth = -2, bool storeExcessLevels = false, bool strict = false) { Parse(str); }
 
-	public static JSONObject Create() { return new JSONObject(); }
 	public static JSONObject Create(Type t) { return new JSONObject(t); }
 	public static JSONObject Create(bool val) { return new JSONObject { type = Type.BOOL, b = val }; }
-	public static JSONObject Create(float val) { return Create((double)val); }
 	public static JSONObject Create(double val) { return new JSONObject { type = Type.NUMBER, n = val, i = (long)val }; }
 	public static JSONObject Create(int val) { return Create((long)val); }
 	public static JSONObject Create(long val) { return new JSONObject { type = Type.NUMBER, n = val, i = val, useInt = true }; }
@@ -58,7 +50,6 @@ public class JSONObject
 	}
 
 	public void AddField(string name, bool val) { AddField(name, Create(val)); }
-	public void AddField(string name, float val) { AddField(name, Create(val)); }
 	public void AddField(string name, int val) { AddField(name, Create(val)); }
 	public void AddField(string name, long val) { AddField(name, Create(val)); }
 	public void AddField(string name, string val) { AddField(name, CreateStringObject(val)); }
@@ -70,8 +61,6 @@ public class JSONObject
 	}
 
 	public void SetField(string name, string val) { SetField(name, CreateStringObject(val)); }
-	public void SetField(string name, bool val) { SetField(name, Create(val)); }
-	public void SetField(string name, float val) { SetField(name, Create(val)); }
 	public void SetField(string name, int val) { SetField(name, Create(val)); }
 	public void SetField(string name, long val) { SetField(name, Create(val)); }
 	public void SetField(string name, JSONObject obj)
@@ -85,7 +74,6 @@ public class JSONObject
 		int idx = type == Type.OBJECT && keys != null ? keys.IndexOf(name) : -1;
 		return idx >= 0 ? list[idx] : null;
 	}
-	public bool HasField(string name) { return GetField(name) != null; }
 
 	public JSONObject this[int index]
 	{
@@ -100,19 +88,17 @@ public class JSONObject
 
 	public void Clear() { type = Type.NULL; list = null; keys = null; str = null; n = 0; i = 0; b = false; useInt = false; }
 
-	public override string ToString() { return Print(); }
-	public string Print(bool pretty = false)
+	public override string ToString()
 	{
 		var sb = new StringBuilder();
-		Print(sb, pretty, 0);
+		Print(sb);
 		return sb.ToString();
 	}
 
-	void Print(StringBuilder sb, bool pretty, int depth)
+	void Print(StringBuilder sb)
 	{
 		switch (type)
 		{
-			case Type.BAKED: sb.Append(str); break;
 			case Type.STRING: Quote(sb, str); break;
 			case Type.BOOL: sb.Append(b ? "true" : "false"); break;
 			case Type.NULL: sb.Append("null"); break;
@@ -128,11 +114,9 @@ public class JSONObject
 				for (int k = 0; k < list.Count; k++)
 				{
 					if (k > 0) sb.Append(',');
-					if (pretty) sb.Append('\n').Append('\t', depth + 1);
-					if (isObj) { Quote(sb, keys[k]); sb.Append(pretty ? ": " : ":"); }
-					(list[k] ?? nullJO).Print(sb, pretty, depth + 1);
+					if (isObj) { Quote(sb, keys[k]); sb.Append(':'); }
+					(list[k] ?? nullJO).Print(sb);
 				}
-				if (pretty && list.Count > 0) sb.Append('\n').Append('\t', depth);
 				sb.Append(isObj ? '}' : ']');
 				break;
 		}

@@ -5,11 +5,10 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
+public enum PhotonTargets { All, Others, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
 
-public enum DisconnectCause { None, ExceptionOnConnect, Exception, DisconnectByServerTimeout, DisconnectByClientTimeout, DisconnectByServerLogic, InternalReceiveException }
+public enum DisconnectCause { }
 
 [AttributeUsage(AttributeTargets.Method)]
 public class PunRPC : Attribute { }
@@ -20,22 +19,12 @@ public class PhotonPlayer
 {
 	public readonly int ID;
 	public readonly bool IsLocal;
-	public string NickName = "";
-	public string UserId;
-	public ExitGames.Client.Photon.Hashtable CustomProperties = new ExitGames.Client.Photon.Hashtable();
-	public PhotonPlayer(bool isLocal, int actorID, string name) { IsLocal = isLocal; ID = actorID; NickName = name; }
+	public PhotonPlayer(bool isLocal, int actorID) { IsLocal = isLocal; ID = actorID; }
 	public bool IsMasterClient { get { return PhotonNetwork.inRoom && PhotonNetwork.masterClient == this; } }
 	public static PhotonPlayer Find(int id) { return PhotonNetwork.playerList.FirstOrDefault(p => p.ID == id); }
-	public override string ToString() { return "#" + ID.ToString("00") + " '" + NickName + "'"; }
 }
 
-public struct PhotonMessageInfo
-{
-	public readonly PhotonPlayer sender;
-	public readonly PhotonView photonView;
-	public readonly double timestamp;
-	public PhotonMessageInfo(PhotonPlayer player, int timestamp, PhotonView view) { sender = player; this.timestamp = timestamp / 1000.0; photonView = view; }
-}
+public struct PhotonMessageInfo { }
 
 public class PhotonStream
 {
@@ -44,193 +33,99 @@ public class PhotonStream
 	int pos;
 	public PhotonStream(bool write, object[] incomingData) { this.write = write; data = incomingData == null ? new List<object>() : new List<object>(incomingData); }
 	public bool isWriting { get { return write; } }
-	public bool isReading { get { return !write; } }
-	public int Count { get { return data.Count; } }
 	public void SendNext(object obj) { if (write) data.Add(obj); else Debug.LogError("Error: you cannot write/send to a reading stream!"); }
 	public object ReceiveNext() { if (write) { Debug.LogError("Error: you cannot read this stream that you are writing!"); return null; } return data[pos++]; }
-	public object PeekNext() { return write ? null : data[pos]; }
-	public object[] ToArray() { return data.ToArray(); }
-	public void Serialize<T>(ref T value) { if (write) data.Add(value); else if (data.Count > pos) value = (T)data[pos++]; }
-}
-
-namespace ExitGames.Client.Photon
-{
-	public class Hashtable : Dictionary<object, object>
-	{
-		public new object this[object key] { get { object v; TryGetValue(key, out v); return v; } set { base[key] = value; } }
-	}
 }
 
 public class AuthenticationValues
 {
-	public string UserId;
-	public AuthenticationValues() { }
-	public AuthenticationValues(string userId) { UserId = userId; }
+	public AuthenticationValues(string userId) { }
 }
-
-public enum LobbyType : byte { Default = 0, SqlLobby = 2, AsyncRandomLobby = 3 }
 
 public class TypedLobby
 {
-	public string Name;
-	public LobbyType Type;
 	public static readonly TypedLobby Default = new TypedLobby();
-	public TypedLobby() { Name = string.Empty; }
-	public TypedLobby(string name, LobbyType type) { Name = name; Type = type; }
 }
 
 public class RoomOptions
 {
 	public byte MaxPlayers;
-	public bool IsVisible = true;
-	public bool IsOpen = true;
-	public ExitGames.Client.Photon.Hashtable CustomRoomProperties;
-}
-
-public class RoomInfo
-{
-	public string Name { get; protected set; }
-	public int PlayerCount { get; protected set; }
-	public byte MaxPlayers { get; set; }
-	public bool IsOpen { get; set; }
-	public bool IsVisible { get; set; }
-	public ExitGames.Client.Photon.Hashtable CustomProperties { get; protected set; }
-}
-
-public class Room : RoomInfo
-{
-	public Room(string roomName, RoomOptions options)
-	{
-		options = options ?? new RoomOptions();
-		Name = roomName; MaxPlayers = options.MaxPlayers; IsOpen = options.IsOpen; IsVisible = options.IsVisible;
-		CustomProperties = options.CustomRoomProperties ?? new ExitGames.Client.Photon.Hashtable();
-		PlayerCount = 1;
-	}
-	public void SetCustomProperties(ExitGames.Client.Photon.Hashtable props) { foreach (var kv in props) CustomProperties[kv.Key] = kv.Value; }
 }
 
 public static class PhotonNetwork
 {
-	public const string versionPUN = "1.90";
 	public const int MAX_VIEW_IDS = 1000;
 	static bool _offline;
-	static Room _room;
-	static bool _lobby;
-	static readonly PhotonPlayer _local = new PhotonPlayer(true, 1, "");
+	static bool _inRoom;
+	static readonly PhotonPlayer _local = new PhotonPlayer(true, 1);
 	static readonly Dictionary<int, PhotonView> views = new Dictionary<int, PhotonView>();
 	static readonly HashSet<GameObject> instantiated = new HashSet<GameObject>();
 	static int lastViewSubId, lastSceneViewSubId, instantiationId;
 
-	public static string gameVersion;
 	public static bool isMessageQueueRunning = true;
-	public static int sendRate = 20;
 	public static int sendRateOnSerialize = 10;
-	public static bool automaticallySyncScene;
-	public static bool autoCleanUpPlayerObjects = true;
 	public static AuthenticationValues AuthValues;
 
-	public static bool offlineMode
-	{
-		get { return _offline; }
-		set
-		{
-			if (value == _offline) return;
-			_offline = value;
-			if (value) SendMonoMessage("OnConnectedToMaster");
-			else { _room = null; _lobby = false; }
-		}
-	}
 	public static bool connected { get { return _offline; } }
-	public static bool connectedAndReady { get { return _offline; } }
-	public static bool inRoom { get { return _room != null; } }
-	public static bool insideLobby { get { return _lobby; } }
-	public static Room room { get { return _room; } }
+	public static bool inRoom { get { return _inRoom; } }
 	public static PhotonPlayer player { get { return _local; } }
 	public static PhotonPlayer masterClient { get { return _offline ? _local : null; } }
 	public static bool isMasterClient { get { return _offline; } }
-	public static PhotonPlayer[] playerList { get { return _room != null ? new[] { _local } : new PhotonPlayer[0]; } }
-	public static PhotonPlayer[] otherPlayers { get { return new PhotonPlayer[0]; } }
-	public static string playerName { get { return _local.NickName; } set { _local.NickName = value; } }
-	public static RoomInfo[] GetRoomList() { return new RoomInfo[0]; }
+	public static PhotonPlayer[] playerList { get { return _inRoom ? new[] { _local } : new PhotonPlayer[0]; } }
 
 	public static bool ConnectUsingSettings(string gameVersion)
 	{
-		PhotonNetwork.gameVersion = gameVersion;
-		if (!_offline) offlineMode = true;
+		if (!_offline) { _offline = true; SendMonoMessage("OnConnectedToMaster"); }
 		return true;
 	}
 
-	public static bool JoinLobby() { return JoinLobby(null); }
-	public static bool JoinLobby(TypedLobby typedLobby)
+	public static bool JoinLobby()
 	{
-		if (!connected || _room != null) return false;
-		_lobby = true;
+		if (!connected || _inRoom) return false;
 		SendMonoMessage("OnJoinedLobby");
 		return true;
 	}
 
-	public static bool JoinRandomRoom() { return EnterRoom("offline room", null); }
-	public static bool JoinRandomRoom(ExitGames.Client.Photon.Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers) { return EnterRoom("offline room", null); }
-	public static bool JoinRoom(string roomName) { return EnterRoom(roomName, null); }
-	public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) { return EnterRoom(roomName, roomOptions); }
-	public static bool CreateRoom(string roomName) { return EnterRoom(roomName, null); }
-	public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) { return EnterRoom(roomName, roomOptions); }
+	public static bool JoinRandomRoom() { return EnterRoom(); }
+	public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby) { return EnterRoom(); }
 
-	// As PUN's offline room: every join or create enters at once and sends OnCreatedRoom then OnJoinedRoom.
-	static bool EnterRoom(string name, RoomOptions options)
+	// As PUN's offline room: every join or create enters at once and sends OnJoinedRoom.
+	static bool EnterRoom()
 	{
 		if (!connected) { Debug.LogError("JoinRoom failed. Client is not on Master Server or not yet ready to call operations. Wait for callback: OnJoinedLobby or OnConnectedToMaster."); return false; }
-		if (_room != null) { Debug.LogError("Join/CreateRoom failed. In offline mode you still have to leave a room to enter another."); return false; }
-		_room = new Room(string.IsNullOrEmpty(name) ? Guid.NewGuid().ToString() : name, options);
-		_lobby = false;
-		if (AuthValues != null) _local.UserId = AuthValues.UserId;
-		SendMonoMessage("OnCreatedRoom");
+		if (_inRoom) { Debug.LogError("Join/CreateRoom failed. In offline mode you still have to leave a room to enter another."); return false; }
+		_inRoom = true;
 		SendMonoMessage("OnJoinedRoom");
-		return true;
-	}
-
-	public static bool LeaveRoom()
-	{
-		if (_room == null) return false;
-		LeftRoomCleanup();
-		SendMonoMessage("OnLeftRoom");
 		return true;
 	}
 
 	public static void Disconnect()
 	{
 		if (!_offline) return;
-		if (_room != null) LeftRoomCleanup();
+		if (_inRoom)
+		{
+			_inRoom = false;
+			foreach (var go in instantiated.ToList()) if (go != null) Destroy(go);
+			instantiated.Clear();
+			views.Clear();
+			lastViewSubId = lastSceneViewSubId = 0;
+		}
 		_offline = false;
-		_lobby = false;
 		SendMonoMessage("OnDisconnectedFromPhoton");
 	}
 
-	static void LeftRoomCleanup()
+	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)
 	{
-		_room = null;
-		if (autoCleanUpPlayerObjects)
-			foreach (var go in instantiated.ToList()) if (go != null) Destroy(go);
-		instantiated.Clear();
-		views.Clear();
-		lastViewSubId = lastSceneViewSubId = 0;
-	}
-
-	public static void LoadLevel(string levelName) { SceneManager.LoadScene(levelName); }
-
-	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group) { return Instantiate(prefabName, position, rotation, group, null); }
-	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
-	{
-		if (!connected || _room == null) { Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room. Current connectionStateDetailed: " + (connected ? "ConnectedToMaster" : "PeerCreated")); return null; }
-		return DoInstantiate(prefabName, position, rotation, data, _local.ID);
+		if (!connected || !_inRoom) { Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room. Current connectionStateDetailed: " + (connected ? "ConnectedToMaster" : "PeerCreated")); return null; }
+		return DoInstantiate(prefabName, position, rotation, _local.ID);
 	}
 	public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
 	{
-		if (!connected || _room == null) { Debug.LogError("Failed to InstantiateSceneObject prefab: " + prefabName + ". Client should be in a room."); return null; }
-		return DoInstantiate(prefabName, position, rotation, data, 0);
+		if (!connected || !_inRoom) { Debug.LogError("Failed to InstantiateSceneObject prefab: " + prefabName + ". Client should be in a room."); return null; }
+		return DoInstantiate(prefabName, position, rotation, 0);
 	}
 
-	static GameObject DoInstantiate(string prefabName, Vector3 position, Quaternion rotation, object[] data, int ownerId)
+	static GameObject DoInstantiate(string prefabName, Vector3 position, Quaternion rotation, int ownerId)
 	{
 		var prefab = Resources.Load<GameObject>(prefabName);
 		if (prefab == null) { Debug.LogError("PhotonNetwork error: Could not Instantiate the prefab [" + prefabName + "]. Please verify you have this gameobject in a Resources folder."); return null; }
@@ -239,19 +134,16 @@ public static class PhotonNetwork
 		int instId = ++instantiationId;
 		var ids = new int[prefabViews.Length];
 		for (int i = 0; i < ids.Length; i++) ids[i] = ownerId == 0 ? ++lastSceneViewSubId : ownerId * MAX_VIEW_IDS + ++lastViewSubId;
-		for (int i = 0; i < prefabViews.Length; i++) prefabViews[i].SetInstantiation(ids[i], ownerId, instId, data);
+		for (int i = 0; i < prefabViews.Length; i++) prefabViews[i].SetInstantiation(ids[i], ownerId, instId);
 		GameObject go;
 		try { go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation); }
-		finally { foreach (var v in prefabViews) v.SetInstantiation(0, 0, 0, null); }
+		finally { foreach (var v in prefabViews) v.SetInstantiation(0, 0, 0); }
 		var copies = go.GetComponentsInChildren<PhotonView>(true);
-		for (int i = 0; i < copies.Length && i < ids.Length; i++) { copies[i].SetInstantiation(ids[i], ownerId, instId, data); RegisterView(copies[i]); }
+		for (int i = 0; i < copies.Length && i < ids.Length; i++) { copies[i].SetInstantiation(ids[i], ownerId, instId); RegisterView(copies[i]); }
 		instantiated.Add(go);
-		var info = new PhotonMessageInfo(_local, 0, go.GetComponent<PhotonView>());
-		foreach (var mb in go.GetComponents<MonoBehaviour>()) Invoke(mb, "OnPhotonInstantiate", new object[] { info }, false);
 		return go;
 	}
 
-	public static void Destroy(PhotonView targetView) { if (targetView != null) Destroy(targetView.gameObject); }
 	public static void Destroy(GameObject targetGo)
 	{
 		if (targetGo == null) return;
@@ -276,14 +168,13 @@ public static class PhotonNetwork
 	internal static void RPC(PhotonView view, string methodName, PhotonTargets target, object[] parameters)
 	{
 		if (!connected) { Debug.LogError("Cannot send messages when not connected. Either connect to Photon OR use offline mode!"); return; }
-		if (_room == null) { Debug.LogWarning("RPCs can only be sent in rooms. Call of \"" + methodName + "\" gets executed locally only, if at all."); return; }
+		if (!_inRoom) { Debug.LogWarning("RPCs can only be sent in rooms. Call of \"" + methodName + "\" gets executed locally only, if at all."); return; }
 		if (target == PhotonTargets.Others || target == PhotonTargets.OthersBuffered) return;
 		ExecuteRpc(view, methodName, parameters ?? new object[0]);
 	}
 
 	static void ExecuteRpc(PhotonView view, string methodName, object[] args)
 	{
-		var info = new PhotonMessageInfo(_local, 0, view);
 		int found = 0, invoked = 0;
 		foreach (var mb in view.GetComponents<MonoBehaviour>())
 		{
@@ -295,7 +186,7 @@ public static class PhotonNetwork
 				var ps = m.GetParameters();
 				object[] call = null;
 				if (ps.Length == args.Length && TypesMatch(ps, args)) call = args;
-				else if (ps.Length == args.Length + 1 && ps[ps.Length - 1].ParameterType == typeof(PhotonMessageInfo) && TypesMatch(ps, args)) call = args.Concat(new object[] { info }).ToArray();
+				else if (ps.Length == args.Length + 1 && ps[ps.Length - 1].ParameterType == typeof(PhotonMessageInfo) && TypesMatch(ps, args)) call = args.Concat(new object[] { new PhotonMessageInfo() }).ToArray();
 				else if (ps.Length == 1 && ps[0].ParameterType.IsArray) call = new object[] { args };
 				if (call == null) continue;
 				invoked++;
@@ -323,10 +214,10 @@ public static class PhotonNetwork
 	static void SendMonoMessage(string methodName, params object[] args)
 	{
 		foreach (var mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
-			if (mb != null) Invoke(mb, methodName, args, true);
+			if (mb != null) Invoke(mb, methodName, args);
 	}
 
-	static void Invoke(MonoBehaviour mb, string methodName, object[] args, bool catchErrors)
+	static void Invoke(MonoBehaviour mb, string methodName, object[] args)
 	{
 		for (var t = mb.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 			foreach (var m in t.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
@@ -336,7 +227,7 @@ public static class PhotonNetwork
 				bool fits = ps.Length == 0 || (ps.Length == args.Length && TypesMatch(ps, args));
 				if (!fits) continue;
 				try { m.Invoke(mb, ps.Length == 0 ? null : args); }
-				catch (TargetInvocationException e) { if (catchErrors) Debug.LogError(e.InnerException.ToString()); else ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+				catch (TargetInvocationException e) { Debug.LogError(e.InnerException.ToString()); }
 				return;
 			}
 	}
@@ -351,23 +242,15 @@ namespace Photon
 
 	public class PunBehaviour : MonoBehaviour
 	{
-		public virtual void OnConnectedToPhoton() { }
 		public virtual void OnConnectedToMaster() { }
 		public virtual void OnJoinedLobby() { }
-		public virtual void OnLeftLobby() { }
-		public virtual void OnCreatedRoom() { }
 		public virtual void OnJoinedRoom() { }
-		public virtual void OnLeftRoom() { }
 		public virtual void OnPhotonCreateRoomFailed(object[] codeAndMsg) { }
 		public virtual void OnPhotonJoinRoomFailed(object[] codeAndMsg) { }
 		public virtual void OnPhotonRandomJoinFailed(object[] codeAndMsg) { }
 		public virtual void OnDisconnectedFromPhoton() { }
 		public virtual void OnConnectionFail(DisconnectCause cause) { }
 		public virtual void OnFailedToConnectToPhoton(DisconnectCause cause) { }
-		public virtual void OnMasterClientSwitched(PhotonPlayer newMasterClient) { }
-		public virtual void OnPhotonPlayerConnected(PhotonPlayer newPlayer) { }
-		public virtual void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer) { }
-		public virtual void OnPhotonInstantiate(PhotonMessageInfo info) { }
 	}
 }
 
@@ -376,23 +259,20 @@ public class PhotonView : Photon.MonoBehaviour
 	[SerializeField] int viewIdField;
 	[SerializeField] int ownerIdField;
 	[SerializeField] int instantiationIdField;
-	object[] instantiationDataField;
 
 	public int viewID
 	{
 		get { return viewIdField; }
 		set { if (viewIdField != 0) PhotonNetwork.UnregisterView(this); viewIdField = value; if (value != 0) PhotonNetwork.RegisterView(this); }
 	}
-	public int ownerId { get { return ownerIdField; } set { ownerIdField = value; } }
 	public int CreatorActorNr { get { return viewIdField / PhotonNetwork.MAX_VIEW_IDS; } }
 	public int instantiationId { get { return instantiationIdField; } }
-	public object[] instantiationData { get { return instantiationDataField; } }
 	public bool isSceneView { get { return CreatorActorNr == 0; } }
 	public PhotonPlayer owner { get { return PhotonPlayer.Find(ownerIdField); } }
 	public bool isOwnerActive { get { return ownerIdField != 0 && owner != null; } }
 	public bool isMine { get { return ownerIdField == PhotonNetwork.player.ID || (!isOwnerActive && PhotonNetwork.isMasterClient); } }
 
-	internal void SetInstantiation(int id, int owner, int instId, object[] data) { viewIdField = id; ownerIdField = owner; instantiationIdField = instId; instantiationDataField = data; }
+	internal void SetInstantiation(int id, int owner, int instId) { viewIdField = id; ownerIdField = owner; instantiationIdField = instId; }
 
 	void Awake() { if (viewIdField != 0) PhotonNetwork.RegisterView(this); }
 	void OnDestroy() { PhotonNetwork.UnregisterView(this); }
@@ -400,8 +280,6 @@ public class PhotonView : Photon.MonoBehaviour
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters) { PhotonNetwork.RPC(this, methodName, target, parameters); }
 
 	public static PhotonView Find(int viewID) { return PhotonNetwork.GetView(viewID); }
-	public static PhotonView Get(Component component) { return component.GetComponent<PhotonView>(); }
-	public static PhotonView Get(GameObject gameObj) { return gameObj.GetComponent<PhotonView>(); }
 
 	public override string ToString() { return "View " + viewIdField + " on " + (gameObject != null ? gameObject.name : "GO==null") + (isSceneView ? " (scene)" : ""); }
 }

@@ -4,15 +4,11 @@ using System.Linq;
 
 namespace UnityEngine.Analytics
 {
-	public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
-
 	public static class Analytics
 	{
-		public static AnalyticsResult CustomEvent(string customEventName) { return CustomEvent(customEventName, null); }
-		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+		public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
 		{
 			Debug.Log("Analytics: " + customEventName + " {" + (eventData == null ? "" : string.Join(",", eventData.Select(kv => kv.Key + "=" + kv.Value))) + "}");
-			return AnalyticsResult.Ok;
 		}
 	}
 }

@@ -20,11 +20,8 @@ namespace UnityEngine
 	{
 		internal string m_Name;
 		internal int m_Hash;
-		internal float m_Start;
 		public int fullPathHash => m_Name == null ? m_Hash : Animator.StringToHash(FullPath(m_Name));
 		public int shortNameHash => m_Name == null ? m_Hash : Animator.StringToHash(ShortName(m_Name));
-		public float length => 1f;
-		public float normalizedTime => (Time.time - m_Start) / length;
 		public bool IsName(string name) => m_Name != null && (name == FullPath(m_Name) || name == ShortName(m_Name));
 		static string FullPath(string n) => n.Contains('.') ? n : "Base Layer." + n;
 		static string ShortName(string n) => n.Substring(n.IndexOf('.') + 1);
@@ -37,7 +34,6 @@ namespace UnityEngine
 	public class StateMachineBehaviour : ScriptableObject
 	{
 		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 		public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 	}
@@ -48,7 +44,6 @@ namespace UnityEngine
 		static uint[] crcTable;
 
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-		public float speed { get; set; } = 1f;
 		public List<AnimatorControllerParameter> parameters = new List<AnimatorControllerParameter>();
 		public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
 		public List<float> layerWeights = new List<float> { 1f };
@@ -86,17 +81,13 @@ namespace UnityEngine
 		public void SetBool(int id, bool value) => Param(id, AnimatorControllerParameterType.Bool, true).defaultBool = value;
 		public void SetTrigger(string name) => SetTrigger(StringToHash(name));
 		public void SetTrigger(int id) => Param(id, AnimatorControllerParameterType.Trigger, true).defaultBool = true;
-		public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
-		public void ResetTrigger(int id) => Param(id, AnimatorControllerParameterType.Trigger, true).defaultBool = false;
 		public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
 		public void SetFloat(int id, float value) => Param(id, AnimatorControllerParameterType.Float, true).defaultFloat = value;
 		public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
 		public void SetInteger(int id, int value) => Param(id, AnimatorControllerParameterType.Int, true).defaultInt = value;
-		public bool GetBool(string name) => GetBool(StringToHash(name));
 		public bool GetBool(int id) => Param(id, 0, false)?.defaultBool ?? false;
 		public float GetFloat(string name) => GetFloat(StringToHash(name));
 		public float GetFloat(int id) => Param(id, 0, false)?.defaultFloat ?? 0f;
-		public int GetInteger(string name) => GetInteger(StringToHash(name));
 		public int GetInteger(int id) => Param(id, 0, false)?.defaultInt ?? 0;
 
 		public int parameterCount => parameters.Count;
@@ -108,11 +99,9 @@ namespace UnityEngine
 			while (layerWeights.Count <= layerIndex) layerWeights.Add(0f);
 			layerWeights[layerIndex] = weight;
 		}
-		public float GetLayerWeight(int layerIndex) => layerIndex < layerWeights.Count ? layerWeights[layerIndex] : 0f;
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => state;
 
-		public void Play(string stateName, int layer = -1) => SetState(stateName);
 		public void Play(int stateNameHash, int layer = -1)
 		{
 			string name;
@@ -127,7 +116,7 @@ namespace UnityEngine
 			var old = state;
 			if (old.m_Hash == hash && old.m_Name == name) return;
 			if (old.m_Name != null || old.m_Hash != 0) foreach (var b in behaviours) if (b) b.OnStateExit(this, old, 0);
-			state = new AnimatorStateInfo { m_Name = name, m_Hash = hash, m_Start = Time.time };
+			state = new AnimatorStateInfo { m_Name = name, m_Hash = hash };
 			foreach (var b in behaviours) if (b) b.OnStateEnter(this, state, 0);
 		}
 	}

@@ -4,7 +4,7 @@ using UnityEngine.Audio;
 
 namespace UnityEngine
 {
-	public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
+	public enum FFTWindow { BlackmanHarris }
 
 	public class AudioClip : Object
 	{
@@ -45,10 +45,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-	public class AudioMixerGroup : Object
-	{
-		public AudioMixer audioMixer { get; set; }
-	}
+	public class AudioMixerGroup : Object { }
 
 	public class AudioMixerSnapshot : Object
 	{

@@ -13,11 +13,9 @@ namespace UnityEngine
 
 		public GameObject gameObject => m_GameObject;
 		public Transform transform => m_GameObject.transform;
-		public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
 		public bool CompareTag(string tag) => m_GameObject.CompareTag(tag);
 
 		public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-		public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
 		public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>();
 		public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>();
@@ -80,10 +78,7 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine) => PlayerLoop.StartCoroutine(this, routine);
 		public void StopCoroutine(Coroutine routine) { if (routine != null) PlayerLoop.StopCoroutines(this, routine); }
-		public void StopCoroutine(IEnumerator routine) { if (routine != null) PlayerLoop.StopCoroutines(this, routine); }
-		public void StopAllCoroutines() => PlayerLoop.StopCoroutines(this, null);
 
-		public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, 0f);
 		public void InvokeRepeating(string methodName, float time, float repeatRate) =>
 			PlayerLoop.s_Invokes.Add(new PlayerLoop.Invocation { owner = this, method = methodName, time = Time.time + time, repeat = repeatRate });
 

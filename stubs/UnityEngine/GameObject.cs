@@ -58,8 +58,7 @@ namespace UnityEngine
 		public Component AddComponent(Type componentType)
 		{
 			foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (t != null && GetComponent(t) == null) AddComponent(t);
+				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			if (typeof(Transform).IsAssignableFrom(componentType))
 				return transform.GetType() == componentType ? null : ReplaceTransform(componentType);
 			var c = (Component)Activator.CreateInstance(componentType, true);

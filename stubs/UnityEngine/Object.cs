@@ -85,7 +85,6 @@ namespace UnityEngine
 			go.m_Scene = SceneManagement.SceneManager.DontDestroyHandle;
 		}
 
-		public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 		public static T[] FindObjectsOfType<T>() where T : Object => All<T>().Where(Active).ToArray();
 
 		static bool Active(Object o) => o is GameObject g ? g.activeInHierarchy : o is Component c && c.gameObject.activeInHierarchy;

@@ -21,7 +21,7 @@ namespace UnityEngine
 				int count = (int)due;
 				s_Due[ps] = due - count;
 				if (count == 0 || !Physics.Raycast(ps.transform.position, ps.transform.forward, out RaycastHit hit, Mathf.Infinity, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore)) continue;
-				for (int i = 0; i < count; i++) ps.collisionEvents.Add(new ParticleCollisionEvent(hit.point, hit.normal, ps.transform.forward, hit.collider));
+				for (int i = 0; i < count; i++) ps.collisionEvents.Add(new ParticleCollisionEvent(hit.point, hit.normal, hit.collider));
 				ps.gameObject.SendMessage("OnParticleCollision", hit.collider.gameObject, SendMessageOptions.DontRequireReceiver);
 			}
 		}

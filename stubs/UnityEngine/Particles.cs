@@ -5,15 +5,14 @@ namespace UnityEngine
 {
 	public struct ParticleCollisionEvent
 	{
-		internal Vector3 m_Intersection, m_Normal, m_Velocity;
+		internal Vector3 m_Intersection, m_Normal;
 		internal Component m_ColliderComponent;
-		internal ParticleCollisionEvent(Vector3 intersection, Vector3 normal, Vector3 velocity, Component colliderComponent)
+		internal ParticleCollisionEvent(Vector3 intersection, Vector3 normal, Component colliderComponent)
 		{
-			m_Intersection = intersection; m_Normal = normal; m_Velocity = velocity; m_ColliderComponent = colliderComponent;
+			m_Intersection = intersection; m_Normal = normal; m_ColliderComponent = colliderComponent;
 		}
 		public Vector3 intersection => m_Intersection;
 		public Vector3 normal => m_Normal;
-		public Vector3 velocity => m_Velocity;
 		public Component colliderComponent => m_ColliderComponent;
 	}
 

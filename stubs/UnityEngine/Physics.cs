@@ -4,15 +4,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { Force = 0, Acceleration = 5 }
 	public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
 
 	[Flags]
-	public enum RigidbodyConstraints
-	{
-		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
-		FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
-	}
+	public enum RigidbodyConstraints { FreezeAll = 126 }
 
 	public class Rigidbody : Component
 	{
@@ -25,16 +21,14 @@ namespace UnityEngine
 		public bool isKinematic { get; set; }
 		public RigidbodyConstraints constraints { get; set; }
 		public Vector3 position { get => transform.position; set => transform.position = value; }
-		Vector3 accel, deltaV, movePos;
+		Vector3 accel, movePos;
 		Quaternion moveRot;
 		bool sleeping, hasMovePos, hasMoveRot;
 
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
 		{
-			if (mode == ForceMode.Force) accel += force / mass;
-			else if (mode == ForceMode.Acceleration) accel += force;
-			else if (mode == ForceMode.Impulse) deltaV += force / mass;
-			else deltaV += force;
+			if (mode == ForceMode.Acceleration) accel += force;
+			else accel += force / mass;
 			sleeping = false;
 		}
 		public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.rotation * force, mode);
@@ -48,7 +42,7 @@ namespace UnityEngine
 		}
 		public void MovePosition(Vector3 position) { movePos = position; hasMovePos = true; }
 		public void MoveRotation(Quaternion rot) { moveRot = rot; hasMoveRot = true; }
-		public void Sleep() { velocity = angularVelocity = accel = deltaV = Vector3.zero; sleeping = true; }
+		public void Sleep() { velocity = angularVelocity = accel = Vector3.zero; sleeping = true; }
 		public void WakeUp() => sleeping = false;
 
 		// Frozen axes (bits 2/4/8 position, 16/32/64 rotation) take their value from keep.
@@ -70,7 +64,7 @@ namespace UnityEngine
 			}
 			else if (!sleeping)
 			{
-				Vector3 v = velocity + accel * dt + deltaV + (useGravity ? Physics.gravity * dt : Vector3.zero);
+				Vector3 v = velocity + accel * dt + (useGravity ? Physics.gravity * dt : Vector3.zero);
 				velocity = v = Freeze(v * Mathf.Clamp01(1f - drag * dt), Vector3.zero, 2);
 				Vector3 w = angularVelocity = Freeze(angularVelocity * Mathf.Clamp01(1f - angularDrag * dt), Vector3.zero, 16);
 				Vector3 p0 = transform.position;
@@ -82,7 +76,7 @@ namespace UnityEngine
 					transform.rotation = r;
 				}
 			}
-			accel = deltaV = Vector3.zero;
+			accel = Vector3.zero;
 			hasMovePos = hasMoveRot = false;
 		}
 	}
@@ -159,42 +153,33 @@ namespace UnityEngine
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get; internal set; }
-		public Rigidbody rigidbody => collider == null ? null : collider.attachedRigidbody;
-		public Transform transform => collider == null ? null : rigidbody != null ? rigidbody.transform : collider.transform;
 	}
 
 	public struct ContactPoint
 	{
-		internal ContactPoint(Vector3 point, Vector3 normal, Collider thisCollider, Collider otherCollider)
-		{ this.point = point; this.normal = normal; this.thisCollider = thisCollider; this.otherCollider = otherCollider; }
-		public Vector3 point { get; }
+		internal ContactPoint(Vector3 normal, Collider otherCollider) { this.normal = normal; this.otherCollider = otherCollider; }
 		public Vector3 normal { get; }
-		public Collider thisCollider { get; }
 		public Collider otherCollider { get; }
 	}
 
 	public class Collision
 	{
-		internal Collision(Collider self, Collider other, Vector3 point, Vector3 normal)
+		internal Collision(Collider other, Vector3 normal)
 		{
-			collider = other; gameObject = other.gameObject; rigidbody = other.attachedRigidbody;
-			transform = rigidbody != null ? rigidbody.transform : other.transform;
-			contacts = new[] { new ContactPoint(point, normal, self, other) };
+			gameObject = other.gameObject;
+			contacts = new[] { new ContactPoint(normal, other) };
 		}
-		public Collider collider { get; }
 		public GameObject gameObject { get; }
-		public Transform transform { get; }
-		public Rigidbody rigidbody { get; }
 		public ContactPoint[] contacts { get; }
 	}
 
 	public static class Physics
 	{
-		public const int IgnoreRaycastLayer = 1 << 2, DefaultRaycastLayers = ~IgnoreRaycastLayer, AllLayers = ~0;
+		public const int IgnoreRaycastLayer = 1 << 2, DefaultRaycastLayers = ~IgnoreRaycastLayer;
 		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 		public static bool queriesHitTriggers { get; set; } = true;
 		const float Skin = 0.01f, Tol = 1e-3f;
-		struct Contact { public bool trigger; public Vector3 point, normal; }
+		struct Contact { public bool trigger; public Vector3 normal; }
 		static Dictionary<(Collider, Collider), Contact> contacts = new Dictionary<(Collider, Collider), Contact>();
 
 		internal static void Reset() { gravity = new Vector3(0f, -9.81f, 0f); queriesHitTriggers = true; contacts.Clear(); }
@@ -323,11 +308,7 @@ namespace UnityEngine
 						else if (dynA) Push(i, n * depth, n);
 						else Push(j, n * -depth, -n);
 					}
-					Shape sb = shapes[j];
-					Vector3 cp = Clamp(shapes[i].c, sb.c - sb.e, sb.c + sb.e);
-					Vector3 d = shapes[i].c - cp;
-					if (sb.r > 0f && d.sqrMagnitude > 0f) cp += d.normalized * sb.r;
-					now[(cols[i], cols[j])] = new Contact { trigger = trigger, point = cp, normal = n };
+					now[(cols[i], cols[j])] = new Contact { trigger = trigger, normal = n };
 				}
 			}
 			var prev = contacts;
@@ -340,8 +321,8 @@ namespace UnityEngine
 		static void Send(Collider a, Collider b, Contact k, string phase)
 		{
 			string msg = (k.trigger ? "OnTrigger" : "OnCollision") + phase;
-			Deliver(a, msg, k.trigger ? b : new Collision(a, b, k.point, k.normal));
-			Deliver(b, msg, k.trigger ? a : new Collision(b, a, k.point, -k.normal));
+			Deliver(a, msg, k.trigger ? b : new Collision(b, k.normal));
+			Deliver(b, msg, k.trigger ? a : new Collision(a, -k.normal));
 		}
 
 		// Sends msg to the MonoBehaviours of self's GameObject and of its Rigidbody's GameObject.

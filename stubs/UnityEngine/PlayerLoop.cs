@@ -15,7 +15,6 @@ namespace UnityEngine
 		internal static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
 		internal static readonly List<Invocation> s_Invokes = new List<Invocation>();
 		static double s_FixedAccum;
-		static int s_FixedStep;
 
 		public static void Run(float seconds, float dt = 1f / 30f)
 		{
@@ -25,19 +24,16 @@ namespace UnityEngine
 		public static void RunFrame(float deltaTime)
 		{
 			Time.BeginFrame(deltaTime);
-			Input.NextFrame();
 			RunStarts();
 			s_FixedAccum += Time.deltaTime;
 			while (Time.fixedDeltaTime > 0f && s_FixedAccum >= Time.fixedDeltaTime - 1e-5)
 			{
 				s_FixedAccum -= Time.fixedDeltaTime;
-				s_FixedStep++;
 				Time.s_FixedTime += Time.fixedDeltaTime;
 				Time.s_InFixed = true;
 				RunStarts();
 				Dispatch("FixedUpdate");
 				Physics.Simulate(Time.fixedDeltaTime);
-				Resume(c => c.m_Wait is WaitForFixedUpdate && c.m_Tick < s_FixedStep);
 				Time.s_InFixed = false;
 			}
 			RunStarts();
@@ -46,7 +42,6 @@ namespace UnityEngine
 			RunInvokes();
 			Resume(Ready);
 			Dispatch("LateUpdate");
-			Resume(c => c.m_Wait is WaitForEndOfFrame);
 			for (int i = 0; i < s_DestroyQueue.Count; i++)
 			{
 				if (s_DestroyQueue[i].time > Time.Now + 1e-6) continue;
@@ -64,7 +59,7 @@ namespace UnityEngine
 			foreach (var c in Component.s_Live.ToArray())
 				if (c is Transform t && t.m_Parent == null) Object.DestroyNow(t.m_GameObject);
 			Component.s_Live.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_DestroyQueue.Clear();
-			s_FixedAccum = 0; s_FixedStep = 0; GameObject.s_CreateInLimbo = false;
+			s_FixedAccum = 0; GameObject.s_CreateInLimbo = false;
 			Time.Reset(); SceneManager.Reset(); PlayerPrefs.Reset(); Resources.Reset(); Input.Reset(); Physics.Reset();
 		}
 
@@ -103,7 +98,6 @@ namespace UnityEngine
 			if (Time.frameCount < c.m_NotBefore) return false;
 			switch (c.m_Wait)
 			{
-				case WaitForEndOfFrame _: case WaitForFixedUpdate _: return false;
 				case WaitForSeconds _: return Time.Now + 1e-6 >= c.m_Until;
 				case Coroutine other: return other.m_Done;
 				case AsyncOperation op: return op.isDone;
@@ -124,17 +118,17 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { m_Owner = owner, m_Root = routine };
+			var co = new Coroutine { m_Owner = owner };
 			co.m_Stack.Push(routine);
 			s_Coroutines.Add(co);
 			Step(co);
 			return co;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, object which)
+		internal static void StopCoroutines(MonoBehaviour owner, Coroutine which)
 		{
 			foreach (var c in s_Coroutines)
-				if (c.m_Owner == owner && (which == null || which == c || which == c.m_Root)) c.m_Done = true;
+				if (c.m_Owner == owner && (which == null || which == c)) c.m_Done = true;
 		}
 
 		// Runs the coroutine to its next yield; nested enumerators run at once, as in Unity.
@@ -153,7 +147,6 @@ namespace UnityEngine
 				object cur = e.Current;
 				if (cur is IEnumerator nested) { co.m_Stack.Push(nested); continue; }
 				co.m_NotBefore = Time.frameCount + 1;
-				co.m_Tick = s_FixedStep;
 				if (cur is WaitForSeconds w) co.m_Until = Time.Now + w.m_Seconds;
 				if (cur is Coroutine other) { if (other.m_Done) cur = null; else other.m_Waiters.Add(co); }
 				co.m_Wait = cur;
@@ -242,8 +235,6 @@ namespace UnityEngine
 	}
 
 	public class YieldInstruction { }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 	public sealed class WaitForSeconds : YieldInstruction
 	{
 		internal float m_Seconds;
@@ -253,11 +244,10 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_Owner;
-		internal IEnumerator m_Root;
 		internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		internal readonly List<Coroutine> m_Waiters = new List<Coroutine>();
 		internal object m_Wait;
-		internal int m_NotBefore, m_Tick;
+		internal int m_NotBefore;
 		internal double m_Until;
 		internal bool m_Done;
 		internal Coroutine() { }
@@ -283,13 +273,6 @@ namespace UnityEngine
 		readonly Func<bool> m_Predicate;
 		public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
 		public override bool keepWaiting => !m_Predicate();
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-		public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-		public override bool keepWaiting => m_Predicate();
 	}
 
 	public class AsyncOperation : YieldInstruction

@@ -82,7 +82,6 @@ namespace UnityEngine
 		public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? ""); }
 		internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
 		public string text { get => new UTF8Encoding(false).GetString(m_Bytes).TrimStart('\uFEFF'); private set => m_Bytes = Encoding.UTF8.GetBytes(value ?? ""); }
-		public byte[] bytes => m_Bytes;
 		public override string ToString() => text;
 	}
 

@@ -18,7 +18,6 @@ namespace UnityEngine.SceneManagement
 		internal int m_Handle;
 		internal string m_Name;
 		public string name => m_Name;
-		public int buildIndex => SceneManager.buildScenes.IndexOf(m_Name);
 	}
 
 	public static class SceneManager

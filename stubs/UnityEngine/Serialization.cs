@@ -333,16 +333,6 @@ namespace UnityEngine
 		public static string ToJson(object obj) => ToJson(obj, false);
 		public static string ToJson(object obj, bool prettyPrint) => obj == null ? "" : Serialization.Write(obj, prettyPrint);
 
-		public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-		public static object FromJson(string json, Type type)
-		{
-			if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-			var obj = Serialization.New(type);
-			Serialization.ApplyDefaults(obj);
-			FromJsonOverwrite(json, obj);
-			return obj;
-		}
-
 		public static void FromJsonOverwrite(string json, object objectToOverwrite)
 		{
 			if (string.IsNullOrEmpty(json)) return;

@@ -6,14 +6,12 @@ using System.Linq;
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
-	public delegate void UnityAction<T0>(T0 arg0);
 
 	[Serializable]
 	public abstract class UnityEventBase
 	{
 		[NonSerialized] List<Delegate> m_Calls;
 		internal List<Delegate> Calls => m_Calls ??= new List<Delegate>();
-		internal void Remove(Delegate call) => Calls.RemoveAll(d => d.Equals(call));
 		public void RemoveAllListeners() => Calls.Clear();
 	}
 
@@ -21,16 +19,7 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) => Calls.Add(call);
-		public void RemoveListener(UnityAction call) => Remove(call);
 		public void Invoke() { foreach (UnityAction c in Calls.ToArray()) c(); }
-	}
-
-	[Serializable]
-	public abstract class UnityEvent<T0> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0> call) => Calls.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => Remove(call);
-		public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in Calls.ToArray()) c(arg0); }
 	}
 }
 
@@ -66,8 +55,6 @@ namespace UnityEngine.EventSystems
 		public static EventSystem current => All<EventSystem>().FirstOrDefault(e => e.isActiveAndEnabled);
 		public GameObject currentSelectedGameObject => m_CurrentSelected;
 		public void SetSelectedGameObject(GameObject selected) => m_CurrentSelected = selected;
-		public bool IsPointerOverGameObject() => pointerOverUI;
-		public bool IsPointerOverGameObject(int pointerId) => pointerOverUI;
 
 		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
 		{

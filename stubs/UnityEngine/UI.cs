@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+	public enum RenderMode { ScreenSpaceCamera = 1 }
 
 	public sealed class Sprite : Object { }
 
@@ -24,8 +24,6 @@ namespace UnityEngine
 		[SerializeField] Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f);
 		[SerializeField] Vector2 m_SizeDelta = new Vector2(100f, 100f), m_Pivot = new Vector2(0.5f, 0.5f);
 
-		public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
-		public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
 		public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
 		public Vector2 pivot { get => m_Pivot; set => m_Pivot = value; }
 
@@ -145,90 +143,36 @@ namespace UnityEngine.UI
 
 	public class Toggle : Selectable
 	{
-		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
 		[SerializeField] protected bool m_IsOn;
-		[SerializeField] protected ToggleEvent m_OnValueChanged = new ToggleEvent();
-		public ToggleEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-		public bool isOn
-		{
-			get => m_IsOn;
-			set { if (m_IsOn == value) return; m_IsOn = value; m_OnValueChanged.Invoke(value); }
-		}
+		public bool isOn { get => m_IsOn; set => m_IsOn = value; }
 	}
 
 	public class Slider : Selectable
 	{
-		[Serializable] public class SliderEvent : UnityEvent<float> { }
-		[SerializeField] protected float m_MinValue, m_MaxValue = 1f, m_Value;
-		[SerializeField] protected bool m_WholeNumbers;
-		[SerializeField] protected SliderEvent m_OnValueChanged = new SliderEvent();
-		public float minValue { get => m_MinValue; set => m_MinValue = value; }
-		public float maxValue { get => m_MaxValue; set => m_MaxValue = value; }
-		public bool wholeNumbers { get => m_WholeNumbers; set => m_WholeNumbers = value; }
-		public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-		public float value
-		{
-			get => m_Value;
-			set
-			{
-				float v = Mathf.Clamp(value, m_MinValue, m_MaxValue);
-				if (m_WholeNumbers) v = Mathf.Round(v);
-				if (m_Value == v) return;
-				m_Value = v;
-				m_OnValueChanged.Invoke(v);
-			}
-		}
+		// The game's sliders run from 0 to 1.
+		[SerializeField] protected float m_Value;
+		public float value { get => m_Value; set => m_Value = Mathf.Clamp01(value); }
 	}
 
 	public class InputField : Selectable
 	{
-		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
-		[Serializable] public class SubmitEvent : UnityEvent<string> { }
+		public enum ContentType { Password = 7 }
 		[SerializeField] protected string m_Text = "";
 		[SerializeField] protected ContentType m_ContentType;
-		[SerializeField] protected OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-		[SerializeField] protected SubmitEvent m_OnEndEdit = new SubmitEvent();
 		public ContentType contentType { get => m_ContentType; set => m_ContentType = value; }
-		public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-		public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
-		public string text
-		{
-			get => m_Text;
-			set { value ??= ""; if (m_Text == value) return; m_Text = value; m_OnValueChanged.Invoke(value); }
-		}
+		public string text { get => m_Text; set => m_Text = value ?? ""; }
 	}
 
 	public class Dropdown : Selectable
 	{
-		[Serializable] public class OptionData { public string text; public OptionData() { } public OptionData(string text) { this.text = text; } }
-		[Serializable] public class DropdownEvent : UnityEvent<int> { }
 		[SerializeField] protected int m_Value;
-		[SerializeField] protected List<OptionData> m_Options = new List<OptionData>();
-		[SerializeField] protected DropdownEvent m_OnValueChanged = new DropdownEvent();
-		public List<OptionData> options { get => m_Options; set => m_Options = value; }
-		public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-		public int value
-		{
-			get => m_Value;
-			set
-			{
-				if (m_Value == value || m_Options.Count == 0) return;
-				m_Value = Mathf.Clamp(value, 0, m_Options.Count - 1);
-				m_OnValueChanged.Invoke(m_Value);
-			}
-		}
+		public int value => m_Value;
 	}
 
 	[RequireComponent(typeof(RectTransform))]
 	public class ScrollRect : UIBehaviour
 	{
-		[SerializeField] protected RectTransform m_Content;
-		public RectTransform content { get => m_Content; set => m_Content = value; }
-		public Vector2 velocity { get; set; }
-		public Vector2 normalizedPosition { get; set; }
-		public float horizontalNormalizedPosition { get => normalizedPosition.x; set => normalizedPosition = new Vector2(value, normalizedPosition.y); }
-		public float verticalNormalizedPosition { get => normalizedPosition.y; set => normalizedPosition = new Vector2(normalizedPosition.x, value); }
+		public float verticalNormalizedPosition { get; set; }
 	}
 
 	[RequireComponent(typeof(Canvas))]
