@@ -5,10 +5,7 @@ using UnityEngine;
 [AttributeUsage(AttributeTargets.Method)]
 public class EnumActionAttribute : PropertyAttribute
 {
-	public Type enumType;
-
 	public EnumActionAttribute(Type enumType)
 	{
-		this.enumType = enumType;
 	}
 }

@@ -16,7 +16,6 @@ public class LocalizationService : SingletonBehaviour<LocalizationService>
 	}
 
 	public Language currentLanguage = Language.Japanese;
-	public string textBundle = "text/";
 
 	public IEnumerator LoadLangageTextBundle(string assetName, Action<string> loadedText)
 	{
@@ -25,7 +24,7 @@ public class LocalizationService : SingletonBehaviour<LocalizationService>
 			yield return null;
 		}
 
-		var request = AssetBundleManager.LoadAssetAsync(textBundle + currentLanguage.ToString().ToLower(), assetName, typeof(TextAsset));
+		var request = AssetBundleManager.LoadAssetAsync("text/" + currentLanguage.ToString().ToLower(), assetName, typeof(TextAsset));
 		if (request == null)
 		{
 			loadedText(null);

@@ -9,8 +9,8 @@ using UnityEngine;
 public class chr_assembler_script : MonoBehaviour
 {
 	public GameObject setGroup;
-	public Transform wepLJoint;
-	public Transform wepRJoint;
+	[SerializeField] private Transform wepLJoint;
+	[SerializeField] private Transform wepRJoint;
 
 	public bool isAutoUpdate;
 
@@ -98,17 +98,6 @@ public class chr_assembler_script : MonoBehaviour
 	/// </summary>
 	void BuildParts()
 	{
-		// Set up here rather than in Awake: the skin may still be inactive when its holder is given.
-		if (setGroup == null)
-		{
-			setGroup = new GameObject("set_group");
-			setGroup.transform.SetParent(transform, false);
-		}
-		if (wepLJoint == null)
-			wepLJoint = Transform_Helper.FindChild(transform, "L_chest_joint") ?? transform;
-		if (wepRJoint == null)
-			wepRJoint = Transform_Helper.FindChild(transform, "R_chest_joint") ?? transform;
-
 		U_MechCollection_Holder h = _mechHolder;
 		BuildPart(0, h.currentHeadSet, h.currentHeadSet ? h.currentHeadSet.uModel : null);
 		BuildPart(1, h.currentBodySet, h.currentBodySet ? h.currentBodySet.uModel : null);

@@ -5,7 +5,6 @@ using UnityEngine;
 public class cloud_plane_wPosUv : MonoBehaviour
 {
 	public Vector3 vel;
-	public float uvScale = 0.001f;
 
 	Material mat;
 
@@ -16,7 +15,7 @@ public class cloud_plane_wPosUv : MonoBehaviour
 
 	void LateUpdate()
 	{
-		mat.SetTextureOffset("_MainTex", new Vector2(transform.position.x, transform.position.z) * uvScale);
+		mat.SetTextureOffset("_MainTex", new Vector2(transform.position.x, transform.position.z) * 0.001f);
 		mat.SetVector("_Velocity", vel);
 	}
 }

@@ -7,9 +7,6 @@ using System.Collections;
 /// </summary>
 public class enemiesId_table_list : SingletonBehaviour<enemiesId_table_list>
 {
-	public string enemiesTableName = "enemies_list";
-	public string rankerTableName = "ranker_list";
-
 	public enemies_List_SObj enemiesTable;
 	public ranker_List_SObj rankerTable;
 
@@ -24,7 +21,7 @@ public class enemiesId_table_list : SingletonBehaviour<enemiesId_table_list>
 		{
 			yield return null;
 		}
-		yield return StartCoroutine(WorldBundle_Collector.instance.LoadEnemiesTableBundle(enemiesTableName, asset => enemiesTable = asset));
-		yield return StartCoroutine(WorldBundle_Collector.instance.LoadRankerTableBundle(rankerTableName, asset => rankerTable = asset));
+		yield return StartCoroutine(WorldBundle_Collector.instance.LoadEnemiesTableBundle("enemies_list", asset => enemiesTable = asset));
+		yield return StartCoroutine(WorldBundle_Collector.instance.LoadRankerTableBundle("ranker_list", asset => rankerTable = asset));
 	}
 }

@@ -28,12 +28,6 @@ public class uManager_script : SingletonBehaviour<uManager_script>
 	public Collection_Reference uBundle;
 	public GameObject agreementCanvas;
 
-	[Header("Bundle Assets")]
-	public string shopCollectName = "shopcollect";
-	public string skillCollectName = "skill";
-	public string questListName = "singlelist";
-	public string newsName = "mynews";
-
 	public List<string> _unlockedQuest = new List<string>();
 
 	public bool mechCollectionLoaded { get; private set; }
@@ -87,7 +81,7 @@ public class uManager_script : SingletonBehaviour<uManager_script>
 		DBServerResponse res = DBServerResponse.None;
 
 		SetProgress("shop", 0.1f);
-		yield return StartCoroutine(uBundle.LoadBundle(Collection_Reference.BundleType.shopCollect, shopCollectName, a => {
+		yield return StartCoroutine(uBundle.LoadBundle(Collection_Reference.BundleType.shopCollect, "shopcollect", a => {
 			if (a != null) shopCollectionHolder = (U_ShopCollection_Holder)a;
 		}));
 
@@ -108,7 +102,7 @@ public class uManager_script : SingletonBehaviour<uManager_script>
 		}
 
 		// The read notices of the user data are marked on the news.
-		yield return StartCoroutine(WorldBundle_Collector.instance.LoadNoticeBundle(newsName, a => myNewsInfo = a));
+		yield return StartCoroutine(WorldBundle_Collector.instance.LoadNoticeBundle("mynews", a => myNewsInfo = a));
 
 		SetProgress("login", 0.4f);
 		yield return StartCoroutine(db._userData(r => res = r));
@@ -117,8 +111,8 @@ public class uManager_script : SingletonBehaviour<uManager_script>
 		db.dataLoaded = true;
 
 		SetProgress("quest", 0.5f);
-		yield return StartCoroutine(WorldBundle_Collector.instance.LoadQuestBundle(questListName, a => questCollectionInfo = a));
-		yield return StartCoroutine(uBundle.LoadBundle(Collection_Reference.BundleType.skill, skillCollectName, a => skillCollection = a as SkillCollection));
+		yield return StartCoroutine(WorldBundle_Collector.instance.LoadQuestBundle("singlelist", a => questCollectionInfo = a));
+		yield return StartCoroutine(uBundle.LoadBundle(Collection_Reference.BundleType.skill, "skill", a => skillCollection = a as SkillCollection));
 
 		SetProgress("mech", 0.7f);
 		yield return StartCoroutine(LoadAccount());

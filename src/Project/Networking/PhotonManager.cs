@@ -30,11 +30,6 @@ namespace Project.Networking
             get { return PhotonNetwork.connected; }
         }
 
-        public string gameVersion = "1.0";
-        public string roomName = "multi_room";
-        public byte maxPlayers = 4;
-        public string playerPrefab = "Multiplayer/photon_player"; // ルームに入ったら生成するPhotonPlayer.
-
         public SceneList gameSceneNo = SceneList.MultiGame_000;
         public SceneList lobbySceneNo = SceneList.InGame_000;
 
@@ -87,7 +82,7 @@ namespace Project.Networking
             if (!PhotonNetwork.connected)
             {
                 PhotonNetwork.AuthValues = new AuthenticationValues(userId);
-                if (!PhotonNetwork.ConnectUsingSettings(gameVersion)) Respond(JoinStatus.connectionFail);
+                if (!PhotonNetwork.ConnectUsingSettings("1.0")) Respond(JoinStatus.connectionFail);
                 return;
             }
             OnConnectedToMaster();
@@ -101,8 +96,8 @@ namespace Project.Networking
         public void JoinOrCreateRoom()
         {
             RoomOptions options = new RoomOptions();
-            options.MaxPlayers = maxPlayers;
-            if (!PhotonNetwork.JoinOrCreateRoom(roomName, options, TypedLobby.Default)) Respond(JoinStatus.createRoomFailed);
+            options.MaxPlayers = 4;
+            if (!PhotonNetwork.JoinOrCreateRoom("multi_room", options, TypedLobby.Default)) Respond(JoinStatus.createRoomFailed);
         }
 
         public override void OnConnectedToMaster()
@@ -144,7 +139,7 @@ namespace Project.Networking
         public override void OnJoinedRoom()
         {
             // 自分のプレイヤーを生成、Startで登録される.
-            PhotonNetwork.Instantiate(playerPrefab, Vector3.zero, Quaternion.identity, 0);
+            PhotonNetwork.Instantiate("Multiplayer/photon_player", Vector3.zero, Quaternion.identity, 0);
             Respond(JoinStatus.joinedRoom);
         }
 
