@@ -530,13 +530,14 @@ public class GameServerHost
 		return a;
 	}
 
-	// Credit: win + bonus - repair - ammunition (balance never below 0); exp stops at the rank's maximum until a ranker is destroyed.
+	// Credit: win + bonus - repair - ammunition (balance never below 0); exp stops at the rank's maximum until a ranker is destroyed, and
+	// the rank stops at maxRank, the last rank the client's ranker list holds.
 	JsonObject Reward(User u, int win, int bonus, int repair, int ammo, int exp, bool rankUp)
 	{
 		int total = win + bonus - repair - ammo;
 		u.Credit = Math.Max(0, u.Credit + total);
 		u.Exp = Math.Min(u.Exp + Math.Max(0, exp), MaxExp(u));
-		if (rankUp && u.Exp >= MaxExp(u))
+		if (rankUp && u.Exp >= MaxExp(u) && u.Rank < (int)master["maxRank"])
 		{
 			u.Rank++;
 			u.Exp = 0;
