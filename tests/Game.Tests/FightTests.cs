@@ -131,13 +131,23 @@ public class FightTests
 	public void Job19_Targeting_NearestEnemyIsShotAndItsKillScores()
 	{
 		var player = Fight();
+		// The chase camera looks at the player's cam_Target, past its intro as InGame_000 sets it, and follows the
+		// player as long as a quest takes to meet its first enemy.
+		host.Run("new CameraRig @InGame/camera_rig");
+		host.Run("set CameraRig:camera_inGame_script.player Player");
+		host.Run("state CameraRig LR_Blend");
 		host.Run("new CenterHud @InGame/center_hud");
+		PlayerLoop.Run(20f);
 		var far = Place("enm_002", new Vector3(0, 0, 70));
+		var behind = Place("enm_001", new Vector3(0, 0, -30));
 		var near = Place("enm_000", new Vector3(5, 0, 40), 300);
 		var placer = near.GetComponentInParent<enemy_placer_script>();
 		PlayerLoop.Run(0.2f);
 		Assert.Same(near.damageSystem, player.currentTarget);
-		Assert.Contains(host.FindComponent<center_hud_script>("CenterHud").marcTargets, m => m.target == near.damageSystem);
+		// Every detected enemy has a marker; it shows only in the camera's view, so the one behind shows none.
+		var markers = host.FindComponent<center_hud_script>("CenterHud").marcTargets;
+		Assert.True(markers.Single(m => m.target == near.damageSystem).GetComponent<UnityEngine.UI.Image>().enabled);
+		Assert.False(markers.Single(m => m.target == behind.damageSystem).GetComponent<UnityEngine.UI.Image>().enabled);
 
 		Assert.True(GameWorld.RunUntil(() => placer._death, 600));
 		Assert.Equal(100, player.score);

@@ -27,15 +27,37 @@ public class QuestTests
 		host.Run("set HeaderMenu:header_menu_script.plyCanvas Header");
 		host.Run("set HeaderMenu:header_menu_script.startButton.enable HeaderMenu/StartOn");
 		host.Run("set HeaderMenu:header_menu_script.startButton.disable HeaderMenu/StartOff");
+		Play("HeaderMenu");
+		return host;
+	}
+
+	// Runs the header menu's InGame_OnLoad and the frames until the quest is Playing.
+	static void Play(string menu)
+	{
 		states.Clear();
-		host.Run("call HeaderMenu:header_menu_script.InGame_OnLoad");
+		host.Run("call " + menu + ":header_menu_script.InGame_OnLoad");
 		Assert.True(GameWorld.RunUntil(() =>
 		{
 			var manager = inGame_manager_script.s_Instance;
 			if (manager && (states.Count == 0 || states[states.Count - 1] != manager.state)) states.Add(manager.state);
 			return manager && manager.state == GameState.Playing;
 		}));
-		return host;
+	}
+
+	// Clears the quest as a player does (the checkpoint, then the last mission's enemy) and goes back to the hangar.
+	static void ClearQuest()
+	{
+		Teleport(Find(Quest + "/mission_0").transform.position + Vector3.up * 2);
+		var placer = Find(Quest + "/mission_1/placer_0").GetComponent<enemy_placer_script>();
+		Assert.True(GameWorld.RunUntil(() => placer._enemyObject != null));
+		Teleport(new Vector3(0, 2, 290));
+		placer._enemyObject.damageSystem.AddDamage(10000, Player.gameObject);
+		Assert.True(GameWorld.RunUntil(() => Find("InGameCanvas/resultMenu").activeSelf));
+		host.Run("call InGameCanvas:canvas_script.On_MenuOpen");
+		Assert.True(GameWorld.RunUntil(() => Active == "Hangar_000"));
+		// A player who has not come through the title menu meets it first and opens the hangar from it.
+		if (!uManager_script.instance.playerObj.isGameInnit) host.Run("call TitleCanvas/Title:titleMenu_script.OnPlay");
+		Assert.True(GameWorld.RunUntil(() => Find("HangarCanvas/Menu").activeInHierarchy));
 	}
 
 	static GameObject Find(string path) => host.FindObject(path);
@@ -78,6 +100,19 @@ public class QuestTests
 		Assert.Equal(new Vector2(spawn.x, spawn.z), new Vector2(Player.transform.position.x, Player.transform.position.z));
 		Assert.True(world.IsInWater(new Vector3(0, -15, 0)));
 		Assert.False(world.IsInWater(Player.transform.position));
+
+		// Under the sea level the water drains the shield: splashes near the surface, bubbles deeper down. The
+		// player is held there, as the ground check lifts a body found under the ground.
+		float shield = Player.damageSystem.shield;
+		bool Dive(float y, string effect) => GameWorld.RunUntil(() =>
+		{
+			Player.transform.position = new Vector3(0, y, 0);
+			return Find("Player/" + effect + "(Clone)").activeSelf;
+		}, 30);
+		Assert.True(Dive(-12, "splashes"));
+		Assert.True(Dive(-30, "bubbles"));
+		Assert.False(Find("Player/splashes(Clone)").activeSelf);
+		Assert.True(Player.damageSystem.shield < shield);
 
 		// The west portal loads block 020 beside it, and the world moves back under the player.
 		Teleport(new Vector3(-495, 2, 0));
@@ -181,14 +216,31 @@ public class QuestTests
 	[Fact]
 	public void RankerIntroPausesTheGameAndResumesWhatWasRunning()
 	{
+		// Two cleared quests fill the rank's exp: the next quest holds the ranker of the player's rank.
 		BeginQuest();
+		ClearQuest();
+		Play("HangarCanvas/Menu");
+		ClearQuest();
+		Play("HangarCanvas/Menu");
+		Assert.True(uManager_script.instance.playerObj.rankerUnlocked);
 		Assert.True(GameWorld.RunUntil(() => !Player.damageSystem.isSafeMode));
 		var stopped = new GameObject("stopped_effect").AddComponent<ParticleSystem>();
 		stopped.transform.SetParent(Player.transform);
 		stopped.Stop();
 
-		// The ranker comes as a mission spawns it: the ranker table's placer, which loads ranker_000 and its intro.
-		var placer = Object.Instantiate(enemiesId_table_list.instance.rankerTable.rankers[0], Player.transform.position + Vector3.forward * 40, Quaternion.identity).GetComponent<enemy_placer_script>();
+		// The ranker takes the eliminate mission on a coin flip as the player enters its area, so the player,
+		// holding fire, goes in and out until it comes.
+		Teleport(Find(Quest + "/mission_0").transform.position + Vector3.up * 2);
+		var enemy = Find(Quest + "/mission_1/placer_0").GetComponent<enemy_placer_script>();
+		Assert.True(GameWorld.RunUntil(() => enemy._enemyObject != null));
+		var mission = Find(Quest + "/mission_1").GetComponent<quest_mission_base>();
+		Player.ignoreWepL = Player.ignoreWepR = true;
+		for (int i = 0; i < 30 && mission.ranker.Count == 0; i++)
+		{
+			Teleport(new Vector3(0, 2, 200));
+			Teleport(new Vector3(0, 2, 290));
+		}
+		var placer = Assert.Single(mission.ranker);
 		Assert.True(GameWorld.RunUntil(() => placer._enemyObject != null));
 		var collect = placer._enemyObject.GetComponent<Ranker_Intro_Collect>();
 		Seconds(1);
@@ -200,6 +252,13 @@ public class QuestTests
 		Assert.True(Player.enabled);
 		Assert.False(collect.introCanvas.activeSelf);
 		Assert.False(stopped.isPlaying);
+
+		// Destroying the ranker and the mission's enemy clears the quest with the ranker destroyed: a rank up.
+		placer._enemyObject.damageSystem.AddDamage(100000, Player.gameObject);
+		enemy._enemyObject.damageSystem.AddDamage(10000, Player.gameObject);
+		Assert.True(GameWorld.RunUntil(() => Find("InGameCanvas/resultMenu").activeSelf));
+		Assert.Equal(2, ServerUser().Rank);
+		Assert.Equal(2, uManager_script.instance.playerObj.rankLevel);
 	}
 
 	[Fact]
