@@ -303,8 +303,9 @@ public class npc_simple_follow_script : MonoBehaviour
                 GameObject targetGoal = null;
                 for (int i = 0; i < aimedTarget.Count; i++)
                 {
-                    // This reads GetComponent on each entry without a null check. A placer with no
-                    // prefab is removed, and aiming for this frame stops after that one removal.
+                    // This reads GetComponent on each entry without a null check. A placer whose
+                    // enemy died is removed, and aiming for this frame stops after that one removal;
+                    // one still loading its enemy is passed over.
                     if (aimedTarget[i].GetComponent<enemy_placer_script>().prefab != null)
                     {
                         Vector3 distanceV = aimedTarget[i].transform.GetChild(0).transform.position - weaponR.transform.position;
@@ -314,7 +315,7 @@ public class npc_simple_follow_script : MonoBehaviour
                             targetGoal = aimedTarget[i];
                         }
                     }
-                    else
+                    else if (aimedTarget[i].GetComponent<enemy_placer_script>()._death)
                     {
                         aimedTarget.RemoveAt(i);
                         return;
