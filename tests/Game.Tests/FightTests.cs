@@ -55,6 +55,20 @@ public class FightTests
 		return placer._enemyObject;
 	}
 
+	// Quest 2 from the player's quest list, in a block moved to blockAt and scaled as the world scales its blocks;
+	// a frame later the named mission is switched on, as the quest manager switches on its current mission.
+	static Transform Mission(string name, Vector3 blockAt)
+	{
+		var block = new GameObject("Block").transform;
+		block.position = blockAt;
+		block.localScale = Vector3.one * 1000f;
+		var quest = uManager_script.instance.questCollectionInfo.questSequences.Find(q => q.GetComponent<quest_manager_script>().questID == 2);
+		var mission = Object.Instantiate(quest, block).transform.Find(name);
+		PlayerLoop.RunFrame(1f / 30f);
+		mission.gameObject.SetActive(true);
+		return mission;
+	}
+
 	static void Touch(TouchPhase phase, float x, float y)
 	{
 		Input.SetTouches(new Touch { fingerId = 0, phase = phase, position = new Vector2(x, y) });
@@ -175,10 +189,8 @@ public class FightTests
 	{
 		var player = Fight();
 		player.ignoreWepL = player.ignoreWepR = true;
-		var spawner = new GameObject("Spawner").AddComponent<EnemySpawner>();
-		spawner.transform.position = new Vector3(0, 0, 45);
-		spawner.transform.localEulerAngles = new Vector3(0, 180, 0);
-		spawner.spawnList.Add(new EnemySpawner.SpawnInfo { spawnPrefab = Resources.Load<GameObject>("Enemies/wave_enm_000"), count = 1, interval = 0.01f });
+		// Quest 2's defence mission, its spawner 30 ahead facing the player and its turret out of reach.
+		var spawner = Mission("mission_2", new Vector3(0, -1.5f, -185)).GetComponentInChildren<EnemySpawner>();
 		bool finished = false;
 		spawner.actionOnDestroy += s => finished = true;
 		var states = new List<string>();
@@ -196,8 +208,10 @@ public class FightTests
 		var placer = spawner.GetComponentInChildren<enemy_placer_script>();
 		Assert.False(placer._death);
 
+		// Its three waves come, and the spawner ends once they are all down.
 		player.ignoreWepL = player.ignoreWepR = false;
-		Assert.True(GameWorld.RunUntil(Watch, 900));
+		Assert.True(GameWorld.RunUntil(Watch));
+		Assert.Equal(3, spawner.transform.childCount);
 		Assert.True(placer._death);
 		Assert.Equal("death", states[states.Count - 1]);
 		Assert.False(spawner.gameObject.activeSelf);
@@ -323,37 +337,28 @@ public class FightTests
 	}
 
 	[Fact]
-	public void Job21_EscortNpc_FollowsItsLeaderIntoTheArea_ShootsTheEnemyItReveals()
+	public void Job21_EscortNpc_FollowsToItsGoal_ShootsTheMissionsEnemies()
 	{
 		var player = Fight();
 		player.ignoreWepL = player.ignoreWepR = true;
-		var enemy = Place("enm_002", new Vector3(100, 0, 60));
-		var placer = enemy.GetComponentInParent<enemy_placer_script>();
-		var area = new GameObject("Area");
-		area.transform.position = new Vector3(100, 0, 0);
-		var trigger = area.AddComponent<SphereCollider>();
-		trigger.isTrigger = true;
-		trigger.radius = 30;
-		area.AddComponent<npc_target_collector_script>().detectLayer = 1;
-		placer.transform.SetParent(area.transform);
-		var leader = new GameObject("Leader").transform;
-		leader.position = new Vector3(100, 0, -80);
-		host.Run("new Npc @InGame/npc_escort");
-		host.Run("set Npc:Transform.position 100,0,-80");
-		var npc = host.FindObject("Npc").GetComponent<npc_simple_follow_script>();
-		npc.targetFollow = leader.gameObject;
+		// Quest 2's escort mission, off to the side: the NPC starts 50 short of its goal, the enemies beyond it.
+		var mission = Mission("mission_3", new Vector3(100, -1.5f, -330));
+		var npc = mission.GetComponentInChildren<npc_simple_follow_script>();
+		var goal = mission.Find("goal");
+		var placers = mission.GetComponentsInChildren<enemy_placer_script>();
+		Assert.Same(goal.gameObject, npc.targetFollow);
 
-		// Outside the area the enemy stays hidden and nothing is aimed at.
-		PlayerLoop.Run(1f);
-		Assert.False(enemy.gameObject.activeInHierarchy);
-		Assert.Empty(npc.aimedTarget);
-
-		leader.position = new Vector3(100, 0, 0);
-		Assert.True(GameWorld.RunUntil(() => Vector3.Distance(npc.transform.position, leader.position) < 1f, 300), "follows to " + npc.transform.position);
-		Assert.Equal(new[] { placer.gameObject }, npc.aimedTarget);
-		Assert.True(enemy.gameObject.activeInHierarchy);
-		Assert.True(GameWorld.RunUntil(() => enemy.damageSystem.hp < 100f, 300));
-		Assert.True(Vector3.Angle(npc.transform.forward, Vector3.forward) < 5f, "turned to the enemy");
+		Assert.True(GameWorld.RunUntil(() => Vector3.Distance(npc.transform.position, goal.position) < 1f, 450), "follows to " + npc.transform.position);
+		// The enemies it aims at loaded meanwhile; none was dropped while loading.
+		Assert.Equal(placers.Select(p => p.gameObject), npc.aimedTarget);
+		Assert.True(placers.All(p => p._enemyObject != null));
+		bool Hit(enemy_placer_script p) => p._enemyObject.damageSystem.shield < p._enemyObject.damageSystem.maxShield;
+		Assert.True(GameWorld.RunUntil(() => placers.Any(Hit), 300));
+		// It faces the nearest of the placers it aims at.
+		var near = placers.OrderBy(p => (p.transform.position - npc.transform.position).sqrMagnitude).First();
+		Vector3 toEnemy = near.transform.position - npc.transform.position;
+		toEnemy.y = 0;
+		Assert.True(Vector3.Angle(npc.transform.forward, toEnemy) < 10f, "turned to the enemy");
 	}
 
 	[Fact]

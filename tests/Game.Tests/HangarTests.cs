@@ -47,8 +47,8 @@ public class HangarTests
 		Menu._OnOpenConsole();
 		PlayerLoop.Run(0.2f);
 
-		var row = Assert.Single(Console._quests);
-		Assert.Equal(1, row.questID);
+		Assert.Equal(new[] { 1, 2 }, Console._quests.Select(q => q.questID));
+		var row = Console._quests[0];
 		Assert.Equal("300 C", row.rewardUI.text);
 		Assert.Equal(row.questTitle, row.nameUI.text);
 		Assert.Equal(Hangar_State.Quest, hangar_manager_script.instance.currentState);
