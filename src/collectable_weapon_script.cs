@@ -46,9 +46,9 @@ public class collectable_weapon_script : MonoBehaviour
 			// The weapon replaces the one on each chosen arm, handed on as the mech's assembler hands a built weapon,
 			// and takes the mech's weapon damage.
 			character_controller_script mech = other.GetComponentInParent<character_controller_script>();
-			chr_assembler_script assembler = mech.mechController.chrAssembler;
-			if (setL) { Destroy(mech.GetWeapon(WeaponEquipPoint.leftArm).gameObject); assembler.actionLWeaponLoaded(Instantiate(weaponPrefab, assembler.wepLJoint).transform); }
-			if (setR) { Destroy(mech.GetWeapon(WeaponEquipPoint.rightArm).gameObject); assembler.actionRWeaponLoaded(Instantiate(weaponPrefab, assembler.wepRJoint).transform); }
+			CharacterMechController body = mech.mechController;
+			if (setL) { Destroy(mech.GetWeapon(WeaponEquipPoint.leftArm).gameObject); body.chrAssembler.actionLWeaponLoaded(Instantiate(weaponPrefab, body.chestLJoint).transform); }
+			if (setR) { Destroy(mech.GetWeapon(WeaponEquipPoint.rightArm).gameObject); body.chrAssembler.actionRWeaponLoaded(Instantiate(weaponPrefab, body.chestRJoint).transform); }
 			mech.SendMessage("OnUpdateParameter", null, SendMessageOptions.DontRequireReceiver);
 		}
 	}
