@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using GameState = inGame_manager_script.GameState;
@@ -58,6 +59,14 @@ public class QuestTests
 		// A player who has not come through the title menu meets it first and opens the hangar from it.
 		if (!uManager_script.instance.playerObj.isGameInnit) host.Run("call TitleCanvas/Title:titleMenu_script.OnPlay");
 		Assert.True(GameWorld.RunUntil(() => Find("HangarCanvas/Menu").activeInHierarchy));
+	}
+
+	// A clear makes the next new quest the chosen one: the player picks this one's row on the console again.
+	static void SelectQuest(int questId)
+	{
+		host.Run("call HangarCanvas/Menu:header_menu_script._OnOpenConsole");
+		Seconds(0.2f);
+		host.FindComponent<console_menu_script>("HangarCanvas/Console")._quests.First(q => q.questID == questId).UpdateQuestInfo();
 	}
 
 	static GameObject Find(string path) => host.FindObject(path);
@@ -219,8 +228,10 @@ public class QuestTests
 		// Two cleared quests fill the rank's exp: the next quest holds the ranker of the player's rank.
 		BeginQuest();
 		ClearQuest();
+		SelectQuest(1);
 		Play("HangarCanvas/Menu");
 		ClearQuest();
+		SelectQuest(1);
 		Play("HangarCanvas/Menu");
 		Assert.True(uManager_script.instance.playerObj.rankerUnlocked);
 		Assert.True(GameWorld.RunUntil(() => !Player.damageSystem.isSafeMode));
