@@ -1042,9 +1042,7 @@ public class DB_Base : MonoBehaviour
 
 	public bool ToGarageQuestFrom(JSONObject jSon, string singleTrans, int eventId, int eventIncreaseCnt, List<string> unlockedQuest)
 	{
-		// long.Parse throws FormatException on an empty or non-numeric string, so singleTrans must
-		// hold the id stored from the quest-begin response.
-		jSon.AddField("singleTransactionId", long.Parse(singleTrans));
+		jSon.AddField("singleTransactionId", string.IsNullOrEmpty(singleTrans) ? 0 : long.Parse(singleTrans));
 
 		jSon.AddField("eventId", eventId);
 		jSon.AddField("eventIncreaseCnt", eventIncreaseCnt);
@@ -1103,7 +1101,7 @@ public class DB_Base : MonoBehaviour
 		jSon.AddField("isRetry", isRetry);
 
 		//----- シングル通信ID
-		jSon.AddField("singleTransactionId", long.Parse(singleTrans));
+		jSon.AddField("singleTransactionId", string.IsNullOrEmpty(singleTrans) ? 0 : long.Parse(singleTrans));
 
 		//----- シーズンID
 		jSon.AddField("eventId", eventId);
@@ -1313,7 +1311,7 @@ public class DB_Base : MonoBehaviour
 		)
 	{
 		//----- シングル通信ID
-		jSon.AddField("singleTransactionId", long.Parse(singleTrans));
+		jSon.AddField("singleTransactionId", string.IsNullOrEmpty(singleTrans) ? 0 : long.Parse(singleTrans));
 
 		//----- シーズンID
 		jSon.AddField("eventId", eventId);

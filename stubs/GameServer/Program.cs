@@ -324,7 +324,7 @@ public class GameServerHost
 			}
 			case GameServerRoutes.EndQuest: return EndQuestAnswer(u, q);
 			case GameServerRoutes.ReturnGarageQuest:
-				CheckTrans(u.SingleTrans, q, "singleTransactionId");
+				if (u.SingleTrans != 0 || L(q, "singleTransactionId") != 0) CheckTrans(u.SingleTrans, q, "singleTransactionId");
 				OpenQuests(u, q);
 				u.SingleTrans = 0;
 				return new JsonObject { ["userData"] = EventData(u) };

@@ -74,6 +74,23 @@ public class MultiplayerTests
 			var requests = log.ToString().Split('\n').Where(l => l.StartsWith("Multi Quest Innit Request") || l.StartsWith("Multi Quest End Innit Request"));
 			Assert.Equal(2, requests.Count(r => r.Contains("\"singleTransactionId\":0,")));
 
+			// Still with no single quest begun, a multi game left from its home menu with no reward reports the
+			// leave with 0 as the single transaction, and the server takes it; the lobby's scene is loaded again.
+			host.Call("InGameCanvas:canvas_script.OnLobbyMenuOpen", None);
+			BeginMultiQuest();
+			log = new StringWriter();
+			System.Console.SetOut(log);
+			try
+			{
+				host.Call("InGameCanvas:canvas_script.OnHome", None);
+				host.Call("InGameCanvas/return_Garage_Menu:returnGarage_menu_script._On_Return2Garage", None);
+				Assert.True(GameWorld.RunUntil(() => Active == "InGame_000" && inGame_manager_script.s_Instance && !inGame_manager_script.s_Instance.isMultiMode));
+			}
+			finally { System.Console.SetOut(console); }
+			var lines = log.ToString().Split('\n');
+			Assert.Contains(lines, l => l.StartsWith("Garage Return Send") && l.Contains("\"singleTransactionId\":0,"));
+			Assert.Contains(lines, l => l.StartsWith("Garage Return Return"));
+
 			// From the in-game menu once the hangar's quest has begun.
 			host.Call("InGameCanvas:canvas_script.On_MenuOpen", None);
 			Assert.True(GameWorld.RunUntil(() => Active == "Hangar_000" && host.TryFindObject("HangarCanvas/Menu") != null));
@@ -84,7 +101,7 @@ public class MultiplayerTests
 		}
 		finally { Offline(); }
 
-		void PlayMultiQuest(int clears)
+		NetPlayer BeginMultiQuest()
 		{
 			var lobby = LobbyUI.instance;
 			lobby.countDownTimer = 2;
@@ -110,6 +127,12 @@ public class MultiplayerTests
 			Assert.Equal(1001, ServerUser().MultiQuestId);
 			Assert.Equal(ServerUser().MultiTrans.ToString(), uManager_script.instance.playerObj.questInfo.multiTransactionId);
 			Assert.True(PhotonNetwork.isMessageQueueRunning);
+			return self;
+		}
+
+		void PlayMultiQuest(int clears)
+		{
+			var self = BeginMultiQuest();
 
 			// The local mech wrapped by its CharacterNetworkTransfer, the enemies by EnemyNetworkTransfer.
 			var character = host.FindComponent<CharacterNetworkTransfer>("game_player(Clone)");
