@@ -227,6 +227,16 @@ public class FightTests
 	{
 		var player = Fight();
 		player.ignoreWepL = player.ignoreWepR = true;
+		// Quest 2's assault mission with the player at the edge of its area: the auto launcher on the way in, before
+		// the berserk, fires its missiles at the player.
+		var assault = Mission("mission_1", new Vector3(0, -1.5f, -70));
+		var launcher = assault.GetComponentInChildren<autoLauncher_script>().gameObject;
+		hoaming_missile_script missile = null;
+		Assert.True(GameWorld.RunUntil(() => (missile = Object.FindObjectsOfType<hoaming_missile_script>().FirstOrDefault(m => m.owner == launcher)) != null, 60));
+		Assert.Same(player.damageSystem, missile.targetT);
+		Object.Destroy(assault.parent.parent.gameObject);
+		foreach (var m in Object.FindObjectsOfType<hoaming_missile_script>()) Object.Destroy(m.gameObject);
+
 		// Quest 2's defence mission, its spawner 30 ahead facing the player and its turret out of reach.
 		var spawner = Mission("mission_2", new Vector3(0, -1.5f, -185)).GetComponentInChildren<EnemySpawner>();
 		bool finished = false;
