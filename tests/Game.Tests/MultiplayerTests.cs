@@ -66,28 +66,19 @@ public class MultiplayerTests
 			host.Call("TitleCanvas/Title:titleMenu_script.OnMultiPlay", None);
 			Assert.True(GameWorld.RunUntil(() => Active == "NetworkLobby" && LobbyUI.instance));
 			Assert.Equal("", uManager_script.instance.playerObj.questInfo.singleTransactionId);
-			var console = System.Console.Out;
-			var log = new StringWriter();
-			System.Console.SetOut(log);
-			try { PlayMultiQuest(1); }
-			finally { System.Console.SetOut(console); }
-			var requests = log.ToString().Split('\n').Where(l => l.StartsWith("Multi Quest Innit Request") || l.StartsWith("Multi Quest End Innit Request"));
+			var requests = Logged(() => PlayMultiQuest(1)).Where(l => l.StartsWith("Multi Quest Innit Request") || l.StartsWith("Multi Quest End Innit Request"));
 			Assert.Equal(2, requests.Count(r => r.Contains("\"singleTransactionId\":0,")));
 
 			// Still with no single quest begun, a multi game left from its home menu with no reward reports the
 			// leave with 0 as the single transaction, and the server takes it; the lobby's scene is loaded again.
 			host.Call("InGameCanvas:canvas_script.OnLobbyMenuOpen", None);
 			BeginMultiQuest();
-			log = new StringWriter();
-			System.Console.SetOut(log);
-			try
+			var lines = Logged(() =>
 			{
 				host.Call("InGameCanvas:canvas_script.OnHome", None);
 				host.Call("InGameCanvas/return_Garage_Menu:returnGarage_menu_script._On_Return2Garage", None);
 				Assert.True(GameWorld.RunUntil(() => Active == "InGame_000" && inGame_manager_script.s_Instance && !inGame_manager_script.s_Instance.isMultiMode));
-			}
-			finally { System.Console.SetOut(console); }
-			var lines = log.ToString().Split('\n');
+			});
 			Assert.Contains(lines, l => l.StartsWith("Garage Return Send") && l.Contains("\"singleTransactionId\":0,"));
 			Assert.Contains(lines, l => l.StartsWith("Garage Return Return"));
 
@@ -100,6 +91,17 @@ public class MultiplayerTests
 			PlayMultiQuest(2);
 		}
 		finally { Offline(); }
+
+		// The lines the game prints while the action runs.
+		string[] Logged(System.Action action)
+		{
+			var console = System.Console.Out;
+			var log = new StringWriter();
+			System.Console.SetOut(log);
+			try { action(); }
+			finally { System.Console.SetOut(console); }
+			return log.ToString().Split('\n');
+		}
 
 		NetPlayer BeginMultiQuest()
 		{
