@@ -416,11 +416,12 @@ public class DB_Base : MonoBehaviour
 				{
 					for (int i = 0; i < sigmaLogoInfo.Count; i++)
 					{
-						// Unlocked logos are taken by position only, so the first n shop logos are
-						// added, n being the server list length capped at the shop list size.
-						if (i < SingletonBehaviour<uManager_script>.instance.shopCollectionHolder.sigmaLogo.Count)
+						// Each entry names its shop logo by iconId (the index userData's iconId uses);
+						// only the unlocked ones inside the shop list are added.
+						int iconId = (int)sigmaLogoInfo[i]["iconId"].i;
+						if (sigmaLogoInfo[i]["isUnlocked"].i != 0 && iconId < SingletonBehaviour<uManager_script>.instance.shopCollectionHolder.sigmaLogo.Count)
 							SingletonBehaviour<uManager_script>.instance.plyCollection.sigmaLogo.Add(
-								SingletonBehaviour<uManager_script>.instance.shopCollectionHolder.sigmaLogo[i]
+								SingletonBehaviour<uManager_script>.instance.shopCollectionHolder.sigmaLogo[iconId]
 							);
 					}
 				}
@@ -1287,9 +1288,10 @@ public class DB_Base : MonoBehaviour
 			{
 				for (int i = 0; i < sigmaLogoInfo.Count; i++)
 				{
-					if (i < SingletonBehaviour<uManager_script>.instance.shopCollectionHolder.sigmaLogo.Count)
+					int iconId = (int)sigmaLogoInfo[i]["iconId"].i;
+					if (sigmaLogoInfo[i]["isUnlocked"].i != 0 && iconId < SingletonBehaviour<uManager_script>.instance.shopCollectionHolder.sigmaLogo.Count)
 						SingletonBehaviour<uManager_script>.instance.plyCollection.sigmaLogo.Add(
-							SingletonBehaviour<uManager_script>.instance.shopCollectionHolder.sigmaLogo[i]
+							SingletonBehaviour<uManager_script>.instance.shopCollectionHolder.sigmaLogo[iconId]
 						);
 				}
 			}

@@ -19,6 +19,14 @@ public class UiBarAnimator : MonoBehaviour
 		barImage.fillAmount = value;
 	}
 
+	// Disabling the object ends the loop without it clearing its flag, so the next SetValue must
+	// be free to start a new one.
+	private void OnDisable()
+	{
+		isUpdating = false;
+		updateCoroutine = null;
+	}
+
 	public void SetValue(float newValue, bool animate = true)
 	{
 		// Keeps the target within the fill range.

@@ -435,6 +435,9 @@ public class canvas_script : MonoBehaviour {
                 // Cleared after it has been priced, so the same recoveries are not charged again
                 // on a later report.
                 plyController.recoveryCount = 0;
+                // Set before the server call, so a second trigger while the report is in flight
+                // does nothing.
+                updateResult = true;
                 
                 if (inGame_manager_script.s_Instance.isMultiMode == false) {
                     yield return StartCoroutine(
@@ -465,7 +468,6 @@ public class canvas_script : MonoBehaviour {
                 // The result menu only opens when a reward was earned. With a zero reward the code
                 // skips reporting and loads a scene instead.
                 resultMenu.SetActive(true);
-                updateResult = true;
             }
             else {
                 // Set before the server call, so a second trigger while the request is in flight

@@ -131,7 +131,8 @@ public class center_hud_script : MonoBehaviour
         mainOuterArc.position =
           Vector3.Lerp(mainOuterArc.position, tempV, Time.deltaTime * 2.5f);
 
-        if (character_controller_script.instance.currentTarget)
+        // The camera can come before the player spawns; until then the mark drifts back to rest.
+        if (character_controller_script.instance && character_controller_script.instance.currentTarget)
         {
             Vector3 rMark = mainCamera.
              WorldToScreenPoint(character_controller_script.instance.currentTarget.transform.position);

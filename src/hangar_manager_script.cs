@@ -230,6 +230,7 @@ public class hangar_manager_script : MonoBehaviour
 
                 camLight_setup_script.instance.lightAnim.SetBool("menu_custom", false);
                 worldLightAnim.SetBool("menu_bool", true);
+                worldLightAnim.SetBool("menu_custom", false);
 
                 break;
             case Hangar_State.Interact:

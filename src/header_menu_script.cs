@@ -94,13 +94,14 @@ public class header_menu_script : MonoBehaviour {
     IEnumerator loadTutInGame() {
         uManager_script.instance.playerObj.isTutorial = false;
         DataFormat.Save();
-		// The quest is cleared as new before the call, so _beginQuest always receives false here.
-		uManager_script.instance.plyCollection.questIDList[uManager_script.instance.playerObj.questInfo.questIndex]._isNew = false;
+		// The selected quest, if any, is cleared as new before the call, so _beginQuest always
+		// receives false here.
+		if (uManager_script.instance.playerObj.questInfo.questIndex >= 0)
+			uManager_script.instance.plyCollection.questIDList[uManager_script.instance.playerObj.questInfo.questIndex]._isNew = false;
 		
-        // The scene load waits until the server call finishes; a negative quest index would throw
-        // on this list lookup.
+        // The scene load waits until the server call finishes.
         yield return StartCoroutine(DB_Manager.instance._beginQuest(
-            uManager_script.instance.plyCollection.questIDList[uManager_script.instance.playerObj.questInfo.questIndex]._isNew,
+            false,
             1,
             uManager_script.instance.playerObj.seasonInfo.eventId, 
             uManager_script.instance.playerObj.seasonInfo.seasomCount,

@@ -267,7 +267,12 @@ public class header_player_script : MonoBehaviour {
         GameObject _icon = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject.gameObject;
 
         Transform _tr = _icon.transform;
-        // The one marker object is moved under the clicked tab rather than a new one being made.
+        // The one marker object is moved under the clicked tab rather than a new one being made;
+        // it is made here when no tab matched the current sigma (or it went with the old tabs).
+        if (!emblemSel) {
+            emblemSel = Instantiate(emblemIconSelected, _tr.transform.parent);
+            emblemSel.SetActive(true);
+        }
         emblemSel.transform.SetParent(_tr.transform.parent);
         emblemSel.transform.localPosition = Vector3.zero;
         _emblemChoosed = _icon.transform.parent.GetComponent<logo_tab_script>().indexOfList;

@@ -141,7 +141,8 @@ public class interact_chr_manager : MonoBehaviour
             else if (ui_Canvas && !audioSource.isPlaying && !isPauseble)
             {
                 updateConsole = true;
-                canvas_script.instance.inCall = false;
+                // The hangar has no in-game canvas.
+                if (canvas_script.instance) canvas_script.instance.inCall = false;
                 Destroy(ui_Canvas.gameObject);
                 Destroy(this.gameObject);
             }

@@ -165,8 +165,9 @@ public class start_topScreen_menu : MonoBehaviour {
 
     void Update()
     {
-        // Shows the start button once agreement is given, even while data is still loading.
-        if (uManager_script.instance.deviceObj.agreement && !startButton.activeSelf)
+        // Shows the start button once agreement is given, even while data is still loading, but
+        // not again after it was pressed.
+        if (uManager_script.instance.deviceObj.agreement && !startButton.activeSelf && !startInnit)
         {
             startButton.SetActive(true);
         }

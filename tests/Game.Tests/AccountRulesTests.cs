@@ -39,7 +39,7 @@ public class AccountRulesTests
 		var good = Json("{'token':'t1','userInfo':{'userQuestList':[" +
 			"{'questId':1,'clearCnt':1,'playCnt':2,'missionProgressCnt':1,'missionTargetCnt':1},{'questId':2,'clearCnt':0,'playCnt':0,'missionProgressCnt':0,'missionTargetCnt':2}," +
 			"{'questId':1001,'clearCnt':0,'playCnt':0,'missionProgressCnt':0,'missionTargetCnt':1}]," +
-			"'userIconList':[{'iconId':0},{'iconId':1}],'userPartsList':[{'partsId':11000},{'partsId':11002},{'partsId':51001}],'userCheckNoticeList':[{'noticeId':2}]}," +
+			"'userIconList':[{'iconId':0,'isUnlocked':0},{'iconId':1,'isUnlocked':1},{'iconId':2,'isUnlocked':1}],'userPartsList':[{'partsId':11000},{'partsId':11002},{'partsId':51001}],'userCheckNoticeList':[{'noticeId':2}]}," +
 			"'userData':{'mailAddress':'a@b.c','playerName':'Ace','iconId':1,'rankLv':2,'area':1,'section':3,'exp':150,'maxExp':200,'diamond':5,'credit':700," +
 			"'garageLevel':1,'nextLevelUpCredit':100,'orderQuestId':2," + Equip + "}}");
 
@@ -47,7 +47,7 @@ public class AccountRulesTests
 		Assert.Equal("t1", u.deviceObj.token);
 		Assert.Equal(new[] { "head_000", "head_002" }, u.plyCollection.mechHeadList);
 		Assert.Equal(new[] { "wep_001" }, u.plyCollection.mechWepList);
-		Assert.Equal(new[] { "sigma_000", "sigma_001" }, u.plyCollection.sigmaLogo);
+		Assert.Equal(new[] { "sigma_001", "sigma_002" }, u.plyCollection.sigmaLogo);
 		Assert.Equal(new[] { false, true }, u.plyCollection.questIDList.Select(q => q._isNew));
 		Assert.Equal(1001, u.plyCollection.multiQuestIDList.Single().questID);
 		Assert.Equal(1, u.playerObj.questInfo.questIndex);

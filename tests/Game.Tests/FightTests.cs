@@ -505,4 +505,25 @@ public class FightTests
 		Assert.True(Vector3.Angle(head.forward, toPlayer) < 10f, "turned to the player: " + head.forward);
 		Assert.True(turret.GetWeapon(WeaponEquipPoint.rightArm).trigger);
 	}
+
+	[Fact]
+	public void Hud_TheCentreArcsTurnBeforeThePlayerSpawns_ABarHiddenMidFillFillsAgain()
+	{
+		host = GameWorld.New();
+		host.Run("new Cam Camera");
+		host.Run("set Cam.tag MainCamera");
+		host.Run("new Hud @InGame/center_hud");
+		input_control_script.InputRaw.turnDPad = 1;
+		PlayerLoop.Run(0.5f);
+		Assert.True(host.FindObject("Hud/horizon").transform.rotation.eulerAngles.z > 1f, "the horizon turns with the steering");
+
+		var bar = new GameObject("bar").AddComponent<UnityEngine.UI.Image>().gameObject.AddComponent<UiBarAnimator>();
+		PlayerLoop.RunFrame(1f / 30f);
+		bar.SetValue(1f);
+		PlayerLoop.Run(0.1f);
+		bar.gameObject.SetActive(false);
+		bar.gameObject.SetActive(true);
+		bar.SetValue(0.5f);
+		Assert.True(GameWorld.RunUntil(() => bar.barImage.fillAmount == 0.5f));
+	}
 }

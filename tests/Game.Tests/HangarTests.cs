@@ -153,6 +153,51 @@ public class HangarTests
 		Assert.Equal(150, mech.totalParameters.uTruster);
 		PlayerLoop.Run(0.5f);
 		Assert.Equal(61001, ServerUser().Equip["drivePartsId"]);
+
+		// Closing the menu takes the stand's light out of its customise lighting.
+		var worldLight = Find<Animator>("Hangar/worldLight");
+		Assert.True(worldLight.GetBool(Animator.StringToHash("menu_custom")));
+		Menu.Custom_OnClose();
+		Assert.True(GameWorld.RunUntil(() => !worldLight.GetBool(Animator.StringToHash("menu_custom"))));
+	}
+
+	[Fact]
+	public void Job07_AnEmblemPickerWithoutTheCurrentEmblem_StillPicksTheClickedOne()
+	{
+		// The server lists logos 1 and 2 as unlocked, while the player's emblem is still logo 0.
+		Hangar(beforeHangar: () =>
+		{
+			ServerUser().Icons.Remove(0);
+			GameWorld.Run(DB_Manager.instance._userData(null));
+		});
+		var header = Find<header_player_script>("HangarCanvas/Header");
+		Assert.Equal("sigma_000", user.mechCollection.currentSigma);
+
+		header.plyStats_OnIconInput();
+		PlayerLoop.RunFrame(1f / 30f);
+		var tab = header.emblemIconList[1].GetComponent<logo_tab_script>();
+		EventSystem.current.SetSelectedGameObject(tab.button.gameObject);
+		tab.button.onClick.Invoke();
+		header.plyStats_OnIconInputSave();
+		Assert.True(GameWorld.RunUntil(() => user.mechCollection.currentSigma == "sigma_002"));
+		Assert.Equal(2, ServerUser().Icon);
+	}
+
+	[Fact]
+	public void Job11_ADialogEndsInTheHangar_AndTheTutorialQuestStartsWithNoQuestSelected()
+	{
+		Hangar();
+		Run(InteractBundler_Collector.instance.LoadInteractBundle("tut_hangar_00", true, Vector3.zero));
+		var dialog = UnityEngine.Object.FindObjectsOfType<interact_chr_manager>().Single();
+		dialog.isPauseble = false;
+		Assert.True(GameWorld.RunUntil(() => !dialog));
+		Assert.Null(host.TryFindObject("HangarCanvas/Interact/interactCanvas/interact_com_canvas(Clone)"));
+
+		// No quest selected: the header's start button is off, the tutorial's launch still begins quest 1.
+		user.playerObj.questInfo.questIndex = -1;
+		Menu.InTutGame_OnLoad();
+		Assert.True(GameWorld.RunUntil(() => SceneManager.GetActiveScene().name == "InGame_000"));
+		Assert.Equal(1, ServerUser().Quests.Find(q => q.questId == 1).playCnt);
 	}
 
 	[Fact]

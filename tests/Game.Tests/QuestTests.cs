@@ -287,6 +287,21 @@ public class QuestTests
 	}
 
 	[Fact]
+	public void AResultStartedTwiceReportsTheQuestEndOnce()
+	{
+		BeginQuest();
+		var requests = new List<string>();
+		GameWorld.server.Log = requests.Add;
+
+		host.Run("call InGameCanvas:canvas_script.OnResult true 300");
+		host.Run("call InGameCanvas:canvas_script.OnResult true 300");
+		Assert.True(GameWorld.RunUntil(() => Find("InGameCanvas/resultMenu").activeSelf));
+		Seconds(0.5f);
+		Assert.Single(requests, r => r.Contains("/endquest"));
+		Assert.Null(host.TryFindObject("ErrorDialog(Clone)"));
+	}
+
+	[Fact]
 	public void BossMissionsClearOnceTheirPlacersDie()
 	{
 		GameWorld.New();
