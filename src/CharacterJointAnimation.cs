@@ -7,6 +7,7 @@ public class CharacterJointAnimation : MonoBehaviour {
         set {
             if (_joint != value) {
                 initialRotation = value.rotation;
+                def = raw = value.localRotation;
                 _joint = value;
             }
         }

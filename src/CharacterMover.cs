@@ -148,7 +148,7 @@ public class CharacterMover : MonoBehaviour {
                         // wall jump
                         float radius = (_collider) ? ( _collider.radius ) : (1);
                         float center = (_collider) ? ( Mathf.Max(0, _collider.height - radius * 2) ) : (0);
-                        Vector3 center2 = (_collider) ? ( _collider.center ) : ( transform.position );
+                        Vector3 center2 = (_collider) ? ( transform.TransformPoint(_collider.center) ) : ( transform.position );
                         Ray wallDetector = new Ray();
 
                         if(wallJumpSpeed > 0){
@@ -194,7 +194,7 @@ public class CharacterMover : MonoBehaviour {
             if(isAutoAnimation && _animator){
                 Vector3 direction = ((transform.position - lastPosition) * (1f / time_manager_script.deltaTime));
                 direction.y = 0;
-                float value = speed / baseSpeed;
+                float value = direction.magnitude / baseSpeed;
                 _animator.SetFloat(animationId, value);
             }
             lastPosition = transform.position;

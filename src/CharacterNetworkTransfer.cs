@@ -151,6 +151,7 @@ public class CharacterNetworkTransfer : Photon.MonoBehaviour
             _playerController.actionWeaponFire -= OnWeaponFire;
             _playerController.actionChangeTarget -= OnChangeTarget;
             _playerController.actionBoostOn = null;
+            _playerController.actionRecovery = null;
             _playerController.skillMakager.actionSkillStart -= OnSkillStart;
             _damageSystem.actionChangeHp -= OnChangeHp;
 			_damageSystem.actionDamage -= OnDamage;

@@ -49,8 +49,8 @@ public class CharacterSplashController : MonoBehaviour {
         // Tests one unit below the body, so splashing starts just before the body enters.
         if(world_build_script.instance && world_build_script.instance.IsInWater(transform.position + -Vector3.up)){
             Vector3 pos = transform.position;
-            // The surface band (above level − 8) and the deep band (below level − 7.5) overlap by
-            // 0.5. In that gap both blocks run each frame, so the drain is 0.6.
+            // The surface band (above level − 8) takes the 0.5 where it overlaps the deep band
+            // (below level − 7.5), so only one of the two runs each frame.
             if(pos.y > world_build_script.instance.underseaLevel - 8){
                 if(splashActive == false){
                     if(bubblesActive){
@@ -70,7 +70,7 @@ public class CharacterSplashController : MonoBehaviour {
                     GetComponent<damage_system_script>().AddShield(-0.1f);
                 }
             }
-            if(transform.position.y < world_build_script.instance.underseaLevel - 7.5f){
+            else if(transform.position.y < world_build_script.instance.underseaLevel - 7.5f){
                 if(bubblesActive == false){
                     SplashEmmit(false);
                     splashes.SetActive(false);

@@ -81,7 +81,7 @@ public class SkillController : MonoBehaviour
 
 	public void AddDamage(SkillUpType type, float damage)
 	{
-		if (type == this.holder.upType)
+		if (this.holder != null && type == this.holder.upType)
 		{
 			// Example: damage 500 at upSpeed 2 adds 500 * 2 * 0.001 = 1.0, a full gauge.
 			this.AddRate(damage * this.holder.upSpeed * 0.001f);

@@ -303,10 +303,9 @@ public class npc_simple_follow_script : MonoBehaviour
                 GameObject targetGoal = null;
                 for (int i = 0; i < aimedTarget.Count; i++)
                 {
-                    // This reads GetComponent on each entry without a null check. A placer whose
-                    // enemy died is removed, and aiming for this frame stops after that one removal;
-                    // one still loading its enemy is passed over.
-                    if (aimedTarget[i].GetComponent<enemy_placer_script>().prefab != null)
+                    // A destroyed entry or a placer whose enemy died is removed, and aiming for this
+                    // frame stops after that one removal; one still loading its enemy is passed over.
+                    if (aimedTarget[i] != null && aimedTarget[i].GetComponent<enemy_placer_script>().prefab != null)
                     {
                         Vector3 distanceV = aimedTarget[i].transform.GetChild(0).transform.position - weaponR.transform.position;
                         if (distanceV.sqrMagnitude < targetDist.sqrMagnitude)
@@ -315,18 +314,18 @@ public class npc_simple_follow_script : MonoBehaviour
                             targetGoal = aimedTarget[i];
                         }
                     }
-                    else if (aimedTarget[i].GetComponent<enemy_placer_script>()._death)
+                    else if (aimedTarget[i] == null || aimedTarget[i].GetComponent<enemy_placer_script>()._death)
                     {
                         aimedTarget.RemoveAt(i);
                         return;
                     }
                 }
-                // If no target was closer than the start value, LookRotation uses that start
-                // vector instead.
-                chestR_aim = Quaternion.LookRotation(targetDist);
+                // If no target was closer than the start value, the chest holds its rotation and
+                // does not fire.
+                chestR_aim = targetGoal == null ? chestR_joint.transform.rotation : Quaternion.LookRotation(targetDist);
                 chestR_raw = Quaternion.Lerp(chestR_raw, chestR_aim, 5 * Time.deltaTime * time_manager_script.time_Multiply);
 
-                if (RayToTarget(weaponR.transform.position, targetDist, 100f))
+                if (targetGoal != null && RayToTarget(weaponR.transform.position, targetDist, 100f))
                 {
                     print("FIRE!!!");
                     weaponR.GetComponent<weapon_controller_script>().trigger = true;
@@ -355,10 +354,10 @@ public class npc_simple_follow_script : MonoBehaviour
                     }
                 }
 
-                chestL_aim = Quaternion.LookRotation(targetDist);
+                chestL_aim = targetGoal == null ? chestL_joint.transform.rotation : Quaternion.LookRotation(targetDist);
                 chestL_raw = Quaternion.Lerp(chestL_raw, chestL_aim, 5 * Time.deltaTime * time_manager_script.time_Multiply);
 
-                if (RayToTarget(weaponL.transform.position, targetDist, 100f))
+                if (targetGoal != null && RayToTarget(weaponL.transform.position, targetDist, 100f))
                 {
                     weaponL.GetComponent<weapon_controller_script>().trigger = true;
                     weaponL.GetComponent<weapon_controller_script>().currentTarget = targetGoal == null ? null : targetGoal.GetComponent<damage_system_script>();
@@ -387,10 +386,10 @@ public class npc_simple_follow_script : MonoBehaviour
                 weaponL.GetComponent<weapon_controller_script>().trigger = false;
             }
         }
-        // Both joints are always written, so a side with no weapon keeps the rotation it had
+        // Only a side with a weapon is written, so a side with no weapon keeps the rotation it had
         // before.
-        chestR_joint.transform.rotation = chestR_raw;
-        chestL_joint.transform.rotation = chestL_raw;
+        if (weaponR) chestR_joint.transform.rotation = chestR_raw;
+        if (weaponL) chestL_joint.transform.rotation = chestL_raw;
     }
 
     bool RayToTarget(Vector3 pos, Vector3 aimDir, float distance)
@@ -430,10 +429,10 @@ public class npc_simple_follow_script : MonoBehaviour
             {
                 for (int i = 0; i < npc_Renders.Length; i++)
                 {
-                    // Writing to sharedMaterials changes the material asset used by every renderer
-                    // that shares it.
-                    npc_Renders[i].sharedMaterials[0].SetTexture("_DissTex", stencilSetting.damageStencil);
-                    npc_Renders[i].sharedMaterials[0].SetColor("_TintColor", stencilSetting.damageColor);
+                    // Each renderer's own material instance is written, so renderers sharing the
+                    // material asset are left as they are.
+                    npc_Renders[i].material.SetTexture("_DissTex", stencilSetting.damageStencil);
+                    npc_Renders[i].material.SetColor("_TintColor", stencilSetting.damageColor);
                 }
             }
 
@@ -441,7 +440,7 @@ public class npc_simple_follow_script : MonoBehaviour
             stencilRange = Mathf.Lerp(stencilRange, 1.25f, 2.5f * Time.deltaTime * time_manager_script.time_Multiply);
             for (int i = 0; i < npc_Renders.Length; i++)
             {
-                npc_Renders[i].sharedMaterials[0].SetFloat("_DissRange", stencilRange);
+                npc_Renders[i].material.SetFloat("_DissRange", stencilRange);
             }
 
             if (stencilRange > 1.2f)
@@ -456,20 +455,20 @@ public class npc_simple_follow_script : MonoBehaviour
             {
                 for (int i = 0; i < npc_Renders.Length; i++)
                 {
-                    npc_Renders[i].sharedMaterials[0].SetTexture("_DissTex", stencilSetting.highlightStencil);
-                    npc_Renders[i].sharedMaterials[0].SetColor("_TintColor", stencilSetting.highlightColor);
+                    npc_Renders[i].material.SetTexture("_DissTex", stencilSetting.highlightStencil);
+                    npc_Renders[i].material.SetColor("_TintColor", stencilSetting.highlightColor);
                 }
                
             }
             stencilRange = Mathf.Lerp(stencilRange, 1.25f, 1f * Time.deltaTime * time_manager_script.time_Multiply);
             for (int i = 0; i < npc_Renders.Length; i++)
             {
-                npc_Renders[i].sharedMaterials[0].SetFloat("_DissRange", stencilRange);
+                npc_Renders[i].material.SetFloat("_DissRange", stencilRange);
             }
 
             if (stencilRange > 1.2f)
             {
-                damageST = false;
+                highST = false;
             }
         }
     }

@@ -62,9 +62,10 @@ public class npc_target_collector_script : MonoBehaviour
         for (int i = 0; i <  enemies.Count; i++)
         {
             enemies[i].SetActive(true);
-            // The entering unit must carry npc_simple_follow_script, and each entry adds all
-            // objectives again, so repeat entries add duplicates.
-            agent.GetComponent<npc_simple_follow_script>().aimedTarget.Add(enemies[i]);
+            // The entering unit must carry npc_simple_follow_script; an objective it already aims
+            // at is not added again on a repeat entry.
+            if (!agent.GetComponent<npc_simple_follow_script>().aimedTarget.Contains(enemies[i]))
+                agent.GetComponent<npc_simple_follow_script>().aimedTarget.Add(enemies[i]);
         }
     }
 

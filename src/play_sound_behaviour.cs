@@ -21,6 +21,10 @@ public class play_sound_behaviour : StateMachineBehaviour {
     }
 
 	override public void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
+		if (stayAudio && _clipStay != null)
+		{
+			animator.gameObject.GetComponent<AudioSource>().Stop();
+		}
 		if (exitAudio && _clipExit != null)
 		{
             audio = animator.gameObject.GetComponent<AudioSource>();
@@ -29,12 +33,13 @@ public class play_sound_behaviour : StateMachineBehaviour {
 	}
 
     /// <summary>
-    /// OnStateIK runs every frame while IK is on, so Play restarts the looped clip again and again;
-    /// with IK Pass off it never runs.
+    /// OnStateIK runs every frame while IK is on, so the looped clip is started only when it is not
+    /// already playing, and OnStateExit stops it; with IK Pass off it never runs.
     /// </summary>
     override public void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
     if (stayAudio && _clipStay != null) {
 			audio = animator.gameObject.GetComponent<AudioSource>();
+			if (audio.isPlaying && audio.clip == _clipStay) return;
 			audio.loop = true;
 			audio.clip = _clipStay;
 			audio.Play ();

@@ -6,7 +6,7 @@ using UnityEngine;
 public class target_detection_script : MonoBehaviour {
     public event Action<List<GameObject>> actionUpdateTarget;
     
-    public static List<GameObject> detectedTarget = new List<GameObject>();   // массив для обнаружений цели
+    public List<GameObject> detectedTarget = new List<GameObject>();   // массив для обнаружений цели
 
     public LayerMask detectLayer;
     public float detectAngle = 45f;

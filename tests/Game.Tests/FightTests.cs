@@ -505,4 +505,78 @@ public class FightTests
 		Assert.True(Vector3.Angle(head.forward, toPlayer) < 10f, "turned to the player: " + head.forward);
 		Assert.True(turret.GetWeapon(WeaponEquipPoint.rightArm).trigger);
 	}
+
+	[Fact]
+	public void Targeting_EachCharacterChoosesFromWhatItsOwnDetectionFound()
+	{
+		var player = Fight();
+		// Another player's mech 150 ahead, as a network game makes it; an enemy in its range and out of the player's.
+		host.Run("new Other @Player/player_mech");
+		host.Run("set Other:character_controller_script.isNetworkRemote true");
+		host.Run("set Other:Transform.position 0,0,150");
+		Place("enm_000", new Vector3(0, 0, 190));
+		PlayerLoop.Run(1f);
+		Assert.Null(player.currentTarget);
+	}
+
+	[Fact]
+	public void Skills_APartsSkillWithNoHolderTakesNoCharge_TheOthersStillFill()
+	{
+		// The second attack slot holds a skill the skill collection has no holder for.
+		var player = Fight(beforeFight: () => uManager_script.instance.mechColectHolder.offense2Type = SpecialActionList.toxic_lv3);
+		var skills = player.GetComponent<SkillManager>();
+		Assert.True(GameWorld.RunUntil(() => skills.skillList.Count == 3));
+		player.damageSystem.AddDamage(300, new GameObject("Attacker"));
+		Assert.True(skills.FindSkillController(SkillUpType.defence, 0).rate > 0f);
+		Assert.Equal(0f, skills.FindSkillController(SpecialActionList.toxic_lv3).rate);
+	}
+
+	// Quest 2's escort NPC given only its right gun, and a skin whose material another mech's skin shares.
+	[Fact]
+	public void EscortNpc_AnArmWithNoWeaponKeepsItsPose_ADamageFlashChangesOnlyItsOwnMaterial()
+	{
+		var player = Fight();
+		var npc = Mission("mission_3", new Vector3(100, -1.5f, -330)).GetComponentInChildren<npc_simple_follow_script>();
+		npc.weaponSetting.leftWep = null;
+		var shared = new Material();
+		var skin = new GameObject("skin").AddComponent<SkinnedMeshRenderer>();
+		skin.transform.SetParent(npc.transform, false);
+		skin.sharedMaterial = shared;
+		new GameObject("OtherSkin").AddComponent<SkinnedMeshRenderer>().sharedMaterial = shared;
+		var chestL = npc.transform.Find("base_joint/main_joint/spine_01_joint/spine_02_joint/chest_joint/L_chest_joint");
+		var pose = chestL.localRotation;
+
+		PlayerLoop.Run(1f);
+		Assert.Equal(pose, chestL.localRotation);
+		npc.GetComponent<damage_system_script>().AddDamage(10, player.gameObject);
+		PlayerLoop.Run(0.2f);
+		Assert.True(skin.material.GetFloat("_DissRange") > 0f);
+		Assert.False(shared.HasProperty("_DissRange"));
+	}
+
+	// An enemy body as the enemy bundles build it, but light and moved by forces: against a wall taller than its hop
+	// probe it does not hop.
+	[Fact]
+	public void Mover_InForceModeDoesNotHopAWallTallerThanItsProbe()
+	{
+		host = GameWorld.New();
+		host.Run("new Ground BoxCollider");
+		host.Run("set Ground:BoxCollider.size 400,1,400");
+		host.Run("set Ground:Transform.position 0,-2,0");
+		host.Run("new Wall BoxCollider");
+		host.Run("set Wall:BoxCollider.size 20,20,1");
+		host.Run("set Wall:Transform.position 0,8,45");
+		host.Run("new Mover Rigidbody CapsuleCollider CharacterMover");
+		host.Run("set Mover:Transform.position 0,0,40");
+		host.Run("set Mover:Rigidbody.drag 5");
+		host.Run("set Mover:Rigidbody.constraints 112");
+		host.Run("set Mover:CapsuleCollider.height 3");
+		host.Run("set Mover:CharacterMover.gravity 1");
+		host.Run("set Mover:CharacterMover.forceMode true");
+		var mover = host.FindComponent<CharacterMover>("Mover");
+		PlayerLoop.Run(0.5f);
+		mover.MoveTarget(new Vector3(0, 0, 60), 8);
+		PlayerLoop.Run(2f);
+		Assert.True(mover.transform.position.y < 0.5f, "hopped to " + mover.transform.position);
+	}
 }

@@ -121,6 +121,9 @@ public class QuestTests
 		Assert.True(Dive(-12, "splashes"));
 		Assert.True(Dive(-30, "bubbles"));
 		Assert.False(Find("Player/splashes(Clone)").activeSelf);
+		// Back up where the surface band and the deep band overlap: the splashes come back and the bubbles stop.
+		Assert.True(Dive(-27.75f, "splashes"));
+		Assert.False(Find("Player/bubbles(Clone)").activeSelf);
 		Assert.True(Player.damageSystem.shield < shield);
 
 		// The west portal loads block 020 beside it, and the world moves back under the player.
