@@ -141,7 +141,7 @@ public class inGameCutscn_trigger_script : MonoBehaviour {
 
 			_giroInitiate = true;
 		}
-		else if(_giroCheck){
+		else if(_giroCheck && _giroCanvas){
 			DestroyImmediate (_giroCanvas.gameObject);
 		}
 	}

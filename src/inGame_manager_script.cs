@@ -172,9 +172,9 @@ public class inGame_manager_script : MonoBehaviour
 			evSys.transform.parent = transform;
 		}
 
-		// FindGameObjectWithTag returns null when no object has the tag, and reading .transform
-		// from it throws before the null check.
-		mainLight = GameObject.FindGameObjectWithTag("Main_Light").transform;
+		// FindGameObjectWithTag returns null when no object has the tag; the scene then has no
+		// main light to take over.
+		mainLight = GameObject.FindGameObjectWithTag("Main_Light")?.transform;
 		if (mainLight != null)
 		{
 			mainLight.transform.parent = transform;

@@ -64,7 +64,7 @@ public class loading_scn_script : SingletonBehaviour<loading_scn_script>
     }
     IEnumerator UnLoadSceneASync(SceneList sceneName)
     {
-        SceneManager.UnloadSceneAsync(sceneName.ToString());
+        yield return SceneManager.UnloadSceneAsync(sceneName.ToString());
 
         yield return null;
         readyToLoad = true;

@@ -75,11 +75,11 @@ public class map_generator_script : MonoBehaviour {
     }
 
     /// <summary>
-    /// Loads one block bundle and adds its markers. Several of these run at once, so blockGO and
-    /// blockInfo are shared fields and a later load can overwrite them between the yield and their
-    /// use.
+    /// Loads one block bundle and adds its markers. Several of these run at once, so each keeps its
+    /// own blockGO across the yield; blockInfo is set and used with no yield between.
     /// </summary>
     IEnumerator LoadLocBlock(int newIndex){
+        Block_SO blockGO = null;
         yield return StartCoroutine(SingletonBehaviour<WorldBundle_Collector>.instance.LoadBlockBundle(newIndex.ToString("000"), (Block_SO Block_SO) =>
         {
             blockGO = Block_SO;

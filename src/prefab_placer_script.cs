@@ -22,6 +22,7 @@ public class prefab_placer_script : MonoBehaviour {
     public GameObject prefab;
     [HideInInspector]
     public bool readySet;
+    Coroutine loading;
     public bool destroyChild;
 
     public GameObject highMesh;
@@ -54,6 +55,7 @@ public class prefab_placer_script : MonoBehaviour {
         yield return request;
 
         prefab = Instantiate(request.asset as GameObject, transform.position, transform.rotation, transform);
+        loading = null;
 
         // The first child whose name contains "high" wins, so names are matched by substring and
         // the order of children matters.
@@ -118,8 +120,10 @@ public class prefab_placer_script : MonoBehaviour {
     void Awake()
     {
         // Removes the instance left over from edit mode so play mode loads a fresh one.
-        if(prefab && Application.isPlaying)
+        if(prefab && Application.isPlaying) {
             Destroy(prefab.gameObject);
+            prefab = null;
+        }
 
         if( forceShow ) {
             LoadPrefab();
@@ -128,16 +132,17 @@ public class prefab_placer_script : MonoBehaviour {
 
     public Coroutine LoadPrefab()
     {
-        // currentPath is updated before the load starts, so a second call during the load does not
-        // start another while the path stays the same.
-        if (currentPath != path || prefab == null) {
+        // currentPath is updated and loading kept while the load runs, so a second call during the
+        // load gets the running one instead of starting another while the path stays the same.
+        if (currentPath != path || (prefab == null && loading == null)) {
             if (prefab) {
                 DestroyPrefab();
             }
             currentPath = path;
-            return StartCoroutine( LoadGB() );
+            readySet = false;
+            return loading = StartCoroutine( LoadGB() );
         }
-        return null;
+        return loading;
     }
 
     public void DestroyPrefab()

@@ -86,11 +86,10 @@ public class quest_manager_script : quest_base_script {
 			inGame_manager_script.s_Instance.actionFuncChangeStatus = OnInGameStateChanged;
 		}
 
-		// When character_controller_script.instance is missing this branch falls through to the
-		// else, which still dereferences it.
+		// Without a character_controller_script.instance there is no player to set.
 		if (dontDieMode && character_controller_script.instance) {
 			character_controller_script.instance.damageSystem.isSurviveMode = true;
-		} else {
+		} else if (character_controller_script.instance) {
 			character_controller_script.instance.damageSystem.isSurviveMode = false;
 		}
 	}

@@ -70,6 +70,8 @@ public class world_build_script : MonoBehaviour {
 		yield return StartCoroutine(WorldBundle_Collector.instance.LoadBlockBundle(newIndex.ToString("000"), (Block_SO) => {
 			blockGO = Block_SO;
 		}));
+		// The same block asked for again while its first load ran is in the collection by now.
+		if (instanceBlockCollection.Exists(block => block.name == newIndex.ToString("000") + "(Clone)")) yield break;
 		Debug.Log("add index: " + newIndex.ToString("000") + " || current index: " + currentBlockIndex + " || opposite index : " + opposIndex.ToString("000"));
 		var blockClone = Instantiate(blockGO.blockObj, newPos, Quaternion.identity, transform) as GameObject;
 
@@ -344,7 +346,7 @@ public class world_build_script : MonoBehaviour {
 		}
 
 		var mlight = GameObject.FindGameObjectWithTag("Main_Light");
-		mlight.transform.position += newpos;
+		if (mlight) mlight.transform.position += newpos;
 
 
 

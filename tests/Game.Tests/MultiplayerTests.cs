@@ -282,4 +282,19 @@ public class MultiplayerTests
 		Assert.True(reported[0].isSelf);
 		Object.DestroyImmediate(manager.gameObject);
 	}
+
+	[Fact]
+	public void AnEffectMadeOnAClientThatIsNotTheMasterIsRemovedWhenItEnds()
+	{
+		// The connection lost without a shutdown: the manager stays, and this client is no master.
+		var manager = Room();
+		PhotonNetwork.Disconnect();
+		PlayerLoop.RunFrame(1f / 30f);
+		Assert.False(PhotonManager.isMaster);
+
+		// An enemy's death effect is then this client's own copy, which goes once its particles have ended.
+		var effect = PhotonParticle.Instantiate("Effects/enemy_explosion", Vector3.zero, Quaternion.identity);
+		Assert.True(GameWorld.RunUntil(() => effect == null, 60));
+		Object.DestroyImmediate(manager.gameObject);
+	}
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -15,9 +16,9 @@ public class QuestTests
 	static Host host;
 
 	// Logs a new player in, then runs header_menu_script.InGame_OnLoad and the frames until the quest is Playing.
-	static Host BeginQuest()
+	static Host BeginQuest(string scenes = null)
 	{
-		host = GameWorld.New(Example);
+		host = GameWorld.New(scenes ?? Example);
 		host.Run("call SceneManager.LoadScene Scene_Manager");
 		host.Run("frames 1");
 		GameWorld.LogIn(host).playerObj.isTutorial = false;
@@ -314,5 +315,75 @@ public class QuestTests
 			Seconds(0.5f);
 			Assert.True(mission.clearObjective, type + " mission");
 		}
+	}
+
+	[Fact]
+	public void AQuestWithoutAMainLightStillBeginsAndStreamsItsBlocks()
+	{
+		// InGame_000 as the example makes it, less its light.
+		var scenes = Directory.CreateTempSubdirectory("scenes-").FullName;
+		foreach (var file in Directory.GetFiles(Example)) File.Copy(file, Path.Combine(scenes, Path.GetFileName(file)));
+		File.WriteAllLines(Path.Combine(scenes, "InGame_000.txt"), File.ReadAllLines(Path.Combine(Example, "InGame_000.txt")).Where(l => !l.Contains("@InGame/main_light")));
+		BeginQuest(scenes);
+
+		// Going west through blocks 020 and 040 moves the world back under the player and hides block 000.
+		Assert.Null(inGame_manager_script.s_Instance.mainLight);
+		Teleport(new Vector3(-495, 2, 0));
+		Assert.True(GameWorld.RunUntil(() => host.TryFindObject("World/020(Clone)") != null));
+		Teleport(new Vector3(-20, 2, 0));
+		Teleport(new Vector3(-995, 2, 0));
+		Assert.True(GameWorld.RunUntil(() => host.TryFindObject("World/040(Clone)") != null && !Find("World/000(Clone)").activeSelf));
+		Assert.Equal(0f, Player.transform.position.x, 1);
+		Directory.Delete(scenes, true);
+	}
+
+	[Fact]
+	public void ABlockAskedForAgainWhileItLoadsIsBuiltOnce()
+	{
+		BeginQuest();
+
+		// The west portal asks for block 020 as the player steps in, and again as the player steps out and back
+		// in before the block's bundle has come.
+		host.Run("call World/000(Clone):world_block_script.updatePortal -1,0");
+		host.Run("call World/000(Clone):world_block_script.updatePortal -1,0");
+		Assert.True(GameWorld.RunUntil(() => host.TryFindObject("World/020(Clone)") != null));
+		Seconds(1);
+		Assert.Single(Find("World").GetComponentsInChildren<world_block_script>(true), b => b.name == "020(Clone)");
+	}
+
+	[Fact]
+	public void PrefabPlacersShowTheirPrefabOnce()
+	{
+		GameWorld.New();
+		prefab_placer_script Placer(GameObject parent)
+		{
+			var go = new GameObject("placer");
+			go.transform.SetParent(parent.transform);
+			var placer = go.AddComponent<prefab_placer_script>();
+			placer.path = "world/rock_lod";
+			placer.forceShow = true;
+			return placer;
+		}
+
+		// A placer shown at once, in a group whose batching asks it again as the group starts.
+		var group = new GameObject("group");
+		group.SetActive(false);
+		group.AddComponent<prefab_batching_script>().isFastLoading = true;
+		var shown = Placer(group);
+		group.SetActive(true);
+		Assert.True(GameWorld.RunUntil(() => shown.readySet, 30));
+		Seconds(0.2f);
+		Assert.Equal(1, shown.transform.childCount);
+
+		// A placer as edit mode leaves it, its prefab loaded from the same path: play mode loads it anew.
+		var scene = new GameObject("scene");
+		scene.SetActive(false);
+		var kept = Placer(scene);
+		kept.prefab = Object.Instantiate(Resources.Load<GameObject>("world/rock_lod"), kept.transform);
+		kept.currentPath = kept.path;
+		kept.readySet = true;
+		scene.SetActive(true);
+		Seconds(0.2f);
+		Assert.True(kept.prefab != null && kept.transform.childCount == 1);
 	}
 }

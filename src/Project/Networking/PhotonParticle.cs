@@ -51,8 +51,8 @@ namespace Project.Networking
         // Update is called once per frame
         void Update()
         {
-            // マスター以外では処理しない.
-            if (PhotonManager.instance && !PhotonManager.isMaster) return;
+            // マスター以外では処理しない, but a local copy (view id 0) is this client's own to remove.
+            if (PhotonManager.instance && !PhotonManager.isMaster && GetComponent<PhotonView>().viewID != 0) return;
 
             // パーティクル消えた終了.
             if (ps && !ps.isPlaying)

@@ -158,11 +158,11 @@ namespace Project.Networking
             {
                 if (world_coord_info.instance)
                     world_coord_info.instance.MultiPlayerCoordUnregister();
-
-                // Unhooks the quest-clear handler so a destroyed player is not called back by the
-                // quest.
-                UnRegisterQuest();   
             }
+
+            // Unhooks the quest-clear handler, which the master's copy registers on every client,
+            // so a destroyed player is not called back by the quest.
+            UnRegisterQuest();   
         }
 
         private void OnMasterClientSwitched(global::PhotonPlayer newMasterClient)
