@@ -44,8 +44,8 @@ public class world_block_script : MonoBehaviour {
 			}
 			//quests
 			if (uManager_script.instance.questCollectionInfo.questSequences.Count > 0 && (world_coord_info.instance==null || !world_coord_info.instance.isMultiplay)) {
-				// Guards the index into questIDList so a player past the last quest gets none.
-				if (uManager_script.instance.plyCollection.questIDList.Count>uManager_script.instance.playerObj.questInfo.questIndex) {
+				// Guards the index into questIDList so a player past the last quest, or with none selected, gets none.
+				if (uManager_script.instance.playerObj.questInfo.questIndex >= 0 && uManager_script.instance.plyCollection.questIDList.Count>uManager_script.instance.playerObj.questInfo.questIndex) {
 					for (int i = 0; i < uManager_script.instance.questCollectionInfo.questSequences.Count; i++) {
 						// Matches the current quest ID and requires this block's name to equal the
 						// player's section padded to three digits plus "(Clone)", e.g. section 7

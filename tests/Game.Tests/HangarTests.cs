@@ -198,6 +198,7 @@ public class HangarTests
 		Menu.InTutGame_OnLoad();
 		Assert.True(GameWorld.RunUntil(() => SceneManager.GetActiveScene().name == "InGame_000"));
 		Assert.Equal(1, ServerUser().Quests.Find(q => q.questId == 1).playCnt);
+		Assert.True(GameWorld.RunUntil(() => world_build_script.instance && world_build_script.instance.currentBlock && world_build_script.instance.currentBlock.spawnJoint));
 	}
 
 	[Fact]
