@@ -179,7 +179,8 @@ public class EnemyNetworkTransfer : Photon.MonoBehaviour
     void OnMasterClientSwitched(PhotonPlayer newMasterClient)
     {
         Debug.Log("EnemyNetworkTransfer.OnMasterClientSwitched");
-        if (newMasterClient.IsLocal)
+        // While the enemy is still loading, OnInitialize makes this copy the master once it exists.
+        if (newMasterClient.IsLocal && _enemyController)
         {
             OnMasterClient();
         }
@@ -333,9 +334,14 @@ public class EnemyNetworkTransfer : Photon.MonoBehaviour
         {
             PhotonNetwork.Destroy(gameObject);
         }
-        else
+        else if (_enemyController)
         {
             _enemyController.Death();
+        }
+        else if (_enemyPlacer)
+        {
+            // The enemy is still loading here: its placer hears the death as the enemy's would.
+            _enemyPlacer.OnDeath();
         }
     }
 
@@ -376,12 +382,14 @@ public class EnemyNetworkTransfer : Photon.MonoBehaviour
     {
         // The enum arrives as an int because the RPC carries it as one. Here it is converted back
         // without any range check.
-        _enemyController.WeaponFire((WeaponEquipPoint)Enum.ToObject(typeof(WeaponEquipPoint), equipPoint), isFire);
+        if (_enemyController)
+            _enemyController.WeaponFire((WeaponEquipPoint)Enum.ToObject(typeof(WeaponEquipPoint), equipPoint), isFire);
     }
 
     [PunRPC]
     void OnRpcWeaponEnabled(int equipPoint, bool enable)
     {
-        _enemyController.WeaponEnabled((WeaponEquipPoint)Enum.ToObject(typeof(WeaponEquipPoint), equipPoint), enable);
+        if (_enemyController)
+            _enemyController.WeaponEnabled((WeaponEquipPoint)Enum.ToObject(typeof(WeaponEquipPoint), equipPoint), enable);
     }
 }

@@ -28,12 +28,14 @@ public class EnemySpawner : MonoBehaviour
 
     void Start()
     {
+        // Every entry is counted before the coroutines start, as one that spawns nothing ends
+        // inside StartCoroutine.
+        currentSpawnListCount = spawnList.Count;
         foreach( var s in spawnList )
         {
             // One coroutine per entry; currentSpawnListCount counts entries still spawning, and
             // the spawner cannot finish while any remain.
             StartCoroutine(UpdateSpawn(s));
-            ++currentSpawnListCount;
         }
     }
 
@@ -76,8 +78,8 @@ public class EnemySpawner : MonoBehaviour
             yield return new WaitForSecondsRealtime(info.interval);
 
             // A configured count of 0 or less is never decremented, so only time limits the loop;
-            // likewise time 0 or less leaves only count.
-            if(info.count > 0)
+            // likewise time 0 or less leaves only count, and with both 0 the entry spawns once.
+            if(info.count > 0 || info.time == 0)
                 count--;
             if (info.time > 0)
                 timer -= info.interval;
@@ -114,6 +116,8 @@ public class EnemySpawner : MonoBehaviour
         if( actionOnDestroy != null )
         {
             actionOnDestroy(this);
+            // Heard once: the engine calls this again when the finished spawner is destroyed.
+            actionOnDestroy = null;
         }
 
         // Deactivation rather than destruction, so listeners receive this spawner while it still

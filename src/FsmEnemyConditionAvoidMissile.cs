@@ -24,9 +24,9 @@ public class FsmEnemyConditionAvoidMissile : FsmEnemyCondition
         {
             currentMissile = target;
 
-            // Returns true when the roll reaches avoidRate or more, so with 50 a roll of 50 to 100
-            // triggers the dodge.
-            if(avoidRate <= Random.Range(0, 100.0f))
+            // Returns true when the roll is under avoidRate, so with 90 a roll of 0 to 90 triggers
+            // the dodge.
+            if(Random.Range(0, 100.0f) < avoidRate)
                 return true;
         }
         return false;

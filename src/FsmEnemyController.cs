@@ -80,7 +80,9 @@ public class FsmEnemyController : EnemyBaseController
     public override void OnMasterClientSwitched()
     {
         base.OnMasterClientSwitched();
-        if (_rigidBody)
+        // Only the copy that became host gets its physics back; the network's switch message
+        // reaches this method on every client.
+        if (_rigidBody && !isNetworkClient)
         {
             _rigidBody.useGravity = defaultUseGravity;
             _rigidBody.constraints = defaultConstraints;

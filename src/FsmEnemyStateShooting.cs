@@ -166,7 +166,7 @@ public class FsmEnemyStateShooting : FsmEnemyState
         dirXZ = target - _transform.position;
         dirXZ.y = 0;
 
-        range = RayToTarget(owner.damageSystem.damagePoint, dirXZ, range);
+        range = RayToTarget(owner.damageSystem.damagePoint, dirXZ, dirXZ.magnitude);
 
         dirXZ *= range / dirXZ.magnitude;
 

@@ -27,12 +27,15 @@ public class FsmEnemyStateWeaponAttack : FsmEnemyState
     }
 
     /// <summary>
-    /// Unsubscribing undoes the handlers added on each entry.
+    /// Unsubscribing undoes the handlers added on each entry; a weapon still firing because the
+    /// state is left before the damage-off event is stopped.
     /// </summary>
     public override void Exit()
     {
         owner._animatorCommand.actionDamageOn -= OnDamageOn;
         owner._animatorCommand.actionDamageOff -= OnDamageOff;
+        if (owner._animatorCommand.isDamageEnabled)
+            owner.WeaponFire(equipPoint, false);
     }
 
     public override bool OnUpdate()

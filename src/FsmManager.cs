@@ -118,8 +118,8 @@ public class FsmManager<T> : MonoBehaviour
     public void ChangeState(string stateName)
     {
         currentState = FindState(stateName);
-        // An unknown name sets the state to null, and reading nameHash then throws.
-        currentStateNameHash = currentState.nameHash;
+        // An unknown name sets the state to null, which has hash 0.
+        currentStateNameHash = currentState ? currentState.nameHash : 0;
         if( actionStateChanged != null )
         {
             actionStateChanged(currentStateNameHash);
@@ -162,10 +162,11 @@ public class FsmManager<T> : MonoBehaviour
         if (state)
         {
             // Inactive states are turned on briefly because SendMessage does not reach inactive
-            // objects; afterwards the state is turned off again.
+            // objects; afterwards the state is turned off again unless it was running.
+            bool isActive = state.gameObject.activeSelf;
             state.gameObject.SetActive(true);
             state.SendMessage("OnNetworkMsg", msg, SendMessageOptions.DontRequireReceiver);
-            state.gameObject.SetActive(false);
+            state.gameObject.SetActive(isActive);
         }
     }
 

@@ -34,17 +34,20 @@ public class FsmMsgHitPerticle : FsmMsgBase
     {
         get
         {
-            // A view id of 0 or less means no target.
-            if( targetViewId > 0 )
+            // A view id of 0 or less, or one whose view is gone, means no target.
+            PhotonView view = targetViewId > 0 ? PhotonView.Find(targetViewId) : null;
+            if( view )
             {
-                return PhotonView.Find(targetViewId).transform.GetChild(0).gameObject;
+                return view.transform.GetChild(0).gameObject;
             }
 
             return null;
         }
         set
         {
-            targetViewId = value.transform.parent.GetComponent<PhotonView>().viewID;
+            // A target whose parent holds no PhotonView is sent as view id 0, no target.
+            PhotonView view = value.transform.parent ? value.transform.parent.GetComponent<PhotonView>() : null;
+            targetViewId = view ? view.viewID : 0;
         }
     }
 }

@@ -47,15 +47,15 @@ public class FsmState<T> : MonoBehaviour
 
     /// <summary>
     /// Update conditions are checked every frame; finish conditions only when OnUpdate returns
-    /// true, and they run after the update conditions.
+    /// true and no update condition changed the state, and they run after the update conditions.
     /// </summary>
     public void Update()
     {
         bool isFinish = OnUpdate();
         if (selector)
         {
-            selector.Execute(this, FsmConditionFlag.update);
-            if (isFinish)
+            bool isChanged = selector.Execute(this, FsmConditionFlag.update);
+            if (isFinish && !isChanged)
             {
                 selector.Execute(this, FsmConditionFlag.finish);
             }

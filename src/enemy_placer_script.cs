@@ -13,7 +13,7 @@ public class enemy_placer_script : MonoBehaviour {
     public string path;
     [HideInInspector] public int choiceFolder;
     [HideInInspector] public int choiceIndex;
-    [System.NonSerialized] public GameObject prefab;
+    [HideInInspector] public GameObject prefab;
 
     [Header("Settings")]
     public bool useCustomParam;
@@ -82,11 +82,11 @@ public class enemy_placer_script : MonoBehaviour {
 
     /// <summary>
     /// When this client becomes master with no enemy yet, the load is restarted from here; the
-    /// check runs once and is not repeated across frames.
+    /// check is repeated every frame until the enemy exists or has died.
     /// </summary>
     IEnumerator WaitEnemyPlacer()
     {
-        if( _enemyObject == null ) {
+        while( _enemyObject == null && !_death ) {
             if( PhotonManager.isMaster ) {
                 Debug.Log("WaitEnemyPlacer > MasterClientSwitched");
                 StartCoroutine( LoadNetworkEnemy() );

@@ -266,6 +266,44 @@ public class FightTests
 	}
 
 	[Fact]
+	public void Spawn_AnEntryWithNoCountOrTimeSpawnsOnce_OneThatSpawnsNothingEndsAtOnce_ASavedPlacerKeepsOneEnemy()
+	{
+		var player = Fight();
+		player.ignoreWepL = player.ignoreWepR = true;
+		bool ended = false;
+		EnemySpawner Spawner(int count)
+		{
+			var spawner = new GameObject("Spawner").AddComponent<EnemySpawner>();
+			spawner.transform.position = new Vector3(0, 0, 40);
+			spawner.spawnList.Add(new EnemySpawner.SpawnInfo { spawnPrefab = Resources.Load<GameObject>("Enemies/wave_enm_000"), count = count });
+			ended = false;
+			spawner.actionOnDestroy += s => ended = true;
+			return spawner;
+		}
+
+		// Its only entry spawns nothing: the spawner ends in its first frame.
+		var none = Spawner(-1);
+		PlayerLoop.RunFrame(1f / 30f);
+		Assert.True(ended);
+		Assert.False(none.gameObject.activeSelf);
+
+		// Count and time left at 0: one wave, and the spawner ends with its enemy.
+		var once = Spawner(0);
+		PlayerLoop.Run(4f);
+		Assert.Equal(1, once.transform.childCount);
+		var enemy = once.GetComponentInChildren<EnemyBaseController>();
+		enemy.damageSystem.AddDamage(100000, player.gameObject);
+		Assert.True(GameWorld.RunUntil(() => ended, 150));
+
+		// A placer saved with its loaded enemy (a copy as a scene restores it) holds one enemy once loaded again.
+		var placer = Place("enm_000", new Vector3(20, 0, 40)).transform.parent;
+		var saved = Object.Instantiate(placer.gameObject).GetComponent<enemy_placer_script>();
+		Assert.True(GameWorld.RunUntil(() => saved._enemyObject != null));
+		PlayerLoop.RunFrame(1f / 30f);
+		Assert.Single(saved.GetComponentsInChildren<EnemyBaseController>());
+	}
+
+	[Fact]
 	public void Damage_ShieldTakesTheHitFirst_HullStopsAtZero_ListenersHearTheNewHpFirst()
 	{
 		GameWorld.New();
@@ -401,7 +439,7 @@ public class FightTests
 	}
 
 	[Fact]
-	public void Fsm_LookAtEndsOnceFacingTheTarget_LosingTheTargetReturnsToWander()
+	public void Fsm_LookAtEndsOnceFacingTheTarget_LosingTheTargetReturnsToWander_AMessageLeavesTheStateRunning_AnUnknownOneNone()
 	{
 		var player = Fight();
 		player.ignoreWepL = player.ignoreWepR = true;
@@ -417,6 +455,64 @@ public class FightTests
 		player.transform.position = new Vector3(0, 0, -200);
 		Assert.True(GameWorld.RunUntil(() => fsm.currentState.name == "wander", 300));
 		Assert.Null(enemy.currentTarget);
+
+		// A message for the wander, as the network transfer hands it on: it still runs and sees the player come back.
+		fsm.SendNetworkMessage(fsm.currentState.nameHash, FsmMsgBase.Create(0));
+		player.transform.position = Vector3.zero;
+		Assert.True(GameWorld.RunUntil(() => fsm.currentState.name == "chase", 300));
+
+		// A name no state has leaves none running, sent on as hash 0; the machine starts again from its first state.
+		int sent = -1;
+		fsm.actionStateChanged = hash => sent = hash;
+		fsm.ChangeState("");
+		Assert.Null(fsm.currentState);
+		Assert.Equal(0, sent);
+		fsm.StartFsm();
+		Assert.Equal("wander", fsm.currentState.name);
+	}
+
+	[Fact]
+	public void Fsm_TheRankerStopsAtItsShootingSpot_ItsHighestDodgeRateDodgesAMissile()
+	{
+		var player = Fight();
+		player.ignoreWepL = player.ignoreWepR = true;
+		var enemy = (FsmEnemyController)Place("ranker_000", new Vector3(0, 0, 45));
+		// It shoots straight in front of the player (no side offset), for as long as it takes.
+		var shoot = enemy.transform.Find("shoot").GetComponent<FsmEnemyStateShooting>();
+		var fsm = enemy.GetComponent<FsmEnemyManager>();
+		shoot.chaserSideMinPos = shoot.chaserSideMaxPos = 0;
+		shoot.timeMin = shoot.timeMax = 100;
+		Assert.True(GameWorld.RunUntil(() => fsm.currentState && fsm.currentState.name == "shoot", 600));
+		PlayerLoop.Run(3f);
+		Assert.False(enemy._mover.IsRunning(), "still moving at " + enemy.transform.position);
+
+		// Cooling down with a dodge rate of 100, it dodges the missile sent at it.
+		enemy.transform.Find("cooldown").GetComponent<FsmEnemyConditionAvoidMissile>().avoidRate = 100;
+		fsm.ChangeState("cooldown");
+		var missile = Object.Instantiate(Resources.Load<GameObject>("Weapons/missile"), enemy.transform.position + new Vector3(0, 1, -30), Quaternion.identity).GetComponent<hoaming_missile_script>();
+		missile.targetT = enemy.damageSystem;
+		missile.owner = player.gameObject;
+		Assert.True(GameWorld.RunUntil(() => fsm.currentState.name == "avoid", 30));
+	}
+
+	[Fact]
+	public void Fsm_AWeaponAttackLeftBeforeItsDamageOffStopsTheFire()
+	{
+		var player = Fight();
+		player.ignoreWepL = player.ignoreWepR = true;
+		var enemy = (FsmEnemyController)Place("enm_003", new Vector3(0, 0, 30));
+		// Its weapon fire, as the network transfer hears it.
+		bool firing = false;
+		enemy.actionWeaponFire = (point, fire) => firing = fire;
+		var fsm = enemy.GetComponent<FsmEnemyManager>();
+		Assert.True(GameWorld.RunUntil(() => fsm.currentState && fsm.currentState.name == "attack", 600));
+
+		// The swing's damage-on fires the weapon; the animation is back in locomotion before its damage-off.
+		host.Run("call Placer_enm_003/enm_003(Clone)/body:EnemyAnimatorCommand.damageOn R_joint");
+		Assert.True(firing);
+		host.Run("state Placer_enm_003/enm_003(Clone)/body Locomotion");
+		Assert.True(GameWorld.RunUntil(() => fsm.currentState.name != "attack", 60));
+		Assert.False(firing);
 	}
 
 	[Fact]

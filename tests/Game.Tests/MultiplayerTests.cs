@@ -196,6 +196,41 @@ public class MultiplayerTests
 	}
 
 	[Fact]
+	public void APlacerWaitingForTheMastersEnemyMakesItOnceThisClientBecomesTheMaster_ItsSwingHitsWhatNoViewHolds()
+	{
+		var host = GameWorld.New();
+		Offline();
+		GameWorld.LogIn(host);
+		try
+		{
+			// In a network game but not (yet) the master: the placer waits for the master's enemy.
+			var manager = new GameObject("PhotonManager").AddComponent<PhotonManager>();
+			var quest = new GameObject("Quest");
+			quest.SetActive(false);
+			new GameObject("World").AddComponent<world_event_script>().currentQuest = quest.AddComponent<quest_manager_script>();
+			host.Run("new Placer enemy_placer_script");
+			host.Run("set Placer:enemy_placer_script.path enm_001");
+			PlayerLoop.Run(1f);
+			Assert.Empty(Object.FindObjectsOfType<EnemyBaseController>());
+
+			// The master is gone before making it and this client is the master now: it makes the enemy itself.
+			manager.actionJoinResponse += status => { if (status == PhotonManager.JoinStatus.joinedLobby) manager.JoinRandomRoom(); };
+			manager.JoinLobby();
+			FsmEnemyController enemy = null;
+			Assert.True(GameWorld.RunUntil(() => (enemy = Object.FindObjectsOfType<EnemyNetworkTransfer>().FirstOrDefault()?.GetComponentInChildren<FsmEnemyController>()) && enemy.isReady, 300));
+
+			// As the master its swing hits a crate that no PhotonView holds: the hit lands and its blast shows.
+			var crate = new GameObject("Crate");
+			crate.transform.position = enemy.transform.TransformPoint(new Vector3(0, 0, 2.5f));
+			crate.AddComponent<BoxCollider>();
+			enemy.GetComponent<FsmEnemyManager>().ChangeState("attack");
+			enemy._animator.gameObject.SendMessage("damageOn", "", SendMessageOptions.RequireReceiver);
+			Assert.True(GameWorld.RunUntil(() => GameObject.Find("hit_blast(Clone)"), 5));
+		}
+		finally { Offline(); }
+	}
+
+	[Fact]
 	public void TheMasterHandsOutDistinctPlayerIdsInJoinOrder_AgainWhenAPlayerLeavesAndAnotherJoins()
 	{
 		var manager = Room();
