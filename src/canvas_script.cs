@@ -331,6 +331,8 @@ public class canvas_script : MonoBehaviour {
         if (plySkillManager) {
             spActionBtns.ForEach(ui => ui.gameObject.SetActive(true));
             foreach (var skill in plySkillManager.skillList) {
+                // A skill the collection has no holder for stays disabled and gets no button.
+                if (skill.holder == null) continue;
                 var ui = GetSkillUI(skill);
                 ui.nameText.text = skill.holder.displayName;
                 ui.icon.sprite = skill.holder.icon;

@@ -640,9 +640,11 @@ public class FightTests
 	public void Skills_APartsSkillWithNoHolderTakesNoCharge_TheOthersStillFill()
 	{
 		// The second attack slot holds a skill the skill collection has no holder for.
-		var player = Fight(beforeFight: () => uManager_script.instance.mechColectHolder.offense2Type = SpecialActionList.toxic_lv3);
+		var player = Fight(canvas: true, beforeFight: () => uManager_script.instance.mechColectHolder.offense2Type = SpecialActionList.toxic_lv3);
 		var skills = player.GetComponent<SkillManager>();
 		Assert.True(GameWorld.RunUntil(() => skills.skillList.Count == 3));
+		// The canvas shows the buttons of the others and starts the weapon buttons.
+		Assert.True(GameWorld.RunUntil(() => canvas_script.instance.spActionBtns[2].enable && canvas_script.instance.wep_R_button.gameObject.activeSelf));
 		player.damageSystem.AddDamage(300, new GameObject("Attacker"));
 		Assert.True(skills.FindSkillController(SkillUpType.defence, 0).rate > 0f);
 		Assert.Equal(0f, skills.FindSkillController(SpecialActionList.toxic_lv3).rate);
