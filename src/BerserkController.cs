@@ -53,6 +53,8 @@ public class BerserkController : FsmEnemyController
 	public override void OnMasterClientSwitched()
 	{
 		base.OnMasterClientSwitched();
+		// The network's switch message reaches every client; only the new host takes the weapons.
+		if (isNetworkClient) return;
         weaponSettings.ForEach(s =>
         {
             if (s.joint)

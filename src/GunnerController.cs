@@ -27,6 +27,8 @@ public class GunnerController : FsmEnemyController {
     public override void OnMasterClientSwitched()
     {
         base.OnMasterClientSwitched();
+        // The network's switch message reaches every client; only the new host takes the weapons.
+        if (isNetworkClient) return;
         if (_weapon)
         {
             SetLocalWeapon(_weapon);

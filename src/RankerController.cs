@@ -56,6 +56,8 @@ public class RankerController : FsmEnemyController
     public override void OnMasterClientSwitched()
     {
         base.OnMasterClientSwitched();
+        // The network's switch message reaches every client; only the new host takes the weapons.
+        if (isNetworkClient) return;
         foreach (var equip in equipWeapons.Values)
         {
             SetLocalWeapon(equip.weapon);

@@ -82,6 +82,8 @@ public class TurretController : FsmEnemyController
 	public override void OnMasterClientSwitched()
     {
         base.OnMasterClientSwitched();
+        // The network's switch message reaches every client; only the new host takes the weapons.
+        if (isNetworkClient) return;
         weaponSettings.ForEach(s =>
         {
             if (s.joint)
