@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
+using AssetBundles;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -50,6 +51,9 @@ public static class GameWorld
 	{
 		loading_scn_script._loadScene = SceneList.Null;
 		typeof(loading_scn_script).GetField("levelToLoad", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, SceneList.Null);
+		// So do the bundle manager's: a start's first load waits for its own manager to set the bundles' URL.
+		typeof(AssetBundleManager).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		typeof(AssetBundleManager).GetField("baseUrl", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
 	// A fresh server (empty state) for this test; its API URL is what DB_Manager.URL_Header takes.
