@@ -97,6 +97,17 @@ public static class GameWorld
 		Assert.True(RunUntil(() => done));
 	}
 
+	// The lines the game prints while the action runs.
+	public static string[] Logged(Action action)
+	{
+		var console = Console.Out;
+		var log = new StringWriter();
+		Console.SetOut(log);
+		try { action(); }
+		finally { Console.SetOut(console); }
+		return log.ToString().Split('\n');
+	}
+
 	// Runs frames until the condition holds (HTTP answers come in real time, so frames wait a little).
 	public static bool RunUntil(Func<bool> condition, int maxFrames = 3000)
 	{

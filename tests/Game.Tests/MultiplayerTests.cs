@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Project.Networking;
@@ -91,17 +90,6 @@ public class MultiplayerTests
 			PlayMultiQuest(2);
 		}
 		finally { Offline(); }
-
-		// The lines the game prints while the action runs.
-		string[] Logged(System.Action action)
-		{
-			var console = System.Console.Out;
-			var log = new StringWriter();
-			System.Console.SetOut(log);
-			try { action(); }
-			finally { System.Console.SetOut(console); }
-			return log.ToString().Split('\n');
-		}
 
 		NetPlayer BeginMultiQuest()
 		{

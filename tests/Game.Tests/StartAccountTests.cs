@@ -78,24 +78,17 @@ public class StartAccountTests
 	[Fact]
 	public void Job1_TheIntroLoadsTheStartScreenThroughTheLoadScreen()
 	{
-		var console = Console.Out;
-		var log = new StringWriter();
-		Console.SetOut(log);
-		try
+		var lines = Logged(() => Play(() =>
 		{
-			Play(() =>
-			{
-				var host = Intro();
-				Assert.True(GameWorld.RunUntil(() => Active == "LoadScreen"));
-				loading_scn_script.instance.loadFloat = 0.5f;
-				PlayerLoop.RunFrame(1f / 30f);
-				Assert.Equal(0.5f, Get<Image>(host, "LoadCanvas/loading_bar").fillAmount);
-				Assert.True(GameWorld.RunUntil(() => Active == "Start_TopScreen_000"));
-				Assert.Equal(SceneList.Start_TopScreen_000, loading_scn_script.instance.currentLoadedScene);
-			});
-		}
-		finally { Console.SetOut(console); }
-		Assert.Contains("Analytics: sceneChange {sceneName=Start_TopScreen_000}", log.ToString());
+			var host = Intro();
+			Assert.True(GameWorld.RunUntil(() => Active == "LoadScreen"));
+			loading_scn_script.instance.loadFloat = 0.5f;
+			PlayerLoop.RunFrame(1f / 30f);
+			Assert.Equal(0.5f, Get<Image>(host, "LoadCanvas/loading_bar").fillAmount);
+			Assert.True(GameWorld.RunUntil(() => Active == "Start_TopScreen_000"));
+			Assert.Equal(SceneList.Start_TopScreen_000, loading_scn_script.instance.currentLoadedScene);
+		}));
+		Assert.Contains(lines, l => l.Contains("Analytics: sceneChange {sceneName=Start_TopScreen_000}"));
 	}
 
 	[Fact]
