@@ -13,7 +13,6 @@ public class map_generator_script : MonoBehaviour {
     public Vector3 mapCamInnitPos;
 
     public Area_SO areaGO;
-    Block_SO blockGO;
     block_info_collection_sObj blockInfo;
 
     GameObject currentSpawnLoc;
