@@ -337,12 +337,8 @@ public class world_build_script : MonoBehaviour {
 		// Water bounds are world-space, so they are read again after the area moves.
 		ReadWaterBounds();
 
-		{
-			int i = 0;
-			while (i < instanceBlockCollection.Count) {
-				instanceBlockCollection[i].transform.position += newpos;
-				i = i + 1;
-			}
+		for (int i = 0; i < instanceBlockCollection.Count; i++) {
+			instanceBlockCollection[i].transform.position += newpos;
 		}
 
 		var mlight = GameObject.FindGameObjectWithTag("Main_Light");
