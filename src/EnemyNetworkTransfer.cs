@@ -259,8 +259,8 @@ public class EnemyNetworkTransfer : Photon.MonoBehaviour
 
         if (fsmMsg.GetType() == typeof(FsmMsgHitPerticle))
         {
-            var perupdateP = (FsmMsgHitPerticle)fsmMsg;
-            photonView.RPC("OnRpcFsmMsgHitPerticle", PhotonTargets.Others, stateNameHash, perupdateP.command, perupdateP.point, perupdateP.targetViewId);
+            var hitMsg = (FsmMsgHitPerticle)fsmMsg;
+            photonView.RPC("OnRpcFsmMsgHitPerticle", PhotonTargets.Others, stateNameHash, hitMsg.command, hitMsg.point, hitMsg.targetViewId);
         }
     }
 
