@@ -161,10 +161,10 @@ public class enemy_placer_script : MonoBehaviour {
     {
         // Zero means the id was never set, so it is treated as not found.
         if( placerId != 0 && missionId != 0 ) {
-            quest_manager_script question = world_event_script.instance.currentQuest;
+            quest_manager_script quest = world_event_script.instance.currentQuest;
 
-            if( question != null ) {
-                var mission = question.FindMission(missionId);
+            if( quest != null ) {
+                var mission = quest.FindMission(missionId);
 
                 if( mission ) {
                     return mission.FindPlacer( placerId ) != null;
@@ -178,10 +178,10 @@ public class enemy_placer_script : MonoBehaviour {
     public static enemy_placer_script FindPlacer(int missionId, int placerId)
     {
         if( placerId != 0 && missionId != 0 ) {
-            quest_manager_script question = world_event_script.instance.currentQuest;
+            quest_manager_script quest = world_event_script.instance.currentQuest;
 
-            if( question != null ) {
-                var mission = question.FindMission(missionId);
+            if( quest != null ) {
+                var mission = quest.FindMission(missionId);
 
                 if( mission ) {
                     return mission.FindPlacer( placerId );
