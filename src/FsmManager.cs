@@ -87,8 +87,7 @@ public class FsmManager<T> : MonoBehaviour
 
     public FsmState<T> FindState(string stateName)
     {
-        int named = FsmMsgBase.StringToHash(stateName);
-        return FindState(named);
+        return FindState(FsmMsgBase.StringToHash(stateName));
     }
 
     public FsmState<T> FindState(int stateNameHash)
