@@ -20,7 +20,7 @@ public class FsmEnemyStateChaser : FsmEnemyState
     {
         base.Init();
 
-        if( (bool)owner._capsuleCollider )
+        if( owner._capsuleCollider )
         {
             // Half of the scaled capsule radius; only X scale is used.
             radius = owner._capsuleCollider.radius * owner.transform.lossyScale.x * 0.5f;
