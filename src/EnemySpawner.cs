@@ -62,7 +62,7 @@ public class EnemySpawner : MonoBehaviour
         // any spawn.
         while (timer > 0 && count > 0)
         {
-            GameObject go = (GameObject)Instantiate(info.spawnPrefab, transform.position, transform.rotation, transform);
+            GameObject go = Instantiate(info.spawnPrefab, transform.position, transform.rotation, transform);
             go.SetActive(true);
 
             enemy_placer_script[] placers = go.GetComponentsInChildren<enemy_placer_script>();

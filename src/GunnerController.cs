@@ -39,7 +39,7 @@ public class GunnerController : FsmEnemyController {
 	{
 		if (mainWeapon && attachWeaponJoint)
 		{
-			mainWeapon = Instantiate(mainWeapon, attachWeaponJoint.position, attachWeaponJoint.rotation, attachWeaponJoint) as GameObject;
+			mainWeapon = Instantiate(mainWeapon, attachWeaponJoint.position, attachWeaponJoint.rotation, attachWeaponJoint);
 			_weapon = mainWeapon.GetComponent<weapon_controller_script>();
 			_weapon.owner = gameObject;
 			StartCoroutine(UpdateWeapon());

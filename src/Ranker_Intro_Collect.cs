@@ -25,8 +25,8 @@ public class Ranker_Intro_Collect : MonoBehaviour {
     {
         // The fields are overwritten with the spawned instances, so later code acts on the copies
         // rather than the prefabs.
-        introCanvas = Instantiate(introCanvas, ownerPrefab.transform.position + Vector3.down * 1.5f, ownerPrefab.transform.rotation) as GameObject;
-        introCam = Instantiate(introCam, ownerPrefab.transform.position + Vector3.down * 1.5f, ownerPrefab.transform.rotation) as GameObject;
+        introCanvas = Instantiate(introCanvas, ownerPrefab.transform.position + Vector3.down * 1.5f, ownerPrefab.transform.rotation);
+        introCam = Instantiate(introCam, ownerPrefab.transform.position + Vector3.down * 1.5f, ownerPrefab.transform.rotation);
 
         introCanvas.GetComponent<Ranker_Intro_Canvas>().ranker_Name.text = rankerName;
         introCanvas.GetComponent<Ranker_Intro_Canvas>().ranker_Logo.texture = rankerLogo;
