@@ -43,7 +43,7 @@ public class hoaming_missile_script : MonoBehaviour
 
 	private void Start()
 	{
-		if ((this.targetT))
+		if (this.targetT)
 		{
 			this.tPos = this.targetT.damagePoint;
 		}
@@ -60,7 +60,7 @@ public class hoaming_missile_script : MonoBehaviour
 	{
 		if (!this.isScopeout)
 		{
-			if ((this.targetT))
+			if (this.targetT)
 			{
 				this.tPos = this.targetT.damagePoint;
 			}
