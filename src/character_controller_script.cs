@@ -659,8 +659,8 @@ public class character_controller_script : MonoBehaviour
 				Vector3 checkVelocity = worldVel * time_manager_script.deltaTime * physSetting.groundCheckDistance;
 				checkVelocity += Vector3.down * time_manager_script.deltaTime * physSetting.gravity;
 
-				bool unclimable = false;
-				bool isNotGrounded = false;
+				bool climbable = false;
+				bool onFloor = false;
 
 				// Centres of the capsule's bottom and top spheres, as CapsuleCastAll expects.
 				Vector3 underP = rBody.position + _collider.center + Vector3.up * (-h * 0.5f);
@@ -695,7 +695,7 @@ public class character_controller_script : MonoBehaviour
 								RaycastHit rcHit;
 								if (!hittings[i].collider.Raycast(forwards, out rcHit, r * 4f) && !hittings[i].collider.Raycast(backwards, out rcHit, r * 4f))
 								{
-									unclimable = true;
+									climbable = true;
 									break;
 								}
 							}
@@ -703,7 +703,7 @@ public class character_controller_script : MonoBehaviour
 							{
 								// A shallow slope counts as floor; gravity is then not added, so
 								// the body does not sink into or slide down it.
-								isNotGrounded = true;
+								onFloor = true;
 							}
 
 							// Motion into each surface is removed, so the body slides along it
@@ -712,7 +712,7 @@ public class character_controller_script : MonoBehaviour
 						}
 					}
 
-					if (unclimable)
+					if (climbable)
 					{
 						// The upward push replaces sliding: forceDrag keeps its unprojected value
 						// plus the climb force.
@@ -724,15 +724,15 @@ public class character_controller_script : MonoBehaviour
 					}
 				}
 
-				if (!isNotGrounded)
+				if (!onFloor)
 				{
 					forceDrag += Vector3_Helper.Force(Vector3.down, physSetting.gravity, rBody.mass, defaultDrag) * deltaf;
 					extraDrag = 0;
 				}
 			}
 			else {
-				bool unclimable = false;
-				bool isNotGrounded = false;
+				bool climbable = false;
+				bool onFloor = false;
 				// Same wall and slope handling as above, but it uses contacts gathered by the
 				// collision callbacks instead of a sweep cast.
 				if (isGrounded > 0 && worldVel.sqrMagnitude > 0.0f) {
@@ -755,20 +755,20 @@ public class character_controller_script : MonoBehaviour
 								// collider can be destroyed before this step runs.
 								if (contact.otherCollider && !contact.otherCollider.Raycast(forwards, out rcHit, r * 4f) && !contact.otherCollider.Raycast(backwards, out rcHit, r * 4f))
 								{
-									unclimable = true;
+									climbable = true;
 									break;
 								}
 							}
 							else
 							{
-								isNotGrounded = true;
+								onFloor = true;
 							}
 
 							modifiedVel = Vector3.ProjectOnPlane(modifiedVel, contact.normal);
 						}
 					}
 
-					if (unclimable)
+					if (climbable)
 					{
 						forceDrag += Vector3_Helper.Force(Vector3.up, moveSetting.wallJumpVal, rBody.mass, defaultDrag);
 					}
@@ -778,7 +778,7 @@ public class character_controller_script : MonoBehaviour
 					}
 				}
 
-				if (!isNotGrounded)
+				if (!onFloor)
 				{
 					forceDrag += Vector3_Helper.Force(Vector3.down, physSetting.gravity, rBody.mass, defaultDrag) * deltaf;
 					extraDrag = 0;
