@@ -212,10 +212,10 @@ public class CharacterMechController : MonoBehaviour {
     /// </summary>
     private void UpdateMaterials(){
         _materials.Clear();
-        GameObject listIgnore = _chrAssembler.setGroup;
-        for(int i = 0; i < listIgnore.transform.childCount; i++){
-            for(int c = 0; c < listIgnore.transform.GetChild(i).transform.childCount; c++){
-                _materials.Add(listIgnore.transform.GetChild(i).transform.GetChild(c).GetComponent<SkinnedMeshRenderer>().material);
+        GameObject setGroup = _chrAssembler.setGroup;
+        for(int i = 0; i < setGroup.transform.childCount; i++){
+            for(int c = 0; c < setGroup.transform.GetChild(i).transform.childCount; c++){
+                _materials.Add(setGroup.transform.GetChild(i).transform.GetChild(c).GetComponent<SkinnedMeshRenderer>().material);
             }
         }
     }
@@ -294,7 +294,7 @@ public class CharacterMechController : MonoBehaviour {
     }
 
     private void CreateSideBooster(Transform attach){
-        GameObject temp = Instantiate(sideBoost, attach.position, attach.rotation, attach.transform) as GameObject;
+        Instantiate(sideBoost, attach.position, attach.rotation, attach.transform);
     }
 
     public void ResetStencil(){
