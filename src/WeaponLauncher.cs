@@ -88,12 +88,12 @@ public class WeaponLauncher : WeaponBase
         }
         ParticleEmit(true);
 
-        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.weaponMissile, origin.position, origin.rotation);
-        gameObject.GetComponent<hoaming_missile_script>().owner = _weaponController.owner;
-		gameObject.GetComponent<hoaming_missile_script>().targetT = this.currentTarget;
-		gameObject.GetComponent<hoaming_missile_script>().damageRate = this.damageRate;
-		gameObject.GetComponent<hoaming_missile_script>().range = this.range;
-		gameObject.GetComponent<hoaming_missile_script>().targetRotation = rotation;
+        GameObject missile = UnityEngine.Object.Instantiate<GameObject>(this.weaponMissile, origin.position, origin.rotation);
+        missile.GetComponent<hoaming_missile_script>().owner = _weaponController.owner;
+		missile.GetComponent<hoaming_missile_script>().targetT = this.currentTarget;
+		missile.GetComponent<hoaming_missile_script>().damageRate = this.damageRate;
+		missile.GetComponent<hoaming_missile_script>().range = this.range;
+		missile.GetComponent<hoaming_missile_script>().targetRotation = rotation;
         if (this.weaponFiresAudio.Length > 0) {
             // A volume of 3.75 to 6.5 goes above 1 on purpose for PlayClipAtPoint.
             AudioSource.PlayClipAtPoint(this.weaponFiresAudio[UnityEngine.Random.Range(0, this.weaponFiresAudio.Length)], base.transform.position, UnityEngine.Random.Range(3.75f, 6.5f));

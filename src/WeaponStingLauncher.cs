@@ -42,19 +42,19 @@ public class WeaponStingLauncher : WeaponBase
         {
             // Missiles spawn 5 units ahead in a row spaced by fireplacem, e.g. fireAmount 3 gives
             // offsets −1.5, −0.5 and 0.5.
-            GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.weaponMissile, base.transform.position + base.transform.forward * 5f + base.transform.right * (-this.fireAmount * this.fireplacem * 0.5f) + base.transform.right * this.fireplacem * i, base.transform.rotation);
+            GameObject missile = UnityEngine.Object.Instantiate<GameObject>(this.weaponMissile, base.transform.position + base.transform.forward * 5f + base.transform.right * (-this.fireAmount * this.fireplacem * 0.5f) + base.transform.right * this.fireplacem * i, base.transform.rotation);
             // Each accuracyBoost point takes 0.01 off the noise, with a floor of zero.
-            float noise = gameObject.GetComponent<hoaming_missile_script>().directionNoise - this.accuracyBoost * 0.01f;
+            float noise = missile.GetComponent<hoaming_missile_script>().directionNoise - this.accuracyBoost * 0.01f;
             if (noise < 0f)
             {
                 noise = 0f;
             }
-            gameObject.GetComponent<hoaming_missile_script>().directionNoise = noise;
-            gameObject.GetComponent<hoaming_missile_script>().targetT = this.currentTarget;
-            gameObject.GetComponent<hoaming_missile_script>().owner = _weaponController.owner;
-            gameObject.GetComponent<hoaming_missile_script>().range = this.range;
-            gameObject.GetComponent<hoaming_missile_script>().damageRate = this.damageRate;
-            gameObject.GetComponent<hoaming_missile_script>().targetRotation = gameObject.transform.rotation;
+            missile.GetComponent<hoaming_missile_script>().directionNoise = noise;
+            missile.GetComponent<hoaming_missile_script>().targetT = this.currentTarget;
+            missile.GetComponent<hoaming_missile_script>().owner = _weaponController.owner;
+            missile.GetComponent<hoaming_missile_script>().range = this.range;
+            missile.GetComponent<hoaming_missile_script>().damageRate = this.damageRate;
+            missile.GetComponent<hoaming_missile_script>().targetRotation = missile.transform.rotation;
         }
     }
 }
