@@ -822,18 +822,17 @@ public class console_menu_script : MonoBehaviour {
 
             temp.offense1Icon.sprite = tempItem.offense1Icon;
             temp.offense1Type = tempItem.offense1Type;
-            // An action type whose value is 0 shows only its display name, with an empty second
-            // line and no skill info.
-            temp.offense1Info.text = Skill.GetDisplayName (tempItem.offense1Type) + "\n" + ((int) tempItem.offense1Type == 0 ? string.Empty : Skill.GetInfo (tempItem.offense1Type));
+            // No_Action shows only its display name, with an empty second line and no skill info.
+            temp.offense1Info.text = Skill.GetDisplayName (tempItem.offense1Type) + "\n" + (tempItem.offense1Type == SpecialActionList.No_Action ? string.Empty : Skill.GetInfo (tempItem.offense1Type));
             temp.offense2Icon.sprite = tempItem.offense2Icon;
             temp.offense2Type = tempItem.offense2Type;
-            temp.offense2Info.text = Skill.GetDisplayName (tempItem.offense2Type) + "\n" + ((int) tempItem.offense2Type == 0 ? string.Empty : Skill.GetInfo (tempItem.offense2Type));
+            temp.offense2Info.text = Skill.GetDisplayName (tempItem.offense2Type) + "\n" + (tempItem.offense2Type == SpecialActionList.No_Action ? string.Empty : Skill.GetInfo (tempItem.offense2Type));
             temp.defense1Icon.sprite = tempItem.defense1Icon;
             temp.defense1Type = tempItem.defense1Type;
-            temp.defense1Info.text = Skill.GetDisplayName (tempItem.defense1Type) + "\n" + ((int) tempItem.defense1Type == 0 ? string.Empty : Skill.GetInfo (tempItem.defense1Type));
+            temp.defense1Info.text = Skill.GetDisplayName (tempItem.defense1Type) + "\n" + (tempItem.defense1Type == SpecialActionList.No_Action ? string.Empty : Skill.GetInfo (tempItem.defense1Type));
             temp.defense2Icon.sprite = tempItem.defense2Icon;
             temp.defense2Type = tempItem.defense2Type;
-            temp.defense2Info.text = Skill.GetDisplayName (tempItem.defense2Type) + "\n" + ((int) tempItem.defense2Type == 0 ? string.Empty : Skill.GetInfo (tempItem.defense2Type));
+            temp.defense2Info.text = Skill.GetDisplayName (tempItem.defense2Type) + "\n" + (tempItem.defense2Type == SpecialActionList.No_Action ? string.Empty : Skill.GetInfo (tempItem.defense2Type));
 
             temp._ShowInfoBox ();
         }
