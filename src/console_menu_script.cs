@@ -417,7 +417,7 @@ public class console_menu_script : MonoBehaviour {
             // The drive category has value 0 and gets no 3D preview. For the other categories,
             // bundleType - 1 is the camera focus slot: head 0, body 1, arm 2, leg 3, weapon 4, the
             // same slots _ReloadPartBundler uses.
-            if (bundleType > 0) {
+            if (bundleType > Collection_Reference.BundleType.drive) {
                 ShopGeneratorInnit (mechInfo.previewModel, (int) bundleType - 1);
             }
 
@@ -491,7 +491,7 @@ public class console_menu_script : MonoBehaviour {
     }
     IEnumerator _ReloadPartBundler (int partIndex, Collection_Reference.BundleType bundleType) {
         // Drive parts have no preview model, so the preview is only cleared.
-        if (bundleType == 0) {
+        if (bundleType == Collection_Reference.BundleType.drive) {
             ShopGeneratorReset ();
 
         } else if (bundleType == Collection_Reference.BundleType.head) {
