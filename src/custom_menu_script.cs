@@ -538,7 +538,7 @@ public class custom_menu_script : MonoBehaviour
 
         // Grows the scroll content 230 units per entry. For example, index 2 gives offsetMin.y =
         // -690, which fits three tabs. The last call in a list decides the final height.
-        rollList.GetComponent<RectTransform>().offsetMin = new Vector2(0, -230.0f * (float)(index + 1));
+        rollList.GetComponent<RectTransform>().offsetMin = new Vector2(0, -230.0f * (index + 1));
     }
 
     /// <summary>
