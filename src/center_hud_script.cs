@@ -207,10 +207,10 @@ public class center_hud_script : MonoBehaviour
     /// </summary>
     public void OnUpdateTarget(List<GameObject> detectedTargets)
     {
-        List<GameObject> temp = 
+        List<GameObject> newTargets = 
           new List<GameObject>(detectedTargets.Count);
 
-        List<TargetHudRaderPointer> temp2 = 
+        List<TargetHudRaderPointer> lostMarks = 
           new List<TargetHudRaderPointer>(detectedTargets.Count);
  
         foreach(var target in detectedTargets)
@@ -218,7 +218,7 @@ public class center_hud_script : MonoBehaviour
             if (target  && 
                !marcTargets.Exists(p => p.target && p.target.gameObject == target))
             {
-                temp.Add(target);
+                newTargets.Add(target);
                 }
         }
 
@@ -228,20 +228,20 @@ public class center_hud_script : MonoBehaviour
                 !detectedTargets.Exists(target => p.target &&
                 (target == p.target.gameObject)))
             {
-                temp2.Add(p);
+                lostMarks.Add(p);
             }
         }
 
         // Removal runs after the scan because marcTargets cannot change while it is being
         // enumerated.
-        foreach (var p in temp2)
+        foreach (var p in lostMarks)
         {
             marcTargets.Remove(p);
             Destroy(p.gameObject);
         }
 
         
-        foreach(var target in temp)
+        foreach(var target in newTargets)
         {
             var targetMark = Instantiate(targetHud, transform)
                                      .GetComponent<TargetHudRaderPointer>();
@@ -262,25 +262,25 @@ public class center_hud_script : MonoBehaviour
         // Only remote players get a name tag; the local player has none.
         if (script.isNetworkRemote)
         {
-            var bnb = Instantiate(characterHudPrefab, transform)
+            var characterHud = Instantiate(characterHudPrefab, transform)
                               .GetComponent<characterHudPositioner>();
 
-            bnb.target = script.transform;
-            bnb.displayName = script.playerName;
-            bnb.canvasTransform = canvas.GetComponent<RectTransform>();
-            bnb.uiCamera = canvas.worldCamera;
-            hudPlayers.Add(bnb);
+            characterHud.target = script.transform;
+            characterHud.displayName = script.playerName;
+            characterHud.canvasTransform = canvas.GetComponent<RectTransform>();
+            characterHud.uiCamera = canvas.worldCamera;
+            hudPlayers.Add(characterHud);
         }
     }
     private void OnExitCharacter(GameObject character)
     {
         // Matched by transform, so an exit for a character with no tag does nothing.
-        var bnb = hudPlayers.Find(player => player.target == character.transform);
+        var characterHud = hudPlayers.Find(player => player.target == character.transform);
 
-        if (bnb)
+        if (characterHud)
         {
-            hudPlayers.Remove(bnb);
-            Destroy(bnb.gameObject);
+            hudPlayers.Remove(characterHud);
+            Destroy(characterHud.gameObject);
         }
     }
 }
