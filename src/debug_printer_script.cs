@@ -14,7 +14,7 @@ public class debug_printer_script : MonoBehaviour
 	void Update()
 	{
 		if (logText)
-			logText.text = string.Join("", debug_log.ToArray());
+			logText.text = string.Join("", debug_log);
 		debug_log.Clear();
 	}
 }
