@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
 
-// The rules the start and account jobs rest on: DB_Base reading the server's answers (good and bad) and
+// The rules the start and the account rest on: DB_Base reading the server's answers (good and bad) and
 // DataFormat keeping the device, key and player data in PlayerPrefs.
 public class AccountRulesTests
 {

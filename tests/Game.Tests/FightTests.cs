@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-// Jobs 17-21: the player mech, its control, weapons and skills, and the enemies, run through the game's classes
+// The player mech, its control, weapons and skills, and the enemies, run through the game's classes
 // on flat ground, for a player logged in with the managers a quest runs with.
 public class FightTests
 {
@@ -76,7 +76,7 @@ public class FightTests
 	}
 
 	[Fact]
-	public void Job17_MechAssembly_PartTotalsGiveHpShieldSpeedAndWeaponDamage()
+	public void MechAssembly_PartTotalsGiveHpShieldSpeedAndWeaponDamage()
 	{
 		// The new player's parts, with the launcher bought and set on the left arm, then logged in again.
 		var answers = new List<DBServerResponse>();
@@ -107,7 +107,7 @@ public class FightTests
 	}
 
 	[Fact]
-	public void Job18_PlayerControl_DragMovesTiltTurnsSwipeBoostsForShield()
+	public void PlayerControl_DragMovesTiltTurnsSwipeBoostsForShield()
 	{
 		var player = Fight();
 		var body = player.transform;
@@ -142,7 +142,7 @@ public class FightTests
 	}
 
 	[Fact]
-	public void Job19_Targeting_NearestEnemyIsShotAndItsKillScores()
+	public void Targeting_NearestEnemyIsShotAndItsKillScores()
 	{
 		var player = Fight();
 		// The chase camera looks at the player's cam_Target, past its intro as InGame_000 sets it, and follows the
@@ -171,7 +171,7 @@ public class FightTests
 	}
 
 	[Fact]
-	public void Job20_Skills_DamageFillsTheGaugesTheButtonsStartThem_ShieldBreakerAndArmorWorkUntilTheirTimeIsUp()
+	public void Skills_DamageFillsTheGaugesTheButtonsStartThem_ShieldBreakerAndArmorWorkUntilTheirTimeIsUp()
 	{
 		var player = Fight(canvas: true);
 		var skills = player.GetComponent<SkillManager>();
@@ -223,7 +223,7 @@ public class FightTests
 	}
 
 	[Fact]
-	public void Job21_Enemies_SpawnedEnemyChasesAndShootsThePlayer_DeathReachesPlacerAndSpawner()
+	public void Enemies_SpawnedEnemyChasesAndShootsThePlayer_DeathReachesPlacerAndSpawner()
 	{
 		var player = Fight();
 		player.ignoreWepL = player.ignoreWepR = true;
@@ -562,7 +562,7 @@ public class FightTests
 	}
 
 	[Fact]
-	public void Job21_EscortNpc_FollowsToItsGoal_ShootsTheMissionsEnemies()
+	public void EscortNpc_FollowsToItsGoal_ShootsTheMissionsEnemies()
 	{
 		var player = Fight();
 		player.ignoreWepL = player.ignoreWepR = true;
@@ -587,7 +587,7 @@ public class FightTests
 	}
 
 	[Fact]
-	public void Job21_Turret_TurnsToThePlayerAndItsMissilesHitIt()
+	public void Turret_TurnsToThePlayerAndItsMissilesHitIt()
 	{
 		var player = Fight();
 		player.ignoreWepL = player.ignoreWepR = true;

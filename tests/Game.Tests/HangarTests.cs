@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using static GameWorld;
 
-// Jobs 8-11 and 14: a player logged in against the server stand-in, in the hangar made by the example scene files
+// A player logged in against the server stand-in, in the hangar made by the example scene files
 // (Hangar_000.txt and Hangar_000_console.txt): the console's quest list, the parts shop, customising, the tutorial
 // and the minimap; then the rules they rest on (part assembly, quest order).
 public class HangarTests
@@ -41,7 +41,7 @@ public class HangarTests
 	static T Find<T>(string path) where T : Component => host.FindComponent<T>(path);
 
 	[Fact]
-	public void Job08_ConsoleQuestList_RowsOfThePlayersQuestsAndSelectingOneSetsTheDestination()
+	public void ConsoleQuestList_RowsOfThePlayersQuestsAndSelectingOneSetsTheDestination()
 	{
 		Hangar();
 		Menu._OnOpenConsole();
@@ -69,7 +69,7 @@ public class HangarTests
 	}
 
 	[Fact]
-	public void Job09_PartsShop_RowsWithCostRankAndSkills_BuyingThroughTheServerMarksSold_TooLittleCreditRefused()
+	public void PartsShop_RowsWithCostRankAndSkills_BuyingThroughTheServerMarksSold_TooLittleCreditRefused()
 	{
 		Hangar();
 		Menu._OnOpenConsole();
@@ -113,7 +113,7 @@ public class HangarTests
 	}
 
 	[Fact]
-	public void Job10_Customise_PreviewOnTheHolder_CheckSetsThePartOnTheServer_CancelRestores()
+	public void Customise_PreviewOnTheHolder_CheckSetsThePartOnTheServer_CancelRestores()
 	{
 		var answers = new List<DBServerResponse>();
 		Hangar(beforeHangar: () =>
@@ -162,7 +162,7 @@ public class HangarTests
 	}
 
 	[Fact]
-	public void Job07_AnEmblemPickerWithoutTheCurrentEmblem_StillPicksTheClickedOne()
+	public void AnEmblemPickerWithoutTheCurrentEmblem_StillPicksTheClickedOne()
 	{
 		// The server lists logos 1 and 2 as unlocked, while the player's emblem is still logo 0.
 		Hangar(beforeHangar: () =>
@@ -184,7 +184,7 @@ public class HangarTests
 	}
 
 	[Fact]
-	public void Job11_ADialogEndsInTheHangar_AndTheTutorialQuestStartsWithNoQuestSelected()
+	public void ADialogEndsInTheHangar_AndTheTutorialQuestStartsWithNoQuestSelected()
 	{
 		Hangar();
 		Run(InteractBundler_Collector.instance.LoadInteractBundle("tut_hangar_00", true, Vector3.zero));
@@ -202,7 +202,7 @@ public class HangarTests
 	}
 
 	[Fact]
-	public void Job11_Tutorial_StepsItsDialogs_WaitsForNameAndEmblem_ThenStartsTheTutorialQuest()
+	public void Tutorial_StepsItsDialogs_WaitsForNameAndEmblem_ThenStartsTheTutorialQuest()
 	{
 		Hangar(tutorial: true);
 		var tutorial = Find<begin_Tutorial_script>("HangarCanvas/Tutorial");
@@ -247,7 +247,7 @@ public class HangarTests
 	}
 
 	[Fact]
-	public void Job14_Minimap_LoadsTheAreaAndTheBlocksAroundTheSectionWithMarkers_DragPans()
+	public void Minimap_LoadsTheAreaAndTheBlocksAroundTheSectionWithMarkers_DragPans()
 	{
 		Hangar();
 		Menu._OnOpenConsole();
@@ -279,7 +279,7 @@ public class HangarTests
 		Assert.False(map.gameObject.activeSelf);
 	}
 
-	// ---- Rules the jobs rest on
+	// ---- The rules they rest on
 
 	// The managers the assembler loads parts through, and a mech skin.
 	static chr_assembler_script Skin()

@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using NetPlayer = Project.Networking.PhotonPlayer;
 using static GameWorld;
 
-// Job 25: the lobby, the room and the network game through PhotonManager and the Photon stand-in (offline mode,
+// The lobby, the room and the network game through PhotonManager and the Photon stand-in (offline mode,
 // one local player), started from the example scene files against the server stand-in.
 public class MultiplayerTests
 {
@@ -50,7 +50,7 @@ public class MultiplayerTests
 	}
 
 	[Fact]
-	public void Job25_TheLobbyJoinsARoomCountsDownAndTheMultiQuestIsPlayedThroughTheNetworkObjectsAndEnded()
+	public void TheLobbyJoinsARoomCountsDownAndTheMultiQuestIsPlayedThroughTheNetworkObjectsAndEnded()
 	{
 		var host = NewPlayer();
 		try

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using GameState = inGame_manager_script.GameState;
 using static GameWorld;
 
-// The single-player quest (jobs 15, 16, 22, 23, 24): a new player logs in on the server stand-in, the hangar
+// The single-player quest: a new player logs in on the server stand-in, the hangar
 // header starts the selected quest, and InGame_000 is made from example/InGame_000.txt.
 public class QuestTests
 {
@@ -224,7 +224,7 @@ public class QuestTests
 		Assert.False(character_controller_script._nullControl);
 	}
 
-	// Rules the jobs rest on.
+	// Rules the quest rests on.
 
 	[Fact]
 	public void RankerIntroPausesTheGameAndResumesWhatWasRunning()

@@ -11,7 +11,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using static GameWorld;
 
-// Jobs 1-7, 12 and 13: the game started from the example scene files (example/) against the server stand-in,
+// The game started from the example scene files (example/) against the server stand-in,
 // as a player goes from the intro to the start screen, the terms, the log-in and the hangar's title menu.
 public class StartAccountTests
 {
@@ -76,7 +76,7 @@ public class StartAccountTests
 	}
 
 	[Fact]
-	public void Job1_TheIntroLoadsTheStartScreenThroughTheLoadScreen()
+	public void TheIntroLoadsTheStartScreenThroughTheLoadScreen()
 	{
 		var lines = Logged(() => Play(() =>
 		{
@@ -92,7 +92,7 @@ public class StartAccountTests
 	}
 
 	[Fact]
-	public void Job2_TheAcceptedTermsAreSavedAndLoadedAtTheNextStart() => Play(() =>
+	public void TheAcceptedTermsAreSavedAndLoadedAtTheNextStart() => Play(() =>
 	{
 		var host = Boot();
 		var canvas = host.FindObject("AgreementCanvas(Clone)");
@@ -114,7 +114,7 @@ public class StartAccountTests
 	});
 
 	[Fact]
-	public void Job3_ANewPlayerGetsAUserIdAndLandsInTheHangar_TheNextStartLogsTheSameUserIn() => Play(() =>
+	public void ANewPlayerGetsAUserIdAndLandsInTheHangar_TheNextStartLogsTheSameUserIn() => Play(() =>
 	{
 		var host = Boot();
 		Login(host);
@@ -138,7 +138,7 @@ public class StartAccountTests
 	});
 
 	[Fact]
-	public void Job4_TheTitleMenuSendsReadNoticesOnClosingTheOptions_OpensTheGarageAndTheLobby() => Play(() =>
+	public void TheTitleMenuSendsReadNoticesOnClosingTheOptions_OpensTheGarageAndTheLobby() => Play(() =>
 	{
 		var host = Boot();
 		Login(host);
@@ -165,7 +165,7 @@ public class StartAccountTests
 	});
 
 	[Fact]
-	public void Job5_TheAccountIsRegistered_ItsPasswordChanged_AndAnotherDeviceTakesItOver() => Play(() =>
+	public void TheAccountIsRegistered_ItsPasswordChanged_AndAnotherDeviceTakesItOver() => Play(() =>
 	{
 		var host = Boot();
 		Login(host);
@@ -214,7 +214,7 @@ public class StartAccountTests
 	});
 
 	[Fact]
-	public void Job6_OptionSlidersSetTheMixer_NewsRowsAndBannersComeFromTheNews_AReadNoticeIsMarked() => Play(() =>
+	public void OptionSlidersSetTheMixer_NewsRowsAndBannersComeFromTheNews_AReadNoticeIsMarked() => Play(() =>
 	{
 		var host = Boot();
 		Login(host);
@@ -242,7 +242,7 @@ public class StartAccountTests
 	});
 
 	[Fact]
-	public void Job7_TheHeaderChangesNameAndEmblemOnTheServer_AndShowsThePlayerStats() => Play(() =>
+	public void TheHeaderChangesNameAndEmblemOnTheServer_AndShowsThePlayerStats() => Play(() =>
 	{
 		var host = Boot();
 		Login(host);
@@ -274,7 +274,7 @@ public class StartAccountTests
 	});
 
 	[Fact]
-	public void Job12_ADiamondPurchaseIsUnpaid_AnUnknownProductFails_APaidOneIsValidatedAndConfirmed() => Play(() =>
+	public void ADiamondPurchaseIsUnpaid_AnUnknownProductFails_APaidOneIsValidatedAndConfirmed() => Play(() =>
 	{
 		var host = Boot();
 		Login(host);
@@ -298,7 +298,7 @@ public class StartAccountTests
 	});
 
 	[Fact]
-	public void Job13_AServerErrorShowsItsMessageAndCode_OkGoesToTheTitleWhenTheServerSaysSo() => Play(() =>
+	public void AServerErrorShowsItsMessageAndCode_OkGoesToTheTitleWhenTheServerSaysSo() => Play(() =>
 	{
 		var host = Boot();
 		Login(host);
