@@ -136,7 +136,7 @@ public static class PhotonNetwork
 		for (int i = 0; i < ids.Length; i++) ids[i] = ownerId == 0 ? ++lastSceneViewSubId : ownerId * MAX_VIEW_IDS + ++lastViewSubId;
 		for (int i = 0; i < prefabViews.Length; i++) prefabViews[i].SetInstantiation(ids[i], ownerId, instId);
 		GameObject go;
-		try { go = (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation); }
+		try { go = UnityEngine.Object.Instantiate(prefab, position, rotation); }
 		finally { foreach (var v in prefabViews) v.SetInstantiation(0, 0, 0); }
 		var copies = go.GetComponentsInChildren<PhotonView>(true);
 		for (int i = 0; i < copies.Length && i < ids.Length; i++) { copies[i].SetInstantiation(ids[i], ownerId, instId); RegisterView(copies[i]); }
