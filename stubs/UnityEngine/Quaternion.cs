@@ -47,7 +47,7 @@ namespace UnityEngine
 		public static Quaternion AngleAxis(float angle, Vector3 axis)
 		{
 			float m = axis.magnitude;
-			if (m < 1E-06f) return identity;
+			if (m < kEpsilon) return identity;
 			float h = angle * Mathf.Deg2Rad * 0.5f, s = (float)Math.Sin(h) / m;
 			return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(h));
 		}
@@ -94,7 +94,7 @@ namespace UnityEngine
 			if (d < -1f + kEpsilon)
 			{
 				Vector3 axis = Vector3.Cross(Vector3.right, f);
-				if (axis.sqrMagnitude < 1E-06f) axis = Vector3.Cross(Vector3.up, f);
+				if (axis.sqrMagnitude < kEpsilon) axis = Vector3.Cross(Vector3.up, f);
 				return AngleAxis(180f, axis);
 			}
 			Vector3 c = Vector3.Cross(f, t);
