@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Project.Networking;
 using UnityEngine;
 using UnityEngine.SceneManagement;
